@@ -1,0 +1,10 @@
+using RENVIREL.DataModels;
+
+namespace RENVIREL.BLL;
+
+/// <summary>
+/// Has no members.
+/// </summary>
+class SplashPage
+{
+}

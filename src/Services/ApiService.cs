@@ -1,0 +1,368 @@
+using RENVIREL.DataModels;
+using RENVIREL.Interfaces;
+using RENVIREL.Models;
+using Microsoft.Extensions.Configuration;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Specialized;
+using System.Net.Http.Json;
+using System.Text;
+using System.Web;
+
+namespace RENVIREL.Services
+{
+    public class ApiService : IApiService
+    {
+        #region Initializing Objects
+        private readonly IConfiguration _configuration;
+        private readonly ILogService _errorLog;
+        private readonly string _baseUrl = string.Empty;
+        public ApiService(IConfiguration configuration, ILogService errorLog)
+        {
+            _configuration = configuration;
+            _errorLog = errorLog;
+            _baseUrl = _configuration["AppConfig:BaseUrl"];
+        }
+        /// <summary>
+        /// Each call builds a new client carrying the current session and user headers, so values
+        /// changed after sign-in are picked up on the next request.
+        /// </summary>
+        private HttpClient CreateHttpClientWithDefaultHeaders()
+        {
+            var loginFlag = Preferences.Get("loginflag", string.Empty);
+            // The same stored session GUID is sent under both authentication_token and
+            // SessionEGUID. The task result is read synchronously below.
+            var GetValues = SecureStorage.Default.GetAsync("LoginSessionGuid");
+            var httpClient = new HttpClient
+            {
+                Timeout = TimeSpan.FromMinutes(4) // Set timeout to 4 minutes
+            };
+
+            // The headers are cleared first so that only the values set here are sent.
+            httpClient.DefaultRequestHeaders.Clear();
+            httpClient.DefaultRequestHeaders.Add("SiteName", _configuration["AppConfig:Name"]);
+            httpClient.DefaultRequestHeaders.Add("authentication_token", GetValues.Result);
+            httpClient.DefaultRequestHeaders.Add("SessionEGUID", GetValues.Result);
+            httpClient.DefaultRequestHeaders.Add("platform_id", _configuration["AppConfig:PlatformId"]);
+            httpClient.DefaultRequestHeaders.Add("installation_id", _configuration["AppConfig:InstallationId"]);
+
+            // Only add the header if loginFlag is not null or empty
+            if (!string.IsNullOrEmpty(loginFlag))
+            {
+                httpClient.DefaultRequestHeaders.Add("Username", loginFlag);
+            }
+
+            return httpClient;
+        }
+
+        /// <summary>
+        /// Every failure is logged and turned into a new T(), so callers always get an object back
+        /// and never an exception. An empty result cannot be told apart from a failed call.
+        /// </summary>
+        private async Task<T> GetApiResponseAsync<T>(HttpClient httpClient, string url) where T : new()
+        {
+            try
+            {
+                string result = await httpClient.GetStringAsync(url);
+                var data = JsonConvert.DeserializeObject<T>(result);
+                // DeserializeObject returns null for a body such as "null" or an empty string. A
+                // new T() stands in for it.
+                return data ?? new T(); // Ensures non-null return
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "GetApiResponseAsync");
+                return new T();
+            }
+        }
+        public async Task<ContentRoot> ContentApisAsync()
+        {
+            var httpClient = CreateHttpClientWithDefaultHeaders();
+            var data = await GetApiResponseAsync<ContentRoot>(httpClient, _baseUrl + "/v1/content");
+            return data ?? new ContentRoot(); // Guarantees non-null return
+        }
+        public async Task<ArticleRoot> ArticleApisAsync()
+        {
+            var httpClient = CreateHttpClientWithDefaultHeaders();
+
+            var GetDCID = SecureStorage.Default.GetAsync("RegionId");
+            // The region stored in secure storage is appended unencoded as the region query value.
+            var url = _baseUrl + "/v1/article?region=" + GetDCID.Result;
+            return await GetApiResponseAsync<ArticleRoot>(httpClient, url);
+        }
+        public async Task<LoginRoot> LoginApiAsync(string userName, string password)
+        {
+            HttpClient httpClient = CreateHttpClientWithDefaultHeaders();
+            var loginRequest = new LoginRequest
+            {
+                UserName = userName,
+                Password = password
+            };
+
+            HttpContent jsonContent = new StringContent(JsonConvert.SerializeObject(loginRequest), Encoding.UTF8, "application/json");
+            try
+            {
+                HttpResponseMessage response = await httpClient.PostAsync(_baseUrl + "/v1/login", jsonContent);
+                response.EnsureSuccessStatusCode();
+                string result = await response.Content.ReadAsStringAsync();
+                var data = JsonConvert.DeserializeObject<LoginRoot>(result);
+
+                return data ?? new LoginRoot();
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "LoginApiAsync");
+                HttpResponseMessage reResponse = await httpClient.PostAsync(_baseUrl + "/v1/login", jsonContent);
+                string reResult = await reResponse.Content.ReadAsStringAsync();
+                var reData = JsonConvert.DeserializeObject<LoginRoot>(reResult);
+                return reData ?? new LoginRoot();
+            }
+        }
+
+        public async Task MediaApisAsync()
+        {
+            try
+            {
+                HttpClient httpClient = CreateHttpClientWithDefaultHeaders();
+                var GetDCID = await SecureStorage.Default.GetAsync("RegionId");
+                // This token and the client's own timeout both allow four minutes for the media
+                // download.
+                CancellationTokenSource _cancellation = new CancellationTokenSource(TimeSpan.FromMinutes(4));
+                HttpResponseMessage response = await httpClient.GetAsync(_baseUrl + "/v1/mediasync?region=" + GetDCID, _cancellation.Token).ConfigureAwait(false);
+                string zipFilePath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "Output.zip");
+                string apiFolderPath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "ApiFiles");
+                string mediaFolderPath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "MediaFiles");
+
+                // Save the ZIP file
+                await using (var contentStream = await response.Content.ReadAsStreamAsync())
+                await using (var fileStream = new FileStream(zipFilePath, FileMode.Create, FileAccess.Write, FileShare.None, 4096, true))
+                {
+                    await contentStream.CopyToAsync(fileStream);
+                    await fileStream.FlushAsync();
+                }
+
+                //If MediaFiles folder exists, extract into ApiFiles and re-extract MediaFiles when the file counts differ
+                if (Directory.Exists(mediaFolderPath))
+                {
+                    if (Directory.Exists(apiFolderPath))
+                    {
+                        Directory.Delete(apiFolderPath, true);
+                    }
+                    Directory.CreateDirectory(apiFolderPath);
+                    System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, apiFolderPath, overwriteFiles: true);
+                    // The bundle has just been unpacked into ApiFiles, so its file count can be
+                    // compared with what MediaFiles already holds. Only the number of files is
+                    // compared, not their names or contents. A bundle with the same count but
+                    // different files leaves MediaFiles as it was.
+                    int apiFilesCount = Directory.GetFiles(apiFolderPath, "*", SearchOption.AllDirectories).Length;
+                    int mediaFilesCount = Directory.GetFiles(mediaFolderPath, "*", SearchOption.AllDirectories).Length;
+                    if (apiFilesCount != mediaFilesCount)
+                    {
+                        // MediaFiles is deleted and recreated before extracting so that files from
+                        // an older bundle that are not in the new one do not stay behind.
+                        Directory.Delete(mediaFolderPath, true);
+                        Directory.CreateDirectory(mediaFolderPath);
+                        System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, mediaFolderPath, overwriteFiles: true);
+                    }
+                    // ApiFiles is only a scratch folder for the count comparison. It is removed on
+                    // both outcomes, so it never exists between calls.
+                    Directory.Delete(apiFolderPath, true);
+                }
+                else
+                {
+                    // On a first run there is no earlier media, so the bundle is unpacked straight
+                    // into MediaFiles without any comparison.
+                    Directory.CreateDirectory(mediaFolderPath);
+                    System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, mediaFolderPath, overwriteFiles: true);
+                }
+
+                // The zip is deleted only after a successful extraction. If an exception is
+                // thrown, Output.zip stays on disk until the next call overwrites it.
+                File.Delete(zipFilePath);
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "MediaApisAsync");
+            }
+        }
+        public async Task<ProductRoot> ProductApisAsync()
+        {
+            try
+            {
+                using (HttpClient httpClient = CreateHttpClientWithDefaultHeaders())
+                {
+                    var loginFlag = Preferences.Get("loginflag", string.Empty);
+                    string url = _baseUrl + "/v2/members/" + loginFlag + "/products";
+
+                    // UriBuilder and ParseQueryString URL-encode the query values. The brackets
+                    // and commas in status go out escaped.
+                    var builder = new UriBuilder(url);
+                    NameValueCollection querystring = HttpUtility.ParseQueryString(string.Empty);
+                    // The effective date uses the device's local date in the yyyyMMdd format, for
+                    // example 20240131.
+                    var currentDate = DateTime.Now.ToString("yyyyMMdd");
+                    querystring["effectiveDate"] = currentDate;
+                    querystring["status"] = "[K,P,G,L]";
+                    builder.Query = querystring.ToString();
+                    var finalUrl = builder.ToString();
+                    return await GetApiResponseAsync<ProductRoot>(httpClient, finalUrl) ?? new ProductRoot();
+                }
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "ProductApisAsync");
+                return new ProductRoot();
+            }
+        }
+        /// <summary>
+        /// One POST is sent for each display reference, in order. A reference that fails is written
+        /// to the console and left out, so the result can be shorter than the input, or empty.
+        /// </summary>
+        public async Task<List<DocumentRoot>> DocumentApisAsync(List<string> displayReferences)
+        {
+            var documentResults = new List<DocumentRoot>();
+
+            foreach (var displayReference in displayReferences)
+            {
+                var data = new DocumentRoot();
+                string url = _baseUrl +"/v2/products/"+ displayReference + "/documents";
+                try
+                {
+                    using (HttpClient httpClient = CreateHttpClientWithDefaultHeaders())
+                    {
+                        // The request asks for the membership statement document as a PDF, using
+                        // the parent reference type code "600".
+                        var document = new DocumentRequest
+                        {
+                            ParentRefTypeCodeIn = "600",
+                            ReturnPDF = "True",
+                            DocumentName = "Statement_Of_Membership_Only"
+                        };
+                        var request = new HttpRequestMessage(HttpMethod.Post, url);
+                        var documentJson = JsonConvert.SerializeObject(document);
+                        request.Content = new StringContent(documentJson, Encoding.UTF8, "application/json");
+
+                        HttpResponseMessage response = await httpClient.SendAsync(request);
+                        response.EnsureSuccessStatusCode(); // Ensure the response was successful
+                        string result = await response.Content.ReadAsStringAsync();
+                        data = JsonConvert.DeserializeObject<DocumentRoot>(result) ?? new DocumentRoot();
+                        // The reference is stamped on each result so callers can match a document
+                        // to the product it was requested for.
+                        data.Documents.DisplayReference = displayReference;
+                        if (data != null)
+                            documentResults.Add(data);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine($"An error occurred for displayReference '{displayReference}': {ex.Message}");
+                }
+            }
+
+            return documentResults;
+        }
+        public async Task<MembershipRoot> MembershipApiAsync()
+        {
+            MembershipRoot membershipRoot = new MembershipRoot();
+            try
+            {
+                var userNameId = Microsoft.Maui.Storage.Preferences.Get("loginflag", string.Empty);
+                // Without a stored user name the member URL cannot be built. The exception is
+                // caught below, logged, and an empty root is returned.
+                if (string.IsNullOrEmpty(userNameId))
+                {
+                    throw new InvalidOperationException("userNameId cannot be null or empty.");
+                }
+                using (HttpClient httpClient = CreateHttpClientWithDefaultHeaders())
+                {
+                    string url = _baseUrl + "/v2/members/" + userNameId + "/MembershipCardInfo";
+                    // This call does not check the status code, so an error response body is still
+                    // passed to the deserializer.
+                    HttpResponseMessage reResponse = await httpClient.GetAsync(url);
+                    string reResult = await reResponse.Content.ReadAsStringAsync();
+                    membershipRoot = JsonConvert.DeserializeObject<MembershipRoot>(reResult);
+                    return membershipRoot;
+                }
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "MembershipApiAsync");
+                return new MembershipRoot();
+            }
+        }
+        public async Task<GooglePassRoot> GooglePassDataAsync()
+        {
+            GooglePassRoot googlePassRoot = new GooglePassRoot();
+            try
+            {
+                var userNameId = Microsoft.Maui.Storage.Preferences.Get("loginflag", string.Empty);
+                if (string.IsNullOrEmpty(userNameId))
+                {
+                    throw new InvalidOperationException("userNameId cannot be null or empty.");
+                }
+
+                using (HttpClient httpClient = CreateHttpClientWithDefaultHeaders())
+                {
+                    string url = _baseUrl + "/v2/members/" + userNameId + "/googlePassRENVIREL";
+                    // A non-success status throws here, so an error body is never deserialized
+                    // into a pass.
+                    HttpResponseMessage response = await httpClient.GetAsync(url);
+                    response.EnsureSuccessStatusCode();
+                    string result = await response.Content.ReadAsStringAsync();
+                    googlePassRoot = JsonConvert.DeserializeObject<GooglePassRoot>(result) ?? new GooglePassRoot();
+                    return googlePassRoot;
+                }
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "GooglePassDataAsync");
+                return new GooglePassRoot();
+            }
+        }
+        public async Task<ApplePassRoot> ApplePassDataAsync()
+        {
+            ApplePassRoot applePassRoot = new ApplePassRoot();
+            try
+            {
+                var userNameId = Microsoft.Maui.Storage.Preferences.Get("loginflag", string.Empty);
+                if (string.IsNullOrEmpty(userNameId))
+                {
+                    throw new InvalidOperationException("userNameId cannot be null or empty.");
+                }
+
+                using (HttpClient httpClient = CreateHttpClientWithDefaultHeaders())
+                {
+                    string url = _baseUrl + "/v2/members/" + userNameId + "/applePassRENVIREL";
+                    // A non-success status throws here, so an error body is never deserialized
+                    // into a pass.
+                    HttpResponseMessage response = await httpClient.GetAsync(url);
+                    response.EnsureSuccessStatusCode();
+                    string result = await response.Content.ReadAsStringAsync();
+                    applePassRoot = JsonConvert.DeserializeObject<ApplePassRoot>(result) ?? new ApplePassRoot();
+                    return applePassRoot;
+                }
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "ApplePassDataAsync");
+                return new ApplePassRoot();
+            }
+        }
+
+        public async Task<PopularRoot> PopularApisAsync()
+        {
+            try
+            {
+                var httpClient = CreateHttpClientWithDefaultHeaders();
+                var GetDCID = SecureStorage.Default.GetAsync("RegionId");
+                var url = _baseUrl + "/v1/popular?region=" + GetDCID.Result;
+                return await GetApiResponseAsync<PopularRoot>(httpClient, url);
+            }
+            catch (Exception)
+            {
+                return new PopularRoot();
+            }
+        }
+        #endregion
+    }
+}

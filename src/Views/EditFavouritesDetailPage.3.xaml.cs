@@ -1,0 +1,10 @@
+using RENVIREL.ViewModels;
+using RENVIREL.Models;
+using Microsoft.Maui.Controls;
+
+namespace RENVIREL.Views
+{
+    public partial class EditFavouritesDetailPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,15 @@
+using RENVIREL.ViewModels;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace RENVIREL.Views;
+
+public partial class PolicyPdfPage : ContentPage
+{
+	public PolicyPdfPage()
+	{
+		InitializeComponent();
+		// A null result leaves the PdfView bindings for Uri and IsHorizontal without a source.
+		var pdfvm = MauiProgram.CreateMauiApp().Services.GetService<PolicyPdfVM>();
+		BindingContext = pdfvm;
+	}
+}

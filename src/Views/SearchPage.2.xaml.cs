@@ -1,0 +1,355 @@
+using System;
+using System.Web;
+using Microsoft.Maui.Controls;
+
+using Microsoft.Maui.Layouts;
+using RENVIREL.DataModels;
+using RENVIREL.Models;
+using RENVIREL.ViewModels;
+using CommunityToolkit.Maui.Behaviors;
+using Microsoft.Maui.Controls.Compatibility;
+using CommunityToolkit.Maui.Layouts;
+using CollectionView = Microsoft.Maui.Controls.CollectionView;
+using Grid = Microsoft.Maui.Controls.Grid;
+using StackLayout = Microsoft.Maui.Controls.StackLayout;
+
+#pragma warning disable CA1416 // Validate platform compatibility
+
+namespace RENVIREL.Views;
+
+/// <summary>
+/// Searchpage xaml.cs file
+/// </summary>
+public partial class SearchPage : ContentPage
+{
+    private Entry SearchEntry;
+
+    private CollectionView CollectionTitle;
+
+    private Label HASLabel;
+
+    private Button RENVIRELSupportLabel;
+
+    /// <summary>
+    /// Builds the whole page in code; the nested Grid, StackLayout and CollectionView picks name
+    /// the Microsoft.Maui.Controls types so they are not confused with the Compatibility and
+    /// Toolkit ones in scope. Bindings resolve against the BindingContext set on this page.
+    /// </summary>
+    private void InitializeComponent()
+    {
+        var appResources = Application.Current.Resources;
+
+        var menuDividerStyle = new Style(typeof(BoxView))
+        {
+            BasedOn = (Style)appResources["HorizontalLineStyle"]
+        };
+        menuDividerStyle.Setters.Add(new Setter { Property = BoxView.ColorProperty, Value = appResources["RENVIRELBlue"] });
+        Resources = new ResourceDictionary();
+        Resources.Add("MenuDividerStyle", menuDividerStyle);
+
+        Title = "SearchPage";
+        BackgroundColor = Colors.White;
+        Shell.SetNavBarIsVisible(this, false);
+        Shell.SetBackButtonBehavior(this, new BackButtonBehavior { IsEnabled = false });
+
+        // Header with search icon, entry, close button and divider
+        var headerBackground = new BoxView
+        {
+            BackgroundColor = (Color)appResources["RENVIRELBlue"]
+        };
+        Grid.SetRow(headerBackground, 0);
+
+        var searchIcon = new Image
+        {
+            HeightRequest = 40,
+            HorizontalOptions = LayoutOptions.Start,
+            Source = ImageSource.FromFile("search_white.png"),
+            VerticalOptions = LayoutOptions.Start,
+            WidthRequest = 20
+        };
+        Grid.SetRow(searchIcon, 1);
+        Grid.SetColumn(searchIcon, 0);
+
+        SearchEntry = new Entry
+        {
+            Margin = new Thickness(15, -7, 0, 0),
+            AutomationId = "EntrySearch",
+            BackgroundColor = Colors.Transparent,
+            FontSize = (double)appResources["Heading4FontSize"],
+            IsEnabled = true,
+            Placeholder = "Search....",
+            PlaceholderColor = (Color)appResources["RENVIRELWhite"],
+            Style = (Style)appResources["FreightSansProMediumEntryStyle"],
+            TextColor = (Color)appResources["RENVIRELWhite"],
+            VerticalOptions = LayoutOptions.Start
+        };
+        Grid.SetRow(SearchEntry, 1);
+        Grid.SetRowSpan(SearchEntry, 1);
+        Grid.SetColumn(SearchEntry, 1);
+        Grid.SetColumnSpan(SearchEntry, 2);
+        SearchEntry.Loaded += OnEntryLoaded;
+        SearchEntry.SetBinding(Entry.TextProperty, new Binding("SearchText", BindingMode.TwoWay));
+
+        var closeButton = new Button
+        {
+            Margin = new Thickness(10, 0, 0, 0),
+            Padding = new Thickness(0),
+            BackgroundColor = Colors.Transparent,
+            FontSize = (double)appResources["Heading3FontSize"],
+            HeightRequest = 40,
+            HorizontalOptions = LayoutOptions.End,
+            Style = (Style)appResources["FreightSansProMediumStyle"],
+            Text = "✕",
+            TextColor = (Color)appResources["RENVIRELWhite"],
+            VerticalOptions = LayoutOptions.Start
+        };
+        Grid.SetRow(closeButton, 0);
+        Grid.SetRowSpan(closeButton, 2);
+        Grid.SetColumn(closeButton, 2);
+        closeButton.SetBinding(Button.CommandProperty, "CloseSearchCommand");
+
+        var headerDivider = new BoxView
+        {
+            BackgroundColor = (Color)appResources["RENVIRELWhite"],
+            Style = (Style)appResources["HorizontalLineStyle"],
+            VerticalOptions = LayoutOptions.Start
+        };
+        Grid.SetRow(headerDivider, 2);
+        Grid.SetColumn(headerDivider, 0);
+        Grid.SetColumnSpan(headerDivider, 3);
+
+        var searchBarGrid = new Grid
+        {
+            Padding = new Thickness(20, 25),
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Star)
+            },
+            RowDefinitions =
+            {
+                new RowDefinition(new GridLength(20)),
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(new GridLength(10))
+            },
+            Children = { searchIcon, SearchEntry, closeButton, headerDivider }
+        };
+
+        var headerGrid = new Grid
+        {
+            Children = { headerBackground, searchBarGrid }
+        };
+        Grid.SetRow(headerGrid, 0);
+
+        // Topics shown before a search is performed
+        var topicsTitleLabel = new Label
+        {
+            FontSize = 21,
+            HorizontalOptions = LayoutOptions.Center,
+            TextColor = Colors.Black
+        };
+        topicsTitleLabel.SetBinding(Label.TextProperty, "TopicsMenuItems");
+
+        var topicsTitleFrame = new Frame
+        {
+            Margin = new Thickness(0, 10, 0, 5),
+            BackgroundColor = Colors.Transparent,
+            BorderColor = Colors.White,
+            HorizontalOptions = LayoutOptions.FillAndExpand,
+            VerticalOptions = LayoutOptions.Center,
+            Content = topicsTitleLabel
+        };
+        topicsTitleFrame.SetBinding(VisualElement.IsVisibleProperty, "IsSearchNotPerformed");
+
+        var topicsCollection = new CollectionView
+        {
+            SelectionMode = SelectionMode.Single,
+            ItemTemplate = new DataTemplate(CreateTopicItem)
+        };
+        topicsCollection.SetBinding(ItemsView.ItemsSourceProperty, "TopicsDetails");
+
+        // Search results
+        CollectionTitle = new CollectionView
+        {
+            ItemTemplate = new DataTemplate(CreateSearchHeaderItem)
+        };
+        CollectionTitle.SetBinding(VisualElement.IsVisibleProperty, "IsSearchPerformed");
+        CollectionTitle.SetBinding(ItemsView.ItemsSourceProperty, "SearchHeader");
+
+        // Help and support link
+        HASLabel = new Label
+        {
+            Margin = new Thickness(15, 10, 0, 0),
+            Padding = new Thickness(10),
+            FontAttributes = FontAttributes.None,
+            FontFamily = "FreightSans-Pro-Medium",
+            FontSize = 13,
+            TextColor = Colors.Gray
+        };
+        Grid.SetRow(HASLabel, 0);
+        HASLabel.SetBinding(Label.TextProperty, "Searchsupporttitle");
+
+        RENVIRELSupportLabel = new Button
+        {
+            Margin = new Thickness(15, 0, 0, 10),
+            Padding = new Thickness(10),
+            BackgroundColor = Colors.Transparent,
+            FontAttributes = FontAttributes.None,
+            FontFamily = "FreightSans-Pro-Medium",
+            FontSize = 13,
+            HorizontalOptions = LayoutOptions.Start,
+            TextColor = (Color)appResources["RENVIRELBlue"]
+        };
+        Grid.SetRow(RENVIRELSupportLabel, 1);
+        RENVIRELSupportLabel.Clicked += GotoGetHelpandSupport;
+        RENVIRELSupportLabel.SetBinding(Button.TextProperty, "Searchsupporttext");
+
+        var supportGrid = new Grid
+        {
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto)
+            },
+            Children = { HASLabel, RENVIRELSupportLabel }
+        };
+        supportGrid.SetBinding(VisualElement.IsVisibleProperty, "IsSearchPerformed");
+
+        var contentStack = new StackLayout
+        {
+            Children = { topicsTitleFrame, topicsCollection, CollectionTitle, supportGrid }
+        };
+
+        var contentScroll = new ScrollView
+        {
+            Orientation = ScrollOrientation.Vertical,
+            VerticalOptions = LayoutOptions.FillAndExpand,
+            Content = contentStack
+        };
+        Grid.SetRow(contentScroll, 1);
+
+        Content = new Grid
+        {
+            RowSpacing = 0,
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Star)
+            },
+            Children = { headerGrid, contentScroll }
+        };
+    }
+
+    private void Open_Popup(object sender, EventArgs e)
+    {
+
+
+        Popup_Popupview.IsPopupActive = true;
+    }
+
+    private void Close_Clicked(System.Object sender, System.EventArgs e)
+    {
+    }
+
+
+    private string currentDocumentId;
+
+    private void CloseAction_Invoked(object sender, EventArgs e)
+    {
+
+    }
+
+    string finalvalue = "";
+    private void ItemTapped(object sender, ItemTappedEventArgs e)
+    {
+        searchimage.Focus();
+
+
+    }
+    private void listViewSearch_Itemselected(object sender, ItemTappedEventArgs e)
+    {
+
+        if (sender is Microsoft.Maui.Controls.CollectionView)
+        {
+            Microsoft.Maui.Controls.CollectionView listViewforSearch = (CollectionView)sender;
+            listViewforSearch.SelectedItem = null;
+        }
+
+        // Subscribes on every selection, so each extra selection adds another handler to the
+        // application-wide event; the page stays referenced by that event until it is
+        // unsubscribed.
+        Application.Current.RequestedThemeChanged += Current_RequestedThemeChanged;
+
+        // Stores the highlight colour for the theme in effect right now; later theme switches are
+        // handled by Current_RequestedThemeChanged with the same two values.
+        if (Application.Current.RequestedTheme == AppTheme.Dark)
+        {
+            Preferences.Default.Set("HighlightColorPref", "#b497c1");
+        }
+        else
+        {
+            Preferences.Default.Set("HighlightColorPref", "#746e70");
+        }
+
+    }
+
+    /// <summary>
+    /// Keeps HighlightColorPref in step with the theme; any theme other than Dark, including
+    /// Unspecified, gets the light value.
+    /// </summary>
+    private void Current_RequestedThemeChanged(object sender, AppThemeChangedEventArgs e)
+    {
+        if (e.RequestedTheme == AppTheme.Dark)
+        {
+            Preferences.Default.Set("HighlightColorPref", "#b497c1");
+        }
+        else
+        {
+            Preferences.Default.Set("HighlightColorPref", "#746e70");
+        }
+    }
+
+    /// <summary>
+    /// Clearing SelectedItem lets the same topic be chosen again, since a single-selection
+    /// CollectionView raises no change for the item already selected.
+    /// </summary>
+    private void TopicListViewSearch_Itemselected(object sender, ItemTappedEventArgs e)
+    {
+        if (sender is Microsoft.Maui.Controls.CollectionView)
+        {
+            Microsoft.Maui.Controls.CollectionView listViewforSearch = (CollectionView)sender;
+            listViewforSearch.SelectedItem = null;
+        }
+    }
+
+    async void GotoGetHelpandSupport(object sender, EventArgs e)
+    {
+    }
+
+    private string searchedtext;
+
+    private string searchdocument;
+
+    private void OnEntryLoaded(object sender, EventArgs e)
+    {
+
+    }
+
+    private void OnScrolled(object sender, EventArgs e)
+    {
+
+    }
+
+
+
+    private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+    {
+    }
+
+
+
+
+
+}
+
+#pragma warning restore CA1416 // Validate platform compatibility
