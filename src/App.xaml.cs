@@ -8,6 +8,9 @@ public partial class App : Application
 	private readonly IVersionCheckService _versionCheckService;
 	private readonly IConfiguration _configuration;
 
+	/// <summary>True while the app shows its dark theme.</summary>
+	public static bool IsDark => Current?.RequestedTheme == AppTheme.Dark;
+
 	public App(IVersionCheckService versionCheckService)
 	{
 		InitializeComponent();

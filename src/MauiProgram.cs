@@ -1,6 +1,8 @@
 using RENVIREL.Database;
 using RENVIREL.Interfaces;
+#if ANDROID
 using RENVIREL.Platforms.Android;
+#endif
 using RENVIREL.Repositories;
 using RENVIREL.Services;
 using RENVIREL.Utility;
@@ -56,9 +58,11 @@ namespace RENVIREL
                 .UseMauiPdfView()
                 .ConfigureMauiHandlers(handlers =>
                 {
+#if ANDROID
                     // Every Entry in the app is rendered through CustomEntryHandler, not only
                     // selected ones, so changes to that handler affect all text inputs.
                     handlers.AddHandler<Microsoft.Maui.Controls.Entry, CustomEntryHandler>();
+#endif
                 })
                 .UseSkiaSharp();
 
@@ -235,6 +239,7 @@ namespace RENVIREL
 
         }
 
+#if ANDROID
         /// <summary>
         /// Appends to the global WebView mapper, so it affects every WebView created afterwards and
         /// has no effect on WebViews that already exist. Calling it more than once re-registers
@@ -261,5 +266,6 @@ namespace RENVIREL
                 handler?.Cancel();
             }
         }
+#endif
     }
 }

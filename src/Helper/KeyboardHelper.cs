@@ -7,6 +7,7 @@ namespace RENVIREL.Helper
         /// </summary>
         public static void HideKeyboard()
         {
+#if ANDROID
             var inputMethodManager = Android.App.Application.Context.GetSystemService(Android.Content.Context.InputMethodService) as Android.Views.InputMethods.InputMethodManager;
             var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
 
@@ -16,6 +17,7 @@ namespace RENVIREL.Helper
                 var token = activity.CurrentFocus.WindowToken;
                 inputMethodManager.HideSoftInputFromWindow(token, Android.Views.InputMethods.HideSoftInputFlags.None);
             }
+#endif
         }
     }
 }

@@ -1,3 +1,5 @@
+using SQLite;
+
 namespace RENVIREL.Models
 {
     /// <summary>
@@ -5,6 +7,7 @@ namespace RENVIREL.Models
     /// </summary>
     public class Author
     {
+        [PrimaryKey]
         public string AuthorId { get; set; } = string.Empty;
         public string Name { get; set; } = string.Empty;
         public string Subtitle { get; set; } = string.Empty;

@@ -1,3 +1,5 @@
+using SQLite;
+
 namespace RENVIREL.Models
 {
     /// <summary>
@@ -6,6 +8,7 @@ namespace RENVIREL.Models
     public class Dictionary
     {
         public string Id { get; set; } = string.Empty;
+        [PrimaryKey]
         public string Key { get; set; } = string.Empty;
         public string Value { get; set; } = string.Empty;
         public DateTime? Updated { get; set; }

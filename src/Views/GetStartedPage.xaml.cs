@@ -21,7 +21,9 @@ public partial class GetStartedPage : ContentPage
         {
             // KillProcess ends the whole app on back, so no earlier page is shown again;
             // IsLoggedIn defaults to true when unset, which also kills.
+#if ANDROID
             Android.OS.Process.KillProcess(Android.OS.Process.MyPid());
+#endif
 
             return true;
         }

@@ -32,7 +32,9 @@ public partial class HomePage : ContentPage
         {
             // With no stored flag, the user counts as signed in, so back ends the whole process
             // instead of navigating.
+#if ANDROID
             Android.OS.Process.KillProcess(Android.OS.Process.MyPid());
+#endif
             return true;
         }
         return base.OnBackButtonPressed();

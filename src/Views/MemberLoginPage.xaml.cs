@@ -40,7 +40,9 @@ public partial class MemberLoginPage : ContentPage
         if (isLoggedIn)
         {
             // Forcefully terminate the app by killing the process
+#if ANDROID
             Android.OS.Process.KillProcess(Android.OS.Process.MyPid()); // Use Android-specific API to kill the process
+#endif
             return true; // Prevent further back button handling
         }
         // Otherwise, allow the default back button behavior
