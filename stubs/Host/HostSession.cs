@@ -1,6 +1,7 @@
 // Stands in for the phone host (Android): starts the app as Android does (dispatcher, device services,
 // window, handlers), answers alerts from the user, shows the screen as text and delivers taps and typing.
 using System.Diagnostics.Metrics;
+using CommunityToolkit.Maui.Views;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Dispatching;
@@ -50,7 +51,7 @@ public sealed partial class HostSession
     /// <summary>Starts the app and returns at once (the host program shows each screen as it comes).</summary>
     public static HostSession Launch(string dataDir, bool offline = false)
     {
-        var s = new HostSession();
+        var s = new HostSession { _poolBaseline = PoolBusy() };
         DeviceServices.Install(dataDir, offline);
         Loop.Invoke(() => { s.Boot(); return 0; });
         return s;
@@ -58,6 +59,7 @@ public sealed partial class HostSession
 
     void Boot()
     {
+        foreach (var p in Popup.OpenPopups.ToList()) p.Close();    // a fresh start shows no popup of an earlier one
         DispatcherProvider.SetCurrent(Loop);                      // before Build: MAUI bridges MainThread to it
         MauiApp = RENVIREL.MauiProgram.CreateMauiApp();
         App = (Application)MauiApp.Services.GetRequiredService<IApplication>();
@@ -109,13 +111,11 @@ public sealed partial class HostSession
     {
         GC.KeepAlive(Http);
         var start = Environment.TickCount64;
-        long quietSince = start, shown = 0, done = ThreadPool.CompletedWorkItemCount;
+        long quietSince = start, shown = 0;
         while (Environment.TickCount64 - start < maxMs)
         {
             var now = Environment.TickCount64;
-            var completed = ThreadPool.CompletedWorkItemCount;
-            if (Loop.Busy || _httpActive > 0 || ThreadPool.PendingWorkItemCount > 0 || completed != done) quietSince = now;
-            done = completed;
+            if (Loop.Busy || _httpActive > 0 || ThreadPool.PendingWorkItemCount > 0 || PoolBusy() > _poolBaseline) quietSince = now;
             quietSince = Math.Max(quietSince, Loop.LastActivity);
             if (now - quietSince >= quietMs) return;
             if (whileWaiting != null && now - Loop.LastActivity >= 100 && Loop.LastActivity > shown && !Loop.Busy)
@@ -125,6 +125,15 @@ public sealed partial class HostSession
             }
             Thread.Sleep(20);
         }
+    }
+
+    int _poolBaseline;                                            // pool threads the process keeps busy without the app
+
+    static int PoolBusy()
+    {
+        ThreadPool.GetMaxThreads(out var max, out _);
+        ThreadPool.GetAvailableThreads(out var free, out _);
+        return max - free;
     }
 
     /// <summary>The screen as text, once the app has settled.</summary>
