@@ -137,6 +137,10 @@ namespace RENVIREL.Services
         {
             try
             {
+                // A failed fetch (no pass) keeps the stored pass; a fetched pass replaces it.
+                if (GetApiRecordCounts(applePassRootData)["ApplePassRoot"] == 0) return;
+                conn.BeginTransaction();
+                ClearTable(conn, "ApplePassRoot");
                 conn.Insert(applePassRootData);
                 conn.Commit();
                 conn.Execute("VACUUM");

@@ -4,6 +4,7 @@ using System.Reflection;
 using RENVIREL.Resources.Strings;
 using RENVIREL.Interfaces;
 using System.Text.RegularExpressions;
+using Microsoft.Extensions.Configuration;
 
 namespace RENVIREL.Services
 {
@@ -16,9 +17,11 @@ namespace RENVIREL.Services
         private readonly ISQLiteDb _sqliteDb;
         private readonly ILogService _errorLog;
         private readonly ICommonRepo _commonRepo;
+        private readonly IConfiguration _configuration;
 
-        public ArticleDataService(ISQLiteDb sqliteDb, ILogService errorLog,ICommonRepo commonRepo)
+        public ArticleDataService(ISQLiteDb sqliteDb, ILogService errorLog,ICommonRepo commonRepo, IConfiguration configuration)
         {
+            _configuration = configuration;
             _sqliteDb = sqliteDb;
             _errorLog = errorLog;
             _commonRepo = commonRepo;
@@ -145,7 +148,7 @@ namespace RENVIREL.Services
             {
                 using (var httpClient = new HttpClient())
                 {
-                    string youTubeVideoUrl = $"https://www.youtube.com/watch?v={videoId}";
+                    string youTubeVideoUrl = $"{_configuration["AppConfig:VideoPageUrl"]}?v={videoId}";
                     string html = await httpClient.GetStringAsync(youTubeVideoUrl);
 
                     var match = Regex.Match(html, "\"lengthSeconds\":\"(\\d+)\"");

@@ -77,6 +77,10 @@ namespace RENVIREL.Services
         {
             try
             {
+                // Items are written only with their sections, so a section table and its item table
+                // are cleared and refilled together.
+                foreach (var (section, items) in new[] { ("HintSections", "HintItems"), ("MenuSections", "MenuItems") })
+                    if (mismatchedTables.Contains(section) || mismatchedTables.Contains(items)) mismatchedTables = mismatchedTables.Union(new[] { section, items }).ToList();
                 conn.BeginTransaction();
                 foreach (var tableName in mismatchedTables)
                 {

@@ -141,6 +141,10 @@ public class GooglePassDataService : IGooglePassDataService
     {
         try
         {
+            // A failed fetch (no pass) keeps the stored pass; a fetched pass replaces it.
+            if (GetApiRecordCounts(googlePassRootData)["GooglePassRoot"] == 0) return;
+            conn.BeginTransaction();
+            ClearTable(conn, "GooglePassRoot");
             conn.Insert(googlePassRootData);
             conn.Commit();
             // SQLite refuses VACUUM inside a transaction, so it must follow the commit.

@@ -88,12 +88,12 @@ public class MembershipDataService : IMembershipDataService
             foreach (var table in mismatchedTables)
             {
                 var property = rootDataProperties.GetProperty(table);
-                // Only a property whose type is exactly Documents is written back, as a single
-                // row. A mismatched table name without such a property is left empty after
+                // Only a property whose type is exactly MembershipCardInfo is written back, as a
+                // single row. A mismatched table name without such a property is left empty after
                 // clearing.
-                if (property != null && property.PropertyType == typeof(Documents))
+                if (property != null && property.PropertyType == typeof(MembershipCardInfo))
                 {
-                    var data = property.GetValue(membershipRootData) as Documents;
+                    var data = property.GetValue(membershipRootData) as MembershipCardInfo;
                     if (data != null)
                     {
                         conn.Insert(data);
@@ -138,7 +138,11 @@ public class MembershipDataService : IMembershipDataService
     {
         try
         {
+            // A failed fetch (a card without a name) keeps the stored card; a fetched card
+            // replaces it.
+            if (GetApiRecordCounts(membershipRootData)["MembershipCardInfo"] == 0) return;
             conn.BeginTransaction();
+            ClearTable(conn, "MembershipCardInfo");
 
             // Each non-string, class-valued property of the root becomes one row in the table of
             // its own type. Null values, strings and value types are skipped.

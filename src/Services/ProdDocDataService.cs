@@ -169,6 +169,9 @@ namespace RENVIREL.Services
             try
             {
                 conn.BeginTransaction();
+                // A successful fetch replaces the stored products and their work circumstances; a
+                // failed one (an empty root) keeps them.
+                if (productRootData.Successful) { ClearTable(conn, "ProductList"); ClearTable(conn, "WorkCircumstance"); }
 
                 // Get all properties of productRootData
                 var propertyInfos = typeof(ProductRoot).GetProperties();
@@ -245,7 +248,8 @@ namespace RENVIREL.Services
                         }
                         else
                         {
-                            Console.WriteLine($"Document with Reference {docRoot.Documents.DisplayReference} already exists");
+                            // The statement just fetched replaces the stored one.
+                            conn.Update(docRoot.Documents);
                         }
                     }
                     else

@@ -178,7 +178,7 @@ public static class BackendServer
             return Json(new JsonObject
             {
                 ["Successful"] = true, ["ValidationCode"] = "", ["ValidationDescription"] = "",
-                ["Documents"] = new JsonObject { ["DisplayReference"] = reference, ["DocumentName"] = "Statement_Of_Membership_Only", ["FileContents"] = pdf }
+                ["Documents"] = new JsonObject { ["DisplayReference"] = reference, ["DocumentName"] = "Statement_Of_Membership_Only", ["PdfContent"] = pdf }
             });
         });
 
