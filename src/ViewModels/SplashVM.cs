@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
+using RENVIREL.Views;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
 
@@ -82,10 +83,11 @@ public partial class SplashVM : ObservableObject
             {
                 var contentData = await _apiService.ContentApisAsync();
 
-                // Failed content validation re-enters the splash route instead of going on.
+                // Failed content validation starts the splash over instead of going on.
                 if (!await _dataService.DatabaseValidation(contentData))
                 {
-                    await Shell.Current.GoToAsync(nameof(SplashPage));
+                    await Task.Delay(TimeSpan.FromSeconds(5));
+                    await InitializeData();
                     return;
                 }
             }

@@ -23,7 +23,7 @@ public partial class MemberCountryPage : ContentPage
     /// Tapping the selected entry clears it and disables continue; tapping another clears every
     /// other entry first so at most one stays highlighted.
     /// </summary>
-    public void OnCountryTapped(object sender, EventArgs e)
+    public async void OnCountryTapped(object sender, EventArgs e)
     {
         var viewModel = BindingContext as MemberCountryVM;
         if (viewModel != null)
@@ -47,10 +47,8 @@ public partial class MemberCountryPage : ContentPage
                     }
                     country.IsSelected = true;
                     MemberCountryButton.IsEnabled = true;
-                    // These writes are not awaited, so the stored name and region may not be saved
-                    // yet when continue is pressed.
-                    SecureStorage.Default.SetAsync("CountryName", country.Title ?? string.Empty);
-                    SecureStorage.Default.SetAsync("RegionId", country.Id ?? string.Empty);
+                    await SecureStorage.Default.SetAsync("CountryName", country.Title ?? string.Empty);
+                    await SecureStorage.Default.SetAsync("RegionId", country.Id ?? string.Empty);
                 }
             }
         }

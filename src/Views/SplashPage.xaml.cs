@@ -58,11 +58,9 @@ public partial class SplashPage : ContentPage
             ContentStack.IsVisible = false;
             string title="No Network Connection";
             string message= "An active network connection is required when using the RENVIREL application for the first time." ;
-            string subMessage= "Please reconnect and tap 'Refresh";
+            string subMessage= "Please reconnect and tap 'Refresh'.";
             string cancel = "OK";
-            // With four arguments, DisplayAlert shows subMessage as the accept button text and
-            // cancel as the cancel button text.
-            await DisplayAlert(title, message, subMessage, cancel);
+            await DisplayAlert(title, message + " " + subMessage, cancel);
 
         }
     }
