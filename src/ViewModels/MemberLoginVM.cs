@@ -134,7 +134,7 @@ namespace RENVIREL.ViewModels
                 await _commonRepo.TruncateTableAsync<LoginRoot>();
                 await _commonRepo.InsertDataAsync(login);
                 await SecureStorage.Default.SetAsync("LoginSessionGuid", login.SessionGuid);
-                Preferences.Set("loginflag", login.PartyId);
+                Preferences.Set("loginflag", Username.Trim());
                 Preferences.Set("IsLoggedIn", true);
 
                 // The same downloads as the splash page's session route: articles and popular before
