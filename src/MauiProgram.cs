@@ -211,6 +211,7 @@ namespace RENVIREL
             builder.Services.AddTransient<RENVIREL.ViewModels.SearchVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.JournalMainLandingVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.JournalSecLandingVM>();
+            builder.Services.AddTransient<RENVIREL.ViewModels.TopicsArticlesVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.JournalDetailVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.NewsInterestVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.NewsConfigurationVM>();

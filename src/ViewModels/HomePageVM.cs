@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
@@ -47,23 +48,23 @@ namespace RENVIREL.ViewModels
             Task.Run(() => InitializeDataAsync());
             CarouselPosition = 0;
             SelectedButton = "Featured";
-            // All three senders share one message name, and the sender type tells them apart.
+            // All three senders share one message type, and the token (the sender type) tells them apart.
             // GetMyNewsPage is called here only for its preference writes; the returned page is
             // discarded.
-            MessagingCenter.Subscribe<NewsGetStartedVM, bool>(this, "BooleanMessage", (sender, arg) =>
+            WeakReferenceMessenger.Default.Register<HomePageVM, BooleanMessage, string>(this, nameof(NewsGetStartedVM), (recipient, message) =>
             {
-                VisibleNews = arg;
-                GetMyNewsPage();
+                recipient.VisibleNews = message.Value;
+                recipient.GetMyNewsPage();
             });
-            MessagingCenter.Subscribe<NewsInterestVM, bool>(this, "BooleanMessage", (sender, arg) =>
+            WeakReferenceMessenger.Default.Register<HomePageVM, BooleanMessage, string>(this, nameof(NewsInterestVM), (recipient, message) =>
             {
-                VisibleInterest = arg;
-                GetMyNewsPage();
+                recipient.VisibleInterest = message.Value;
+                recipient.GetMyNewsPage();
             });
-            MessagingCenter.Subscribe<NewsConfigurationVM, bool>(this, "BooleanMessage", (sender, arg) =>
+            WeakReferenceMessenger.Default.Register<HomePageVM, BooleanMessage, string>(this, nameof(NewsConfigurationVM), (recipient, message) =>
             {
-                VisibleTopics = arg;
-                GetMyNewsPage();
+                recipient.VisibleTopics = message.Value;
+                recipient.GetMyNewsPage();
             });
             _currentPage = "Featured";
         }
@@ -130,7 +131,7 @@ namespace RENVIREL.ViewModels
         /// </summary>
         private ContentView GetMyNewsPage()
         {
-            bool ShownGetStarted = Preferences.Get("IsGetstartedShown", false);
+            bool ShownGetStarted = Preferences.Get("IsNewsgetstartedShown", false);
             bool ShownInterest = Preferences.Get("IsNewsInterestShown", false);
             bool ShownNewsTopic = Preferences.Get("IsNewsTopicsShown", false);
             if (ShownGetStarted && ShownInterest && ShownNewsTopic)
@@ -154,7 +155,7 @@ namespace RENVIREL.ViewModels
                 }
                 else if (VisibleNews)
                 {
-                    Preferences.Set("IsGetstartedShown", true);
+                    Preferences.Set("IsNewsgetstartedShown", true);
                     return new NewsInterestPage();
                 }
                 else if (ShownGetStarted && ShownInterest && !ShownNewsTopic)

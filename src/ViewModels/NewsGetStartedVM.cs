@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using Microsoft.Maui.Controls;
@@ -68,7 +69,7 @@ namespace RENVIREL.ViewModels
             }
         }
         [RelayCommand]
-        private async void Gotonextpage()
+        private void Gotonextpage()
         {
             bool checkBool = Preferences.Get("IsNewsgetstartedShown", false);
 
@@ -78,7 +79,7 @@ namespace RENVIREL.ViewModels
 
             // Subscribers to "BooleanMessage" reveal the news; the flag is saved only after
             // sending.
-            MessagingCenter.Send(this, "BooleanMessage", VisibleNews);
+            WeakReferenceMessenger.Default.Send(new BooleanMessage(VisibleNews), nameof(NewsGetStartedVM));
 
             Preferences.Set("IsNewsgetstartedShown", true);
         }

@@ -16,6 +16,7 @@ public partial class ArticlesLandingPage : ContentPage
     public ArticlesLandingPage()
     {
         InitializeComponent();
+        _errorLog = MauiProgram.CreateMauiApp().Services.GetService<ILogService>();
     }
 
     public void RefreshCollection(string articleTypeName, string visiblebackbtn)

@@ -22,7 +22,9 @@ namespace RENVIREL.Views
         public FeaturedArticlePage()
         {
             InitializeComponent();
-            this.BindingContext = MauiProgram.CreateMauiApp().Services.GetService<FeaturedArticleVM>();
+            var services = MauiProgram.CreateMauiApp().Services;
+            _errorLog = services.GetService<ILogService>();
+            this.BindingContext = services.GetService<FeaturedArticleVM>();
         }
 
         private async void OnSelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -17,6 +17,7 @@ public partial class JournalMainLandingPage : ContentPage
     public JournalMainLandingPage()
 	{
         InitializeComponent();
+        _errorLog = MauiProgram.CreateMauiApp().Services.GetService<ILogService>();
    
     }
 

@@ -11,7 +11,9 @@ public partial class PopularPage : ContentView
     public PopularPage()
     {
         InitializeComponent();
-        BindingContext = MauiProgram.CreateMauiApp().Services.GetService<PopularPageVM>();
+        var services = MauiProgram.CreateMauiApp().Services;
+        _errorLog = services.GetService<ILogService>();
+        BindingContext = services.GetService<PopularPageVM>();
     }
 
     private async void OnSelectionChanged(object sender, SelectionChangedEventArgs e)

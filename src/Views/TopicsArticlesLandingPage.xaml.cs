@@ -20,6 +20,7 @@ public partial class TopicsArticlesLandingPage : ContentPage
     public TopicsArticlesLandingPage()
 	{
 		InitializeComponent();
+		_errorLog = MauiProgram.CreateMauiApp().Services.GetService<ILogService>();
      }
     public void RefreshCollection(string articleTypeName, string visiblebackbtn)
     {

@@ -7,16 +7,15 @@ namespace RENVIREL.Views.News;
 public partial class NewsArticlePage : ContentView
 {
     #region Constructor
-    /// <summary>
-    /// Only read in the catch block; any exception raised there escapes the async void handler.
-    /// </summary>
     private readonly ILogService _errorLog;
     public NewsArticlePage()
 	{
 		InitializeComponent();
 
 		// Get VM from the MauiProgram.CreateMauiApp().Services
-		BindingContext = MauiProgram.CreateMauiApp().Services.GetService<NewsArticleVM>();
+		var services = MauiProgram.CreateMauiApp().Services;
+		_errorLog = services.GetService<ILogService>();
+		BindingContext = services.GetService<NewsArticleVM>();
 	}
     #endregion
 
