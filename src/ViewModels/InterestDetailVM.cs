@@ -1,9 +1,14 @@
-using CommunityToolkit.Mvvm.ComponentModel;
+using RENVIREL.Interfaces;
 
 namespace RENVIREL.ViewModels
 {
-    // PLACEHOLDER: replaced by the area that owns it.
-    public partial class InterestDetailVM : ObservableObject
+    /// <summary>
+    /// InterestDetailPage's view model (a related article): the same reading jobs as ArticleDetailVM.
+    /// </summary>
+    public partial class InterestDetailVM : ArticleDetailVM
     {
+        public InterestDetailVM(ICommonRepo commonRepo, ILogService logService) : base(commonRepo, logService)
+        {
+        }
     }
 }

@@ -1,9 +1,14 @@
-using CommunityToolkit.Mvvm.ComponentModel;
+using RENVIREL.Interfaces;
 
 namespace RENVIREL.ViewModels
 {
-    // PLACEHOLDER: replaced by the area that owns it.
-    public partial class JournalDetailVM : ObservableObject
+    /// <summary>
+    /// JournalDetailPage's view model: the same reading jobs as ArticleDetailVM.
+    /// </summary>
+    public partial class JournalDetailVM : ArticleDetailVM
     {
+        public JournalDetailVM(ICommonRepo commonRepo, ILogService logService) : base(commonRepo, logService)
+        {
+        }
     }
 }

@@ -11,7 +11,7 @@ public partial class ArticleDetailPage : ContentPage
     public ArticleDetailPage()
 	{
 		InitializeComponent();
-        BindingContext = new ArticleDetailPageViewModel();
+        BindingContext = _viewModel = new ArticleDetailVM();
     }
 
     private void TapGestureRecognizer_NavigatingFrom(object sender, NavigatingFromEventArgs e)

@@ -15,7 +15,9 @@ public partial class ArticleDetailPage : ContentPage
     public ArticleDetailPage(ObservableCollection<ArticleAuthor> items, int selectedIndex)
 	{
         InitializeComponent();
-        _viewModel = MauiProgram.CreateMauiApp().Services.GetService<ArticleDetailVM>();
+        var services = MauiProgram.CreateMauiApp().Services;
+        _viewModel = services.GetService<ArticleDetailVM>();
+        _errorLog = services.GetService<ILogService>();
         _viewModel.Initialize(items, selectedIndex);
         BindingContext = _viewModel;
         // The title stays hidden until the user scrolls past the threshold.
@@ -117,24 +119,24 @@ public partial class ArticleDetailPage : ContentPage
 
             var urlArry = url.Split('/');
 
-            if ((urlArry.Length > 4 && (urlArry[4].Contains("guides") || urlArry[4].Contains("case-studies") || urlArry[4].Contains("podcasts - and - videos"))) || url.Contains("library.publisher.example"))
+            if ((urlArry.Length > 4 && (urlArry[4].Contains("guides") || urlArry[4].Contains("case-studies") || urlArry[4].Contains("podcasts-and-videos"))) || url.Contains("library.publisher.example"))
             {
-                switch (urlArry[4])
+                switch (url.Contains("library.publisher.example") ? "library.publisher.example" : urlArry[4])
                 {
                     case "guides":
                         ArticleTypeName = "Guide";
                         break;
 
                     case "case-studies":
-                        ArticleTypeName = "Case study";
+                        ArticleTypeName = "Case Study";
                         break;
 
-                    case "podcasts - and - videos":
-                        ArticleTypeName = "Podcast and Video";
+                    case "podcasts-and-videos":
+                        ArticleTypeName = "Video";
                         break;
 
                     case "library.publisher.example":
-                        ArticleTypeName = "Journal";
+                        ArticleTypeName = "Journals";
                         break;
 
                     default:
@@ -146,9 +148,9 @@ public partial class ArticleDetailPage : ContentPage
                 e.Cancel = true;
                 var viewModel = new LinkArticlesVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName);
                 int selectedIndex = 0;
-                if (viewModel.ArticleAuthorListData != null && matchingArticleAuthor != null)
+                matchingArticleAuthor = viewModel.ArticleAuthorListData?.FirstOrDefault(a => a.Url == url.ToString());
+                if (matchingArticleAuthor != null)
                 {
-                     matchingArticleAuthor = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.Link == url.ToString());
                     var entries = new ObservableCollection<ArticleAuthor> {matchingArticleAuthor};
                     //new list which has the selected item
                     await Navigation.PushAsync(new ArticleDetailPage(entries, selectedIndex));
@@ -164,10 +166,13 @@ public partial class ArticleDetailPage : ContentPage
                         {
                             if (!viewModel.Isloading)
                             {
-                                if (viewModel.ArticleAuthorListData != null && matchingArticleAuthor != null)
+                                matchingArticleAuthor = viewModel.ArticleAuthorListData?.FirstOrDefault(a => a.Url == url.ToString());
+                                if (matchingArticleAuthor == null)
                                 {
-
-                                    matchingArticleAuthor = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.Link == url.ToString());
+                                    Launcher.Default.OpenAsync(url);
+                                }
+                                else
+                                {
                                     // The new detail page is given a one-item list, so it shows
                                     // only the linked article.
                                     var entries = new ObservableCollection<ArticleAuthor> { matchingArticleAuthor };
@@ -183,7 +188,7 @@ public partial class ArticleDetailPage : ContentPage
                 };
 
                 // When no in-app article matches the link, it opens in the device browser instead.
-                if (matchingArticleAuthor == null)
+                if (matchingArticleAuthor == null && !viewModel.Isloading)
                 {
                     await Launcher.Default.OpenAsync(url);
                 }

@@ -10,7 +10,7 @@ public partial class JournalDetailPage : ContentPage
 	/// Builds the card template for related articles. Each card binds to an item exposing
 	/// ArticleTypeName, IsVisibleImage, IsNotVisibleImage, IntrestedImage and IntrestedTittle.
 	/// </summary>
-	private static DataTemplate CreateInterestedArticleTemplate()
+	internal static DataTemplate CreateInterestedArticleTemplate()
 	{
 		// The factory runs once per realised card, so each card gets its own controls, and the
 		// resource lookups below run each time. A missing resource key throws at that point.

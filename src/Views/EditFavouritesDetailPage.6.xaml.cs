@@ -8,11 +8,6 @@ namespace RENVIREL.Views;
 
 public partial class EditFavouritesDetailPage : ContentPage
 {
-	public EditFavouritesDetailPage()
-	{
-		InitializeComponent();
-	}
-
 	/// <summary>
 	/// Builds one favourite card in code: row 0 holds the type marker and label (image or text-only
 	/// variant), row 1 the title. A separate name scope is attached so "TitleLabel" can be found by

@@ -20,8 +20,10 @@ public partial class EditFavouritesDetailPage : ContentPage
     public EditFavouritesDetailPage(ObservableCollection<ArticleAuthor> items, int selectedIndex)
     {
         InitializeComponent();
+        Resources["IntrestedArticleTemplate"] = new DataTemplate(LoadIntrestedArticleTemplate);
         var serviceProvider = MauiProgram.CreateMauiApp().Services;
         _viewModel = serviceProvider.GetService<EditFavouritesDetailVM>();
+        _errorLog = serviceProvider.GetService<ILogService>();
 
         _viewModel.Initialize(items, selectedIndex);
         BindingContext = _viewModel;
@@ -131,23 +133,22 @@ public partial class EditFavouritesDetailPage : ContentPage
             // Split on '/' puts the first path segment at index 4 for an absolute URL ("https:",
             // "", host, then two more segments), so only links with at least five parts are
             // checked by segment; journal links match on the host anywhere in the URL instead.
-            if ((parts.Length > 4 && (parts[4].Contains("guides") || parts[4].Contains("case-studies") || parts[4].Contains("podcasts - and - videos"))) || url.Contains("articles.sample-union.example"))
+            if ((parts.Length > 4 && (parts[4].Contains("guides") || parts[4].Contains("case-studies") || parts[4].Contains("podcasts-and-videos"))) || url.Contains("articles.sample-union.example"))
             {
-                // A journal link whose fifth part is not the host string falls to the default case
-                // and keeps the type name from the previous link.
-                switch (parts[4])
+                // A journal link is told by its host, whatever its fifth part holds.
+                switch (url.Contains("articles.sample-union.example") ? "articles.sample-union.example" : parts[4])
                 {
                     case "guides":
                         ArticleTypeName = "Guide";
                         break;
                     case "case-studies":
-                        ArticleTypeName = "Case study";
+                        ArticleTypeName = "Case Study";
                         break;
-                    case "podcasts - and - videos":
-                        ArticleTypeName = "Podcast and Video";
+                    case "podcasts-and-videos":
+                        ArticleTypeName = "Video";
                         break;
                     case "articles.sample-union.example":
-                        ArticleTypeName = "Journal";
+                        ArticleTypeName = "Journals";
                         break;
                     default:
                         break;
@@ -165,7 +166,7 @@ public partial class EditFavouritesDetailPage : ContentPage
                 {
                     // Matching is case-insensitive and on the end of the stored link, so a stored
                     // value with any prefix before the clicked URL still matches.
-                    var data = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.IntrestedArticle.Any(_intrestedArticle => _intrestedArticle.Desktopsuppl.ToLower().EndsWith(url.ToLower())));
+                    var data = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.Url.ToLower().EndsWith(url.ToLower()));
                     if (data != null)
                     {
                         var selectedData = new ObservableCollection<ArticleAuthor>() { data };
@@ -183,7 +184,7 @@ public partial class EditFavouritesDetailPage : ContentPage
                         // Ensure the data is loaded before accessing it
                         if (viewModel.ArticleAuthorListData != null)
                         {
-                            var data = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.IntrestedArticle.Any(_intrestedArticle => _intrestedArticle.Desktopsuppl.ToLower().EndsWith(url.ToLower())));
+                            var data = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.Url.ToLower().EndsWith(url.ToLower()));
                             if (data != null)
                             {
                                 var selectedData = new ObservableCollection<ArticleAuthor>() { data };
@@ -201,7 +202,7 @@ public partial class EditFavouritesDetailPage : ContentPage
             {
                 // Web links that are not for in-app types open in the system browser; any other
                 // scheme is left to the WebView.
-                if (url.StartsWith("http://") || url.StartsWith("https://") || (url.StartsWith("mailto:") && !url.StartsWith("https://www.youtube.com") && !url?.StartsWith("//www.youtube.com") == true))
+                if ((url.StartsWith("http://") || url.StartsWith("https://") || url.StartsWith("mailto:")) && !url.StartsWith("https://www.youtube.com") && !url.StartsWith("//www.youtube.com"))
                 {
                     e.Cancel = true;
                     // Cancel the navigation to internal page and open it in the default web browser

@@ -8,6 +8,9 @@ namespace RENVIREL.Views;
 
 public partial class InterestDetailPage : ContentPage
 {
+	private Label StickyTitleLabel;
+	private CarouselView carouselView;
+
 	/// <summary>
 	/// Builds the page in code; both named fields are assigned here, so callers may treat them as
 	/// non-null.
@@ -96,82 +99,7 @@ public partial class InterestDetailPage : ContentPage
 		articleCarousel.PositionChanged += carouselView_PositionChanged;
 		articleCarousel.SetBinding(CarouselView.PositionProperty, new Binding("CurrentIndex", BindingMode.TwoWay));
 
-		var itemTemplate = new DataTemplate();
-		var templateLoader = new dm();
-		templateLoader._scope0 = nameScope;
-		templateLoader._scope1 = nameScope;
-		templateLoader._scope2 = nameScope;
-		templateLoader._scope3 = nameScope;
-		templateLoader._scope4 = nameScope;
-		templateLoader._scope5 = nameScope;
-		templateLoader._scope6 = nameScope;
-		templateLoader._scope7 = nameScope;
-		templateLoader._scope8 = nameScope;
-		templateLoader._scope9 = nameScope;
-		templateLoader._scope10 = nameScope;
-		templateLoader._scope11 = nameScope;
-		templateLoader._scope12 = nameScope;
-		templateLoader._scope13 = nameScope;
-		templateLoader._scope14 = nameScope;
-		templateLoader._scope15 = nameScope;
-		templateLoader._scope16 = nameScope;
-		templateLoader._scope17 = nameScope;
-		templateLoader._scope18 = nameScope;
-		templateLoader._scope19 = nameScope;
-		templateLoader._scope20 = nameScope;
-		templateLoader._scope21 = nameScope;
-		templateLoader._scope22 = nameScope;
-		templateLoader._scope23 = nameScope;
-		templateLoader._scope24 = nameScope;
-		templateLoader._scope25 = nameScope;
-		templateLoader._scope26 = nameScope;
-		templateLoader._scope27 = nameScope;
-		templateLoader._scope28 = nameScope;
-		templateLoader._scope29 = nameScope;
-		templateLoader._scope30 = nameScope;
-		templateLoader._scope31 = nameScope;
-		templateLoader._scope32 = nameScope;
-		templateLoader._scope33 = nameScope;
-		templateLoader._scope34 = nameScope;
-		templateLoader._scope35 = nameScope;
-		templateLoader._scope36 = nameScope;
-		templateLoader._scope37 = nameScope;
-		templateLoader._scope38 = nameScope;
-		templateLoader._scope39 = nameScope;
-		templateLoader._scope40 = nameScope;
-		templateLoader._scope41 = nameScope;
-		templateLoader._scope42 = nameScope;
-		templateLoader._scope43 = nameScope;
-		templateLoader._scope44 = nameScope;
-		templateLoader._scope45 = nameScope;
-		templateLoader._scope46 = nameScope;
-		templateLoader._scope47 = nameScope;
-		templateLoader._scope48 = nameScope;
-		templateLoader._scope49 = nameScope;
-		templateLoader._scope50 = nameScope;
-		templateLoader._scope51 = nameScope;
-		templateLoader._scope52 = nameScope;
-		templateLoader._scope53 = nameScope;
-		templateLoader._scope54 = nameScope;
-		templateLoader._scope55 = nameScope;
-		templateLoader._scope56 = nameScope;
-		templateLoader._scope57 = nameScope;
-		templateLoader._scope58 = nameScope;
-		templateLoader._scope59 = nameScope;
-		templateLoader._scope60 = nameScope;
-		templateLoader._scope61 = nameScope;
-		templateLoader._scope62 = nameScope;
-		templateLoader._scope63 = nameScope;
-		templateLoader._scope64 = nameScope;
-		templateLoader._scope65 = nameScope;
-		templateLoader._scope66 = nameScope;
-		templateLoader._scope67 = nameScope;
-		templateLoader._scope68 = nameScope;
-		templateLoader._scope69 = nameScope;
-		templateLoader.parentValues = new object[] { itemTemplate, articleCarousel, root, this };
-		templateLoader.root = this;
-		itemTemplate.LoadTemplate = templateLoader.LoadDataTemplate;
-		articleCarousel.ItemTemplate = itemTemplate;
+		articleCarousel.ItemTemplate = new DataTemplate(LoadArticleTemplate);
 		root.Children.Add(articleCarousel);
 
 		Content = root;

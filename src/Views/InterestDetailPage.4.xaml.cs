@@ -12,61 +12,6 @@ namespace RENVIREL.Views;
 public partial class InterestDetailPage : ContentPage
 {
 	public Action ScrollEvent;
-	public InterestDetailPage(Int32 ArticleId, Int32 LanguageID)
-	{
-		try
-		{
-			InitializeComponent();
-			// Each page instance owns its own view model, built for a single article and language.
-			this.BindingContext = new InterestDetailVM(ArticleId, LanguageID);
-		}
-		catch (Exception ex)
-		{
-			Console.WriteLine("\tError: {0}", ex.Message);
-		}
-	}
-
-	private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
-	{
-		// This cast requires the BindingContext to be the InterestDetailVM set in the constructor.
-		var vm = (InterestDetailVM)BindingContext;
-		// The whole event args object is passed to the command, not just the selected item.
-		vm.SelectionChangedCommand.Execute(e);
-	}
-    private void OnWebViewNavigating(object sender, WebNavigatingEventArgs e)
-    {
-
-        // Cancels mailto links in the article body so they open nothing. Every other URL is
-        // allowed to load.
-        if (e.Url.StartsWith("mailto:"))
-        {
-            e.Cancel = true;
-        }
-        else
-        {
-            // Set explicitly so that all non-mail navigation continues.
-            e.Cancel = false;
-        }
-    }
-
-    private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
-    {
-        // A ScrollY of 0 to 99 shows the tab bar, and 100 or more hides it. This runs on every
-        // scroll event, so the tab bar reappears once the reader scrolls back near the top.
-        if (((ScrollView)sender).ScrollY < 100)
-        {
-            Shell.SetTabBarIsVisible(Shell.Current as Shell, true);
-        }
-        else
-        {
-            Shell.SetTabBarIsVisible(Shell.Current as Shell, false);
-        }
-      
-        // Subscribers are notified after the tab bar visibility has been updated. The null check
-        // skips the call when no one is subscribed.
-        ScrollEvent?.Invoke();
-    }
-
     private static object GetResource(string key)
     {
         // Returns null when there is no running application or the key is missing. Callers cast
@@ -317,7 +262,7 @@ public partial class InterestDetailPage : ContentPage
                 HorizontalItemSpacing = 10,
                 VerticalItemSpacing = 10
             },
-            ItemTemplate = new DataTemplate(LoadInterestedArticleTemplate)
+            ItemTemplate = new DataTemplate(LoadArticleItemView)
         };
         collectionFooter.SetBinding(ItemsView.ItemsSourceProperty, "IntrestedArticle");
         // Each selection in the related-articles list is forwarded to the view model through

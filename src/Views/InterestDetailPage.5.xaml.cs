@@ -11,7 +11,6 @@ using Microsoft.Maui.Controls.PlatformConfiguration.AndroidSpecific;
 using Newtonsoft.Json.Linq;
 using RENVIREL.Services;
 using Microsoft.Extensions.DependencyInjection;
-using MessagingCenter = Microsoft.Maui.Controls.MessagingCenter;
 namespace RENVIREL.Views;
 
 public partial class InterestDetailPage : ContentPage

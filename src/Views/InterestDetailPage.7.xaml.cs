@@ -13,12 +13,6 @@ namespace RENVIREL.Views
 {
     public partial class InterestDetailPage : ContentPage
     {
-        public InterestDetailPage()
-        {
-            InitializeComponent();
-          
-        }
-
         /// <summary>
         /// Builds the template for one article entry. Every binding path is relative to the entry's
         /// binding context, so the item model must expose these property names as written.

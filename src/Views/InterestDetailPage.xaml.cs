@@ -22,7 +22,9 @@ public partial class InterestDetailPage : ContentPage
     {
         InitializeComponent();
 
-        _viewModel = MauiProgram.CreateMauiApp().Services.GetService<InterestDetailVM>();
+        var services = MauiProgram.CreateMauiApp().Services;
+        _viewModel = services.GetService<InterestDetailVM>();
+        _errorLog = services.GetService<ILogService>();
         _viewModel.Initialize(items, selectedIndex);
         BindingContext = _viewModel;
         StickyTitleLabel.IsVisible = false;
@@ -108,27 +110,26 @@ public partial class InterestDetailPage : ContentPage
             string url = e.Url;
 
             var vurl = url.Split('/');
-            // Only the fifth path segment (index 4) of a slash-split URL is checked, so a link
-            // must have at least five segments to reach the switch. A journal link matched by host
-            // has no such segment, so it reaches the switch only when it is long enough.
-            if ((vurl.Length > 4 && (vurl[4].Contains("guides") || vurl[4].Contains("case-studies") || vurl[4].Contains("podcasts - and - videos"))) || url.Contains("periodical.example"))
+            // Only the fifth path segment (index 4) of a slash-split URL is checked; a journal link
+            // is matched by its host instead.
+            if ((vurl.Length > 4 && (vurl[4].Contains("guides") || vurl[4].Contains("case-studies") || vurl[4].Contains("podcasts-and-videos"))) || url.Contains("periodical.example"))
             {
                 // The switch needs exact segment text, but the test above uses Contains. A segment
                 // that only contains a keyword leaves ArticleTypeName at its previous value, or
                 // null on first use.
-                switch (vurl[4])
+                switch (url.Contains("periodical.example") ? "periodical.example" : vurl[4])
                 {
                     case "guides":
                         ArticleTypeName = "Guide";
                         break;
                     case "case-studies":
-                        ArticleTypeName = "Case study";
+                        ArticleTypeName = "Case Study";
                         break;
-                    case "podcasts - and - videos":
-                        ArticleTypeName = "Podcast and Video";
+                    case "podcasts-and-videos":
+                        ArticleTypeName = "Video";
                         break;
                     case "periodical.example":
-                        ArticleTypeName = "Journal";
+                        ArticleTypeName = "Journals";
                         break;
                     default:
                         break;
@@ -141,7 +142,7 @@ public partial class InterestDetailPage : ContentPage
 
                 if (viewModel.ArticleAuthorListData != null)
                 {
-                    var selected_article = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.link_for_more_details_button == url);
+                    var selected_article = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.Url == url);
                     if (selected_article != null)
                     {
                         var newCollection = new ObservableCollection<ArticleAuthor> { selected_article };
@@ -158,7 +159,7 @@ public partial class InterestDetailPage : ContentPage
                     {
                         if (viewModel.ArticleAuthorListData != null)
                         {
-                            var selected_article = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.link_for_more_details_button == url);
+                            var selected_article = viewModel.ArticleAuthorListData.FirstOrDefault(a => a.Url == url);
                             if (selected_article != null)
                             {
                                 var newCollection = new ObservableCollection<ArticleAuthor> { selected_article };
@@ -171,7 +172,7 @@ public partial class InterestDetailPage : ContentPage
                     }
                 };
             }
-            else if (url.StartsWith("http://") || url.StartsWith("https://") || (url.StartsWith("mailto:") && !url.StartsWith("https://www.youtube.com") && !url.StartsWith("//www.youtube.com")))
+            else if ((url.StartsWith("http://") || url.StartsWith("https://") || url.StartsWith("mailto:")) && !url.StartsWith("https://www.youtube.com") && !url.StartsWith("//www.youtube.com"))
             {
                 e.Cancel = true;
                 await Launcher.Default.OpenAsync(url); // This opens the link in the default browser

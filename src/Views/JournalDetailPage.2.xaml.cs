@@ -21,10 +21,8 @@ public partial class JournalDetailPage : ContentPage
 		
 	}
 
-
-	async void carouselView_PositionChanged(object sender, PositionChangedEventArgs e)
-	{
-	}
+    Label StickyTitleLabel;
+    CarouselView carouselView;
 
     /// <summary>
     /// Builds the page in code: header row, title row, then the carousel filling the remaining
@@ -101,7 +99,7 @@ public partial class JournalDetailPage : ContentPage
         carouselView.Loop = false;
         carouselView.PositionChanged += carouselView_PositionChanged;
         carouselView.SetBinding(CarouselView.PositionProperty, nameof(JournalDetailVM.CurrentIndex), BindingMode.Default);
-        carouselView.ItemTemplate = new DataTemplate(LoadArticleTemplate);
+        carouselView.ItemTemplate = new DataTemplate(CreateArticleTemplate);
         rootGrid.Children.Add(carouselView);
 
         Content = rootGrid;

@@ -5,21 +5,6 @@ namespace RENVIREL.Views;
 
 public partial class JournalDetailPage : ContentPage
 {
-    public JournalDetailPage()
-    {
-        // If the XAML fails to load, the page is still created and the exception text is shown.
-        // Show is not awaited, so the constructor returns at once.
-        try
-        {
-            InitializeComponent();
-        }
-        catch (Exception ex)
-        {
-            MessageBox mb = new("ERROR OCCURED", ex.ToString(), "Ok");
-            _ = mb.Show();
-        }
-    }
-
     /// <summary>
     /// Builds the article view in code: header fields, favourite toggles, HTML body, video, share
     /// button and the related-articles grid. All of it is wrapped in a ScrollView inside a
@@ -202,7 +187,7 @@ public partial class JournalDetailPage : ContentPage
                 HorizontalItemSpacing = 10,
                 VerticalItemSpacing = 10
             },
-            ItemTemplate = new DataTemplate(CreateInterestedArticleTemplate)
+            ItemTemplate = CreateInterestedArticleTemplate()
         };
         // The path must match the view model property name exactly, spelling included. A mismatch
         // leaves the grid empty and reports no error.

@@ -24,7 +24,9 @@ public partial class JournalDetailPage : ContentPage
     public JournalDetailPage(ObservableCollection<ArticleAuthor> items, int selectedIndex)
     {
         InitializeComponent();
-        _viewModel = MauiProgram.CreateMauiApp().Services.GetService<JournalDetailVM>();
+        var services = MauiProgram.CreateMauiApp().Services;
+        _viewModel = services.GetService<JournalDetailVM>();
+        _errorLog = services.GetService<Interfaces.ILogService>();
         _viewModel.Initialize(items, selectedIndex);
         BindingContext = _viewModel;
         StickyTitleLabel.IsVisible = false;
@@ -41,11 +43,11 @@ public partial class JournalDetailPage : ContentPage
             // Internal links are recognised by the fifth slash-separated segment, index 4, which
             // is the first path segment of an absolute URL. A URL with fewer than five segments
             // goes to the launcher branch instead, unless it names the knowledge hub.
-            if ((subUrl.Length > 4 && (subUrl[4].Contains("guides") || subUrl[4].Contains("case-studies") || subUrl[4].Contains("podcasts - and - videos"))) || url.Contains("knowledge-hub.example"))
+            if ((subUrl.Length > 4 && (subUrl[4].Contains("guides") || subUrl[4].Contains("case-studies") || subUrl[4].Contains("podcasts-and-videos"))) || url.Contains("knowledge-hub.example"))
             {
 
                 // The knowledge-hub host takes precedence over the path segment, so any hub URL
-                // maps to "Journal". A segment that only contains one of the keywords matches no
+                // maps to "Journals". A segment that only contains one of the keywords matches no
                 // case, and the previous ArticleTypeName is reused.
                 switch (url.Contains("knowledge-hub.example") ? "knowledge-hub.example" : subUrl[4])
                 {
@@ -53,13 +55,13 @@ public partial class JournalDetailPage : ContentPage
                         ArticleTypeName = "Guide";
                         break;
                     case "case-studies":
-                        ArticleTypeName = "Case study";
+                        ArticleTypeName = "Case Study";
                         break;
-                    case "podcasts - and - videos":
-                        ArticleTypeName = "Podcast and Video";
+                    case "podcasts-and-videos":
+                        ArticleTypeName = "Video";
                         break;
                     case "knowledge-hub.example":
-                        ArticleTypeName = "Journal";
+                        ArticleTypeName = "Journals";
                         break;
                 }
 
@@ -74,9 +76,9 @@ public partial class JournalDetailPage : ContentPage
                 var selectedIndex = 0;
                 if (viewModel.ArticleAuthorListData != null)
                 {
-                    // Matches an article whose related-article PDF link contains the whole tapped
-                    // URL. Only the first match is opened, as a one-item collection at index 0.
-                    var selectedItem = viewModel.ArticleAuthorListData.FirstOrDefault(item => item.IntrestedArticle.Any(x => x.PdfLink.Contains(url)));
+                    // Matches the article whose address is the tapped URL. Only the first match is
+                    // opened, as a one-item collection at index 0.
+                    var selectedItem = viewModel.ArticleAuthorListData.FirstOrDefault(item => item.Url == url);
 
                     if (selectedItem != null)
                     {
@@ -84,9 +86,7 @@ public partial class JournalDetailPage : ContentPage
                         await Navigation.PushAsync(new ArticleDetailPage(data, selectedIndex));
                     }
                 }
-                viewModel.PropertyChanged += (senders, args) =>
-                {
-                };
+                viewModel.PropertyChanged += (senders, args) => HandleViewModelPropertyChanged(viewModel, url, selectedIndex, senders, args);
 
             }
             // Check for external links and open them with the Launcher
