@@ -50,12 +50,48 @@ namespace RENVIREL.ViewModels
         }
 
         /// <summary>
-        /// Orders and filters a listing by the SortFilterItem rows saved for its article type.
-        /// PLACEHOLDER: the search/sort/filter area implements the rules; until then the list is returned as it is.
+        /// Orders and filters a listing by the SortFilterItem rows saved for its article type (the
+        /// type the sort/filter popup was last opened for, kept in TempArticleTypename); choices
+        /// saved for another type leave the list as it is. Filter: the articles related to one of
+        /// the chosen topics and, for Case Study, to one of the chosen interests; nothing chosen
+        /// keeps all. Sort: most recent, most popular (Popular page views) or alphabetical.
         /// </summary>
-        public static Task<List<ArticleAuthor>> ApplySortFilterAsync(ICommonRepo repo, IEnumerable<ArticleAuthor> items, string articleTypeName)
+        public static async Task<List<ArticleAuthor>> ApplySortFilterAsync(ICommonRepo repo, IEnumerable<ArticleAuthor> items, string articleTypeName)
         {
-            return Task.FromResult(items.ToList());
+            var list = items.ToList();
+            var savedFor = (await repo.GetAllDataAsync<TempArticleTypename>()).FirstOrDefault()?.PreviousArticleTypeName;
+            if (string.IsNullOrEmpty(articleTypeName) || savedFor != articleTypeName)
+                return list;
+            var chosen = (await repo.GetListOfData<SortFilterItem>(s => s.IsSelected)).Select(s => s.Key).ToHashSet();
+            if (chosen.Count == 0)
+                return list;
+
+            list = await FilterByAsync<Topics, TopicsArticleRelations>(repo, list, chosen, r => r.ObjectId, r => r.ArticleId);
+            if (articleTypeName == "Case Study")
+                list = await FilterByAsync<Interests, InterestsArticleRelations>(repo, list, chosen, r => r.ObjectId, r => r.ArticleId);
+
+            if (chosen.Contains("sortoptionmostrecent"))
+                return list.OrderByDescending(a => a.PublishedDate ?? DateTime.MinValue).ToList();
+            if (chosen.Contains("sortoptionmostpopular"))
+            {
+                var views = (await repo.GetAllDataAsync<Popular>()).GroupBy(p => p.Id).ToDictionary(g => g.Key, g => g.Max(p => p.PageViews));
+                return list.OrderByDescending(a => views.GetValueOrDefault(a.Id)).ToList();
+            }
+            if (chosen.Contains("sortoptionalphabeticaldescending"))
+                return list.OrderBy(a => a.Title, StringComparer.CurrentCultureIgnoreCase).ToList();
+            return list;
+        }
+
+        /// <summary>Keeps the articles related to a chosen row of TOption; none of them chosen keeps all.</summary>
+        private static async Task<List<ArticleAuthor>> FilterByAsync<TOption, TRelation>(ICommonRepo repo, List<ArticleAuthor> list,
+            HashSet<string> chosen, Func<TRelation, string> objectId, Func<TRelation, string> articleId)
+            where TOption : Models.InterstItems, new() where TRelation : class, new()
+        {
+            var ids = (await repo.GetAllDataAsync<TOption>()).Select(o => o.Id).Where(chosen.Contains).ToHashSet();
+            if (ids.Count == 0)
+                return list;
+            var related = (await repo.GetAllDataAsync<TRelation>()).Where(r => ids.Contains(objectId(r))).Select(articleId).ToHashSet();
+            return list.Where(a => related.Contains(a.Id)).ToList();
         }
     }
 }

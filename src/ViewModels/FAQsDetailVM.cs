@@ -227,7 +227,7 @@ public partial class FAQsDetailVM : ObservableObject
                 FavArticles favArticle = new FavArticles
                 {
                     Id = Id,
-                    ArticleTypeName = "News",
+                    ArticleTypeName = "FAQ",
                     IsFavArt = false
                 };
                 await _commonRepo.UpdateDataAsync<FavArticles>(favArticle);
@@ -237,7 +237,7 @@ public partial class FAQsDetailVM : ObservableObject
                 FavArticles favArticle = new FavArticles
                 {
                     Id = Id,
-                    ArticleTypeName = "News",
+                    ArticleTypeName = "FAQ",
                     IsFavArt = true
                 };
                 await _commonRepo.UpdateDataAsync<FavArticles>(favArticle);
@@ -248,7 +248,7 @@ public partial class FAQsDetailVM : ObservableObject
             FavArticles favArticle = new FavArticles
             {
                 Id = Id,
-                ArticleTypeName = "News",
+                ArticleTypeName = "FAQ",
                 IsFavArt = true
             };
             await _commonRepo.InsertDataAsync<FavArticles>(favArticle);

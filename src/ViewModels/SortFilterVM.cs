@@ -169,12 +169,12 @@ namespace RENVIREL.ViewModels
                 if (ArticleTypeName == "News" || ArticleTypeName == "Case Study" ||
                     ArticleTypeName == "Guide" || ArticleTypeName == "Video" || ArticleTypeName == "FAQ")
                 {
-                    // With search topics hidden, a new landing page is pushed. Otherwise the
-                    // existing page already on the stack is refreshed in place, with its back
-                    // button set to "Search".
+                    // With search topics hidden, the listing that opened the popup is replaced by a
+                    // new one ("../"). Otherwise the existing page already on the stack is refreshed
+                    // in place, with its back button set to "Search".
                     if (VisibleSearchTopics == false)
                     {
-                        await Shell.Current.GoToAsync(nameof(Views.ArticlesLandingPage), parameters);
+                        await Shell.Current.GoToAsync("../" + nameof(Views.ArticlesLandingPage), parameters);
                     }
                     else
                     {
@@ -192,7 +192,7 @@ namespace RENVIREL.ViewModels
                 {
                     if (VisibleSearchTopics == false)
                     {
-                        await Shell.Current.GoToAsync(nameof(Views.JournalMainLandingPage), parameters);
+                        await Shell.Current.GoToAsync("../" + nameof(Views.JournalMainLandingPage), parameters);
                     }
                     else
                     {
@@ -203,8 +203,8 @@ namespace RENVIREL.ViewModels
                 }
                 else if (ArticleTypeName == "Favourites")
                 {
-                    // Favourites always navigates and ignores VisibleSearchTopics.
-                    await Shell.Current.GoToAsync(nameof(Views.EditFavouritesPage), parameters);
+                    // Favourites always replaces its page and ignores VisibleSearchTopics.
+                    await Shell.Current.GoToAsync("../" + nameof(Views.EditFavouritesPage), parameters);
                 }
                 else if (ArticleTypeName == "Membership guides")
                 {
@@ -222,7 +222,7 @@ namespace RENVIREL.ViewModels
                 {
                     if (VisibleSearchTopics == false)
                     {
-                        await Shell.Current.GoToAsync(nameof(Views.TopicsArticlesLandingPage), parameters);
+                        await Shell.Current.GoToAsync("../" + nameof(Views.TopicsArticlesLandingPage), parameters);
                     }
                     else
                     {

@@ -88,22 +88,8 @@ public partial class SortVM : ObservableObject
             }
             else
             {
-                // When no TempSortFilterItems row exists for this key, stored SortFilterItem rows
-                // whose Value is one of the other two fixed labels are deleted before the new row
-                // is inserted.
-                var storedItems = await _contentRepo.GetAllDataAsync<SortFilterItem>();
-                // Only these three literal labels are matched, so rows whose Value differs from
-                // them are never deleted here.
-                var conflictValues = new[] { "Most recent", "Most popular", "Alphabetical A-Z" }.Where(v => v != item.Value);
-
-                foreach (var conflictItem in storedItems)
-                {
-                    if (conflictValues.Contains(conflictItem.Value))
-                    {
-                        await _contentRepo.DeleteDataAsync(conflictItem);
-                    }
-                }
-
+                // Every option gets a staged row, so Done overwrites the saved choice by key; the
+                // saved rows stay untouched until then.
                 var tempsort = new TempSortFilterItems
                 {
                     Key = item.Key,

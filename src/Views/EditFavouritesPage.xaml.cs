@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
 using RENVIREL.ViewModels;
@@ -8,7 +7,7 @@ namespace RENVIREL.Views;
 
 public partial class EditFavouritesPage : ContentPage
 {
-    readonly ILogService _errorLog;
+    ILogService _errorLog;
 
     public EditFavouritesPage()
     {
@@ -19,10 +18,12 @@ public partial class EditFavouritesPage : ContentPage
     {
         base.OnAppearing();
         // Set on every appearance, so the page rebinds each time it is shown again.
-        BindingContext = MauiProgram.CreateMauiApp().Services.GetService<EditFavouritesVM>();
+        var services = MauiProgram.CreateMauiApp().Services;
+        _errorLog = services.GetService<ILogService>();
+        BindingContext = services.GetService<EditFavouritesVM>();
     }
 
-    private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+    private async void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
     {
         try
         {
@@ -45,7 +46,7 @@ public partial class EditFavouritesPage : ContentPage
                 {
                     throw new Exception("Selected index is out of range.");
                 }
-                Navigation.PushAsync(new EditFavouritesDetailPage(viewModel.ArticleAuthorListData, index));
+                await Navigation.PushAsync(new EditFavouritesDetailPage(viewModel.ArticleAuthorListData, index));
             }
         }
         catch (Exception er)

@@ -6,9 +6,7 @@ using Microsoft.Maui.Layouts;
 using RENVIREL.DataModels;
 using RENVIREL.Models;
 using RENVIREL.ViewModels;
-using CommunityToolkit.Maui.Behaviors;
 using Microsoft.Maui.Controls.Compatibility;
-using CommunityToolkit.Maui.Layouts;
 using CollectionView = Microsoft.Maui.Controls.CollectionView;
 using Grid = Microsoft.Maui.Controls.Grid;
 using StackLayout = Microsoft.Maui.Controls.StackLayout;
@@ -24,19 +22,19 @@ public partial class SearchPage : ContentPage
 {
     private Entry SearchEntry;
 
-    private CollectionView CollectionTitle;
-
     private Label HASLabel;
 
     private Button RENVIRELSupportLabel;
 
     /// <summary>
-    /// Builds the whole page in code; the nested Grid, StackLayout and CollectionView picks name
+    /// Builds the page in code around the results list that SearchPage.xaml loads; the nested Grid, StackLayout and CollectionView picks name
     /// the Microsoft.Maui.Controls types so they are not confused with the Compatibility and
     /// Toolkit ones in scope. Bindings resolve against the BindingContext set on this page.
     /// </summary>
-    private void InitializeComponent()
+    private void BuildPage()
     {
+        var results = (View)Content;
+        Content = null;
         var appResources = Application.Current.Resources;
 
         var menuDividerStyle = new Style(typeof(BoxView))
@@ -164,17 +162,13 @@ public partial class SearchPage : ContentPage
         var topicsCollection = new CollectionView
         {
             SelectionMode = SelectionMode.Single,
-            ItemTemplate = new DataTemplate(CreateTopicItem)
+            ItemTemplate = CreateTopicsMenuItemTemplate()
         };
         topicsCollection.SetBinding(ItemsView.ItemsSourceProperty, "TopicsDetails");
+        topicsCollection.SetBinding(VisualElement.IsVisibleProperty, "IsSearchNotPerformed");
 
-        // Search results
-        CollectionTitle = new CollectionView
-        {
-            ItemTemplate = new DataTemplate(CreateSearchHeaderItem)
-        };
+        // Search results: the list from SearchPage.xaml
         CollectionTitle.SetBinding(VisualElement.IsVisibleProperty, "IsSearchPerformed");
-        CollectionTitle.SetBinding(ItemsView.ItemsSourceProperty, "SearchHeader");
 
         // Help and support link
         HASLabel = new Label
@@ -217,7 +211,7 @@ public partial class SearchPage : ContentPage
 
         var contentStack = new StackLayout
         {
-            Children = { topicsTitleFrame, topicsCollection, CollectionTitle, supportGrid }
+            Children = { topicsTitleFrame, topicsCollection, results, supportGrid }
         };
 
         var contentScroll = new ScrollView
@@ -239,117 +233,6 @@ public partial class SearchPage : ContentPage
             Children = { headerGrid, contentScroll }
         };
     }
-
-    private void Open_Popup(object sender, EventArgs e)
-    {
-
-
-        Popup_Popupview.IsPopupActive = true;
-    }
-
-    private void Close_Clicked(System.Object sender, System.EventArgs e)
-    {
-    }
-
-
-    private string currentDocumentId;
-
-    private void CloseAction_Invoked(object sender, EventArgs e)
-    {
-
-    }
-
-    string finalvalue = "";
-    private void ItemTapped(object sender, ItemTappedEventArgs e)
-    {
-        searchimage.Focus();
-
-
-    }
-    private void listViewSearch_Itemselected(object sender, ItemTappedEventArgs e)
-    {
-
-        if (sender is Microsoft.Maui.Controls.CollectionView)
-        {
-            Microsoft.Maui.Controls.CollectionView listViewforSearch = (CollectionView)sender;
-            listViewforSearch.SelectedItem = null;
-        }
-
-        // Subscribes on every selection, so each extra selection adds another handler to the
-        // application-wide event; the page stays referenced by that event until it is
-        // unsubscribed.
-        Application.Current.RequestedThemeChanged += Current_RequestedThemeChanged;
-
-        // Stores the highlight colour for the theme in effect right now; later theme switches are
-        // handled by Current_RequestedThemeChanged with the same two values.
-        if (Application.Current.RequestedTheme == AppTheme.Dark)
-        {
-            Preferences.Default.Set("HighlightColorPref", "#b497c1");
-        }
-        else
-        {
-            Preferences.Default.Set("HighlightColorPref", "#746e70");
-        }
-
-    }
-
-    /// <summary>
-    /// Keeps HighlightColorPref in step with the theme; any theme other than Dark, including
-    /// Unspecified, gets the light value.
-    /// </summary>
-    private void Current_RequestedThemeChanged(object sender, AppThemeChangedEventArgs e)
-    {
-        if (e.RequestedTheme == AppTheme.Dark)
-        {
-            Preferences.Default.Set("HighlightColorPref", "#b497c1");
-        }
-        else
-        {
-            Preferences.Default.Set("HighlightColorPref", "#746e70");
-        }
-    }
-
-    /// <summary>
-    /// Clearing SelectedItem lets the same topic be chosen again, since a single-selection
-    /// CollectionView raises no change for the item already selected.
-    /// </summary>
-    private void TopicListViewSearch_Itemselected(object sender, ItemTappedEventArgs e)
-    {
-        if (sender is Microsoft.Maui.Controls.CollectionView)
-        {
-            Microsoft.Maui.Controls.CollectionView listViewforSearch = (CollectionView)sender;
-            listViewforSearch.SelectedItem = null;
-        }
-    }
-
-    async void GotoGetHelpandSupport(object sender, EventArgs e)
-    {
-    }
-
-    private string searchedtext;
-
-    private string searchdocument;
-
-    private void OnEntryLoaded(object sender, EventArgs e)
-    {
-
-    }
-
-    private void OnScrolled(object sender, EventArgs e)
-    {
-
-    }
-
-
-
-    private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
-    {
-    }
-
-
-
-
-
 }
 
 #pragma warning restore CA1416 // Validate platform compatibility

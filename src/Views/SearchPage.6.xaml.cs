@@ -6,12 +6,6 @@ namespace RENVIREL.Views;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class SearchPage : ContentPage
 {
-    public SearchPage()
-    {
-        KeyboardPageConfig = EnumConfig.AdjustPan;
-        InitializeComponent();
-    }
-
     private DataTemplate CreateAuthorItemTemplate()
     {
         // The factory runs once per realized row, so each row gets its own container, name scope

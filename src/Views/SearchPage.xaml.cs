@@ -1,10 +1,8 @@
 using Microsoft.Maui.Media;
 using RENVIREL.ViewModels;
-using CommunityToolkit.Maui.Views;
 using Microsoft.Extensions.DependencyInjection;
 using RENVIREL.DataModels;
 using RENVIREL.Models;
-using CommunityToolkit.Maui.Core.Extensions;
 using RENVIREL.Helper;
 using Microsoft.Maui.ApplicationModel;
 
@@ -12,13 +10,14 @@ namespace RENVIREL.Views;
 
 public partial class SearchPage : ContentPage
 {
-    private string Topics;
+    private string topics;
     private string Visiblebackbtn;
 
     public SearchVM searchVM { get; }
 	public SearchPage()
 	{
 		InitializeComponent();
+        BuildPage();
         BindingContext = MauiProgram.CreateMauiApp().Services.GetService<SearchVM>();
     }
 
@@ -48,12 +47,11 @@ public partial class SearchPage : ContentPage
             {
                 if (clickButton.Text == data.Title.ToString())
                 {
-                    Topics = data.Title;
+                    topics = data.Title;
                     Visiblebackbtn = "Search";
-                    Topics = data.Title;
                     var parameters = new Dictionary<string, object>
                     {
-                       { "topicsItems", Topics } ,
+                       { "topicsItems", topics } ,
                        {"visibleBackBtn", Visiblebackbtn }
                     };
 

@@ -19,7 +19,9 @@ public partial class FilterPage : ContentView
 
             // CreateMauiApp builds a separate service container, so the repo comes from a fresh
             // container rather than the app's existing singletons.
-            var repo = MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>();
+            var services = MauiProgram.CreateMauiApp().Services;
+            var repo = services.GetService<ICommonRepo>();
+            _errorLog = services.GetService<ILogService>();
             BindingContext = new FilterVM(repo, _errorLog, articleTypeName);
 
         }

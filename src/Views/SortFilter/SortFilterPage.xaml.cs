@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
 using RENVIREL.Interfaces;
 using RENVIREL.ViewModels;
@@ -14,12 +13,19 @@ public partial class SortFilterPage : Popup
     public string ArticleTypeName { get; set; }
     private readonly ILogService _errorLog;
 
-    public SortFilterPage(string sortfilterType)
+    /// <summary>
+    /// articleTypeName is the type of the listing that opens the popup (the name SortFilterVM's Done
+    /// knows, e.g. "News", "Journals", "Favourites", a topic title); visibleSearchTopics is true when
+    /// that listing was opened from the search, so Done refreshes it in place.
+    /// </summary>
+    public SortFilterPage(string sortfilterType, string articleTypeName = null, bool visibleSearchTopics = false)
     {
         InitializeComponent();
-        // ArticleTypeName and VisibleSearchTopics are read here, before any query property is
-        // applied, so the view model gets their initial values (null and false).
-        BindingContext = new SortFilterVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName,VisibleSearchTopics);
+        ArticleTypeName = articleTypeName;
+        VisibleSearchTopics = visibleSearchTopics;
+        var services = MauiProgram.CreateMauiApp().Services;
+        _errorLog = services.GetService<ILogService>();
+        BindingContext = new SortFilterVM(services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName,VisibleSearchTopics);
 
         if (sortfilterType == "Filter")
         {

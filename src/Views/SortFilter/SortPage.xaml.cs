@@ -14,9 +14,10 @@ public partial class SortPage : ContentView
             // attaches.
             InitializeComponent();
 
-            // Builds a fresh MAUI app to resolve ICommonRepo; _errorLog is never assigned here, so
-            // the view model receives null.
-            BindingContext = new ViewModels.SortVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, articleTypeName);
+            // Builds a fresh MAUI app to resolve ICommonRepo and the error log.
+            var services = MauiProgram.CreateMauiApp().Services;
+            _errorLog = services.GetService<ILogService>();
+            BindingContext = new ViewModels.SortVM(services.GetService<ICommonRepo>(), _errorLog, articleTypeName);
         }
         catch (Exception ex)
         {
