@@ -64,28 +64,14 @@ namespace RENVIREL.ViewModels
         }
 
         /// <summary>
-        /// Clears staged TempSortFilterItems without awaiting, then builds the two tabs and
-        /// reconciles the remembered content type with ArticleTypeName. Runs fire-and-forget from
-        /// the constructor, so CarouselItems and Done are set some time after construction.
+        /// Clears staged TempSortFilterItems without awaiting, reconciles the remembered content
+        /// type with ArticleTypeName, then builds the two tabs. Runs fire-and-forget from the
+        /// constructor, so CarouselItems and Done are set some time after construction.
         /// </summary>
         private async Task InitializeDataAsync()
         {
             // Not awaited, so this clear may still be running when later repository calls start.
             _contentRepo.TruncateTableAsync<TempSortFilterItems>();
-            // Populate carousel items
-            var items = new List<RENVIREL.Models.CarouselItem>
-        {
-             new RENVIREL.Models.CarouselItem { Title = "Sort", Content = new Views.SortFilter.SortPage(ArticleTypeName) },
-             new RENVIREL.Models.CarouselItem { Title = "Filter", Content = new Views.SortFilter.FilterPage(ArticleTypeName)}
-        };
-            // Tab order matters: index 0 must be Sort and index 1 Filter, because
-            // OnNavigateCommandExecuted maps those names to these positions.
-            CarouselItems = new ObservableCollection<RENVIREL.Models.CarouselItem>(items);
-            CurrentCarouselItem = CarouselItems.FirstOrDefault();
-            // Runs outside the try block, so a missing "donebutton" entry or a failed read ends
-            // the method before the stored content type is checked.
-            Done = (await _contentRepo.GetSingleDataAsync<Dictionaries>("donebutton")).Value;
-
             try
             {
                 var getArticleTypeNames = await _contentRepo.GetAllDataAsync<TempArticleTypename>();
@@ -129,6 +115,21 @@ namespace RENVIREL.ViewModels
             catch (Exception ex)
             {
             }
+            // Built after the type check, so the tabs show the choices saved for this type;
+            // a tab already chosen (Filternavigation) is kept.
+            var items = new List<RENVIREL.Models.CarouselItem>
+        {
+             new RENVIREL.Models.CarouselItem { Title = "Sort", Content = new Views.SortFilter.SortPage(ArticleTypeName) },
+             new RENVIREL.Models.CarouselItem { Title = "Filter", Content = new Views.SortFilter.FilterPage(ArticleTypeName)}
+        };
+            // Tab order matters: index 0 must be Sort and index 1 Filter, because
+            // OnNavigateCommandExecuted maps those names to these positions.
+            CarouselItems = new ObservableCollection<RENVIREL.Models.CarouselItem>(items);
+            CurrentCarouselItem = CarouselItems.ElementAtOrDefault(CarouselPosition);
+            // Runs outside the try block, so a missing "donebutton" entry or a failed read ends
+            // the method.
+            Done = (await _contentRepo.GetSingleDataAsync<Dictionaries>("donebutton")).Value;
+
         }
 
 
@@ -145,7 +146,7 @@ namespace RENVIREL.ViewModels
             CarouselPosition = newPosition;
             // ElementAtOrDefault returns null instead of throwing when the position is past the
             // end or the items are not loaded yet.
-            CurrentCarouselItem = CarouselItems.ElementAtOrDefault(CarouselPosition);
+            CurrentCarouselItem = CarouselItems?.ElementAtOrDefault(CarouselPosition);
         }
 
         /// <summary>

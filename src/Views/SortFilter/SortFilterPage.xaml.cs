@@ -11,32 +11,35 @@ public partial class SortFilterPage : Popup
 {
     public bool VisibleSearchTopics = false;
     public string ArticleTypeName { get; set; }
-    private readonly ILogService _errorLog;
+    private ILogService _errorLog;
+    private readonly string _sortfilterType;
 
     /// <summary>
-    /// articleTypeName is the type of the listing that opens the popup (the name SortFilterVM's Done
-    /// knows, e.g. "News", "Journals", "Favourites", a topic title); visibleSearchTopics is true when
-    /// that listing was opened from the search, so Done refreshes it in place.
+    /// ArticleTypeName is the type of the listing that opens the popup (the name SortFilterVM's Done
+    /// knows, e.g. "News", "Journals", "Favourites", "Membership FAQs", a topic title), given here or
+    /// set right after construction; VisibleSearchTopics is true when that listing was opened from
+    /// the search, so Done refreshes it in place.
     /// </summary>
     public SortFilterPage(string sortfilterType, string articleTypeName = null, bool visibleSearchTopics = false)
     {
         InitializeComponent();
         ArticleTypeName = articleTypeName;
         VisibleSearchTopics = visibleSearchTopics;
-        var services = MauiProgram.CreateMauiApp().Services;
-        _errorLog = services.GetService<ILogService>();
-        BindingContext = new SortFilterVM(services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName,VisibleSearchTopics);
-
-        if (sortfilterType == "Filter")
-        {
-            // The switch to the filter pane waits for Opened so it runs once the carousel exists.
-            this.Opened += OnPopupOpened;
-        }
+        _sortfilterType = sortfilterType;
+        // The view model is built when the popup opens, so a type set after construction reaches it,
+        // and the switch to the filter pane runs once the carousel exists.
+        this.Opened += OnPopupOpened;
     }
 
     private void OnPopupOpened(object sender, EventArgs e)
     {
-        ((SortFilterVM)BindingContext).Filternavigation("Filter");
+        var services = MauiProgram.CreateMauiApp().Services;
+        _errorLog = services.GetService<ILogService>();
+        BindingContext = new SortFilterVM(services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName, VisibleSearchTopics);
+        if (_sortfilterType == "Filter")
+        {
+            ((SortFilterVM)BindingContext).Filternavigation("Filter");
+        }
     }
 
     private async void OnDoneButtonClicked(object sender, EventArgs e)
