@@ -43,7 +43,7 @@ namespace RENVIREL.ViewModels
         {
             try
             {
-                TopicsMenuItems = await TextAsync("topics");
+                TopicsMenuItems = await TextAsync("filtertopicsheadertext");
                 Searchsupporttitle = await TextAsync("searchsupporttitle");
                 Searchsupporttext = await TextAsync("searchsupporttext");
                 TopicsDetails = new ObservableCollection<Topics>((await _commonRepo.GetAllDataAsync<Topics>()).OrderBy(t => t.Order));
@@ -120,7 +120,13 @@ namespace RENVIREL.ViewModels
                     { "articleTypeName", articleTypeName },
                     { "visibleBackBtn", "Search" },
                 };
-                string route = articleTypeName == "Journals" ? nameof(Views.JournalMainLandingPage) : nameof(Views.ArticlesLandingPage);
+                string route = articleTypeName switch
+                {
+                    "Journals" => nameof(Views.JournalMainLandingPage),
+                    "Membership guides" => nameof(Views.MembershipGuideLandingPage),
+                    "Membership FAQs" => nameof(Views.MembershipFaqLandingPage),
+                    _ => nameof(Views.ArticlesLandingPage),
+                };
                 await Shell.Current.GoToAsync(route, parameters);
             }
             catch (Exception ex)
