@@ -197,6 +197,7 @@ namespace RENVIREL
             builder.Services.AddTransient<RENVIREL.ViewModels.SupportMembershipLandingVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.EditFavouritesVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.FAQsLandingVM>();
+            builder.Services.AddTransient<RENVIREL.ViewModels.FAQsDetailVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.MainNavMenuVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.HomePageVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.FeaturedArticleVM>();

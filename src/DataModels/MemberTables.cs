@@ -27,6 +27,8 @@ public class MembershipCardInfo
     public string UserName { get; set; } = string.Empty;
     public DateTime StartDate { get; set; }
     public DateTime ExpiryDate { get; set; }
+    /// <summary>What the member still owes on the subscription; above zero the subscription is due.</summary>
+    public double TotalOutstandingBalance { get; set; }
 }
 
 public class GooglePassRoot

@@ -95,9 +95,14 @@ namespace RENVIREL.ViewModels
             catch (Exception)
             {
                 DisplayContentPage = false;
-                var page = Application.Current.MainPage;
-                var popup = new Views.Settings.HandleGenericErrorPopup();
-                page.ShowPopup(popup);
+                // The awaits above may have resumed off the UI thread, so the popup is shown on
+                // the main thread as in the branch above.
+                await MainThread.InvokeOnMainThreadAsync(() =>
+                {
+                    var page = Application.Current.MainPage;
+                    var popup = new Views.Settings.HandleGenericErrorPopup();
+                    page.ShowPopup(popup);
+                });
             }
         }
         private async Task NavigateToPolicyPdf(ProductListItems product)

@@ -197,8 +197,9 @@ namespace RENVIREL.ViewModels
                     if (Shell.Current.CurrentPage is not SupportDetailPage)
                     {
                         // The item is passed as a JSON string under the "SupportItem" key, so the
-                        // detail page has to deserialize it from that key and type.
-                        var supportJson = JsonConvert.SerializeObject(support);
+                        // detail page has to deserialize it from that key and type. Shell URL-decodes
+                        // string query values, so the JSON is escaped to arrive whole.
+                        var supportJson = Uri.EscapeDataString(JsonConvert.SerializeObject(support));
                         await Shell.Current.GoToAsync("SupportDetailPage", true, new Dictionary<string, object>
                         {
                             { "SupportItem", supportJson }

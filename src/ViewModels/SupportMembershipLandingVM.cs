@@ -157,11 +157,11 @@ namespace RENVIREL.ViewModels
                         // starts unfiltered. If truncation throws, navigation is skipped and the
                         // error is logged.
                         await _commonRepo.TruncateTableAsync<SortFilterItem>();
-                        await Shell.Current.GoToAsync("MembershipFaqLandingPage?articleTypeName=FAQ");
+                        await Shell.Current.GoToAsync("MembershipFaqLandingPage?articleTypeName=Membership%20FAQs");
                         break;
                     case "supportbuttonmembershipguide":
                         await _commonRepo.TruncateTableAsync<SortFilterItem>();
-                        await Shell.Current.GoToAsync("MembershipGuideLandingPage?articleTypeName=Guide");
+                        await Shell.Current.GoToAsync("MembershipGuideLandingPage?articleTypeName=Membership%20guides");
                         break;
                     // Unknown keys do nothing.
                     default:

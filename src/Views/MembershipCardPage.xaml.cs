@@ -81,21 +81,12 @@ public partial class MembershipCardPage : ContentPage
         ResetFlipCard();
     }
 
-    protected override void OnDisappearing()
+    protected override async void OnAppearing()
     {
-        base.OnDisappearing();
-
-        // Check if the CloseButton has the TapGestureRecognizer and remove it
-        if (CloseButton != null)
-        {
-            // Only the first tap recognizer is removed, so the Command and the Tapped handler on
-            // CloseButton both stop firing after the page first disappears.
-            var tapGestureRecognizer = CloseButton.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-            if (tapGestureRecognizer != null)
-            {
-                CloseButton.GestureRecognizers.Remove(tapGestureRecognizer);
-            }
-        }
+        base.OnAppearing();
+        // The card is fetched on the first appearance; coming back from the website keeps it.
+        if (!MembershipCardPageViewModel.DisplayContentPage)
+            await MembershipCardPageViewModel.LoadCardAsync();
     }
 
     /// <summary>

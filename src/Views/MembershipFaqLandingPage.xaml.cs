@@ -14,6 +14,7 @@ namespace RENVIREL.Views
         public MembershipFaqLandingPage()
         {
             InitializeComponent();
+            _errorLog = MauiProgram.CreateMauiApp().Services.GetService<ILogService>();
         }
         public async Task RefreshCollection(string articleTypeName)
         {

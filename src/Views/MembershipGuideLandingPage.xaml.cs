@@ -19,6 +19,7 @@ public partial class MembershipGuideLandingPage : ContentPage
     public MembershipGuideLandingPage()
     {
         InitializeComponent();
+        _errorLog = MauiProgram.CreateMauiApp().Services.GetService<ILogService>();
     }
 
     public void RefreshCollection(string articleTypeName)

@@ -28,14 +28,18 @@ namespace RENVIREL.ViewModels.Settings
 
         public ICommand PayCommand { get; private set; }
         public ICommand CancelCommand { get; private set; }
+        /// <summary>Closes the popup that shows this view model; set by the popup.</summary>
+        public Action ClosePopup { get; set; }
 
         public CustomProofOfMembershipPopupVM(ICommonRepo contentRepo, ILogService errorLog, ISQLiteDb sqliteDb)
         {
             _contentRepo = contentRepo;
             _errorLog = errorLog;
             _sqliteDb = sqliteDb;
-            // Pay catches and logs its own errors, so a tap never throws out of this command.
-            PayCommand = new Command(async () => await Pay());
+            // Pay catches and logs its own errors, so a tap never throws out of this command; both
+            // commands close the popup.
+            PayCommand = new Command(async () => { await Pay(); ClosePopup?.Invoke(); });
+            CancelCommand = new Command(() => ClosePopup?.Invoke());
             // Fire-and-forget load; the bound texts appear once the query completes.
             LoadContent();
         }
