@@ -63,6 +63,17 @@ public class MenuItems
     public string Value { get; set; } = string.Empty;
     public string MenuSectionKey { get; set; } = string.Empty;
     public string MenuSectionValue { get; set; } = string.Empty;
+    /// <summary>The menu row's group label and its text.</summary>
+    [Ignore]
+    public string GeneralMenuItem { get; set; } = string.Empty;
+    [Ignore]
+    public string MenuItemName => Value;
+}
+
+/// <summary>A resource type in the menu (not a table).</summary>
+public class Resources
+{
+    public string ResourcesTitle { get; set; } = string.Empty;
 }
 
 public class Regions : Models.Country { }

@@ -11,7 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using static RENVIREL.MVVMHelper.GenHelper;
+using RENVIREL.Views;
 
 namespace RENVIREL.ViewModels
 {

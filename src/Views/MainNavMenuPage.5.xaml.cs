@@ -1,19 +1,11 @@
 using CommunityToolkit.Mvvm.Messaging;
 using System.Net.Security;
-using static AndroidX.RecyclerView.Widget.RecyclerView;
-using static Java.Util.Jar.Attributes;
-using static RENVIREL.ViewModels.LoginPageViewModel;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 
 namespace RENVIREL.Views;
 
 public partial class MainNavMenuPage : ContentView
 {
-    public MainNavMenuPage()
-    {
-        InitializeComponent();
-    }
-
     // Item layout for one topic in the menu list
     private DataTemplate CreateTopicsMenuItemTemplate()
     {

@@ -1,4 +1,3 @@
-using Maui.PDFView;
 using CommunityToolkit.Maui.Views;
 using RENVIREL.DataModels;
 using RENVIREL.Helper;
@@ -26,6 +25,8 @@ public partial class MainNavMenuPage : ContentView
     public MainNavMenuPage()
 	{
 		InitializeComponent();
+        // Hides the Shell navigation bar for this view; the XAML sets the same flag.
+        Shell.SetNavBarIsVisible(this, false);
 
         // The view model comes from the service provider of a newly built MauiApp instance.
         BindingContext = MauiProgram.CreateMauiApp().Services.GetService<MainNavMenuVM>();
@@ -122,8 +123,8 @@ public partial class MainNavMenuPage : ContentView
     {
         Shell.Current.FlyoutIsPresented = false;
 
-        var button = (Button)sender;
-        string buttonText = button.Text;
+        // The rows are Labels; a Button row gives its text the same way.
+        string buttonText = (sender as Label)?.Text ?? ((Button)sender).Text;
 
         // Use a dictionary to map button text to navigation routes
         var routeMap = new Dictionary<string, string>
@@ -153,9 +154,9 @@ public partial class MainNavMenuPage : ContentView
         {
             foreach (var topicsItem in viewModel.TopicsItemList)
             {
-                // The loop does not stop at the first match, so topics sharing a title each
-                // trigger a navigation.
-                if (label.Text == topicsItem.Title)
+                // The row's own topic is matched, so a title the converter reshapes still opens it,
+                // and topics sharing a title trigger a single navigation.
+                if (label.BindingContext == topicsItem)
                 {
                     Topics = topicsItem.Title;
                     // The title is passed as a navigation parameter under "topicsItems", the name
