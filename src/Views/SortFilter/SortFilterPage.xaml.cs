@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Core;
 using CommunityToolkit.Maui.Views;
 using RENVIREL.Interfaces;
 using RENVIREL.ViewModels;
@@ -12,25 +11,35 @@ public partial class SortFilterPage : Popup
 {
     public bool VisibleSearchTopics = false;
     public string ArticleTypeName { get; set; }
-    private readonly ILogService _errorLog;
+    private ILogService _errorLog;
+    private readonly string _sortfilterType;
 
-    public SortFilterPage(string sortfilterType)
+    /// <summary>
+    /// ArticleTypeName is the type of the listing that opens the popup (the name SortFilterVM's Done
+    /// knows, e.g. "News", "Journals", "Favourites", "Membership FAQs", a topic title), given here or
+    /// set right after construction; VisibleSearchTopics is true when that listing was opened from
+    /// the search, so Done refreshes it in place.
+    /// </summary>
+    public SortFilterPage(string sortfilterType, string articleTypeName = null, bool visibleSearchTopics = false)
     {
         InitializeComponent();
-        // ArticleTypeName and VisibleSearchTopics are read here, before any query property is
-        // applied, so the view model gets their initial values (null and false).
-        BindingContext = new SortFilterVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName,VisibleSearchTopics);
-
-        if (sortfilterType == "Filter")
-        {
-            // The switch to the filter pane waits for Opened so it runs once the carousel exists.
-            this.Opened += OnPopupOpened;
-        }
+        ArticleTypeName = articleTypeName;
+        VisibleSearchTopics = visibleSearchTopics;
+        _sortfilterType = sortfilterType;
+        // The view model is built when the popup opens, so a type set after construction reaches it,
+        // and the switch to the filter pane runs once the carousel exists.
+        this.Opened += OnPopupOpened;
     }
 
     private void OnPopupOpened(object sender, EventArgs e)
     {
-        ((SortFilterVM)BindingContext).Filternavigation("Filter");
+        var services = MauiProgram.CreateMauiApp().Services;
+        _errorLog = services.GetService<ILogService>();
+        BindingContext = new SortFilterVM(services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName, VisibleSearchTopics);
+        if (_sortfilterType == "Filter")
+        {
+            ((SortFilterVM)BindingContext).Filternavigation("Filter");
+        }
     }
 
     private async void OnDoneButtonClicked(object sender, EventArgs e)
