@@ -38,6 +38,7 @@ public static class DeviceServices
         Set(typeof(SecureStorage), "SetDefault", new HostSecureStorage(Path.Combine(dataDir, "securestorage.json")));
         Set(typeof(FileSystem), "SetCurrent", new HostFileSystem(dataDir));
         Set(typeof(Microsoft.Maui.Networking.Connectivity), "SetCurrent", Connectivity = new HostConnectivity(offline ? NetworkAccess.None : NetworkAccess.Internet));
+        HttpClient.DefaultProxy = new NoNetworkProxy();                  // offline, web requests fail as on a phone
         Set(typeof(Launcher), "SetDefault", new HostLauncher());
         Set(typeof(Browser), "SetDefault", new HostBrowser());
         Set(typeof(Share), "SetDefault", new HostShare());
@@ -160,6 +161,14 @@ public class HostConnectivity : IConnectivity
         NetworkAccess = access;
         ConnectivityChanged?.Invoke(this, new ConnectivityChangedEventArgs(access, ConnectionProfiles));
     }
+}
+
+/// <summary>Online: every request goes direct. Offline: through a proxy address nothing listens on, so it fails.</summary>
+class NoNetworkProxy : System.Net.IWebProxy
+{
+    public System.Net.ICredentials Credentials { get; set; }
+    public Uri GetProxy(Uri destination) => new("http://127.0.0.1:9");
+    public bool IsBypassed(Uri host) => DeviceServices.Online;
 }
 
 class HostLauncher : ILauncher

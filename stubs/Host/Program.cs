@@ -41,6 +41,7 @@ static class Program
         }
         void Wait() { session.Settle(whileWaiting: () => Show(session.Render())); Show(session.Render()); }
 
+        Show(session.Render());                                         // the first page, as the phone draws it at once
         Wait();
         while (true)
         {
