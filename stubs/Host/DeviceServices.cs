@@ -59,7 +59,7 @@ class HostAppInfo : IAppInfo
     public string PackageName => "com.renvirel.app";
     public string Name => "RENVIREL";
     public string VersionString => "1.0.0";
-    public Version Version => new(1, 0, 0);
+    public Version Version => new(VersionString);
     public string BuildString => "1";
     public void ShowSettingsUI() => DeviceServices.Record("settings: app settings");
     public AppTheme RequestedTheme => AppTheme.Light;
@@ -109,7 +109,6 @@ class HostPreferences : FileStore, IPreferences
         Values[K(key, sharedName)] = value switch
         {
             DateTime d => d.ToBinary().ToString(CultureInfo.InvariantCulture),
-            DateTimeOffset o => o.ToString("O", CultureInfo.InvariantCulture),
             IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
             _ => value.ToString(),
         };
@@ -119,7 +118,6 @@ class HostPreferences : FileStore, IPreferences
     {
         if (!Values.TryGetValue(K(key, sharedName), out var s)) return defaultValue;
         object v = typeof(T) == typeof(DateTime) ? DateTime.FromBinary(long.Parse(s, CultureInfo.InvariantCulture))
-            : typeof(T) == typeof(DateTimeOffset) ? DateTimeOffset.Parse(s, CultureInfo.InvariantCulture)
             : Convert.ChangeType(s, typeof(T), CultureInfo.InvariantCulture);
         return (T)v;
     }

@@ -29,8 +29,7 @@ public sealed partial class HostSession
             if (modal?.Count > 0 && modal[^1] != null) p = modal[^1];
             else if (p is Shell s && s.CurrentPage != null) p = s.CurrentPage;
             else if (p is NavigationPage n && n.CurrentPage != null) p = n.CurrentPage;
-            else if (p is FlyoutPage f) p = f.IsPresented ? f.Flyout : f.Detail;
-            else if (p is TabbedPage t && t.CurrentPage != null) p = t.CurrentPage;
+            else if (p is FlyoutPage f) p = f.Detail;
             else return p;
         }
     }
@@ -58,28 +57,30 @@ public sealed partial class HostSession
             Line(0, $"== popup {popup.GetType().Name} == (over {name})");
             Walk(popup.Content, 1);
         }
-        else if (Shell?.FlyoutIsPresented == true && page?.GetType() != null)
+        else if (Shell?.FlyoutIsPresented == true || Window.Page is FlyoutPage { IsPresented: true })
         {
             Line(0, $"== menu == (over {name}; back closes it)");
-            if (Shell.FlyoutContent is Element fc) Walk(fc is ContentPage cp ? cp.Content : fc, 1);
-            else foreach (var item in Shell.Items.Where(i => i.FlyoutItemIsVisible && i.IsVisible))
-                    Line(1, $"[{Add(new Target(item))}] {item.Title}");
+            var menu = Window.Page is FlyoutPage f ? f.Flyout : Shell.FlyoutContent;
+            Walk(menu is ContentPage cp ? cp.Content : menu as Element, 1);
         }
         else if (page != null)
         {
             var route = Shell != null ? $" ({Shell.CurrentState?.Location})" : "";
             Line(0, $"== {name}{(string.IsNullOrEmpty(page.Title) ? "" : $" \"{page.Title}\"")}{route} ==");
             if (HasMenu(page)) Line(1, $"[{Add(new Target(page, Menu))}] (menu)");
-            foreach (var ti in page.ToolbarItems) Line(1, $"[{Add(new Target(ti))}] {ti.Text}");
             if (page is ContentPage c) Walk(c.Content, 1);
-            else if (page is FlyoutPage f) Line(1, $"[{Add(new Target(f, Menu))}] (menu)");
         }
         return _sb.ToString().TrimEnd();
     }
 
-    bool HasMenu(Page page) =>
-        Shell != null && (page.IsSet(Shell.FlyoutBehaviorProperty) ? Shell.GetFlyoutBehavior(page) : Shell.FlyoutBehavior) == FlyoutBehavior.Flyout
-        && (Shell.FlyoutContent != null || Shell.Items.Any(i => i.FlyoutItemIsVisible));
+    bool HasMenu(Page page) => Window.Page is FlyoutPage || Shell?.FlyoutContent != null
+        && (page.IsSet(Shell.FlyoutBehaviorProperty) ? Shell.GetFlyoutBehavior(page) : Shell.FlyoutBehavior) == FlyoutBehavior.Flyout;
+
+    void OpenMenu(bool open)
+    {
+        if (Window.Page is FlyoutPage f) f.IsPresented = open;
+        else Shell.FlyoutIsPresented = open;
+    }
 
     int Add(Target t) { _targets.Add(t); return _targets.Count; }
     void Line(int depth, string text) => _sb.Append(' ', depth * 2).AppendLine(text);
@@ -115,7 +116,7 @@ public sealed partial class HostSession
         {
             case Label l:
                 var text = LabelText(l);
-                if (!string.IsNullOrWhiteSpace(text) || tap != "") Line(depth, $"{tap}{text}{off}");
+                if (!string.IsNullOrWhiteSpace(text) || tap != "") Line(depth, $"{tap}{(string.IsNullOrWhiteSpace(text) ? "(Label)" : text)}{off}");
                 return;
             case Button b:
                 Line(depth, $"{Num(Add(new Target(b)))}Button: {(string.IsNullOrEmpty(b.Text) ? Source(b.ImageSource) : b.Text)}{off}");
@@ -124,7 +125,7 @@ public sealed partial class HostSession
                 Line(depth, $"{Num(Add(new Target(ib)))}ImageButton: {Source(ib.Source)}{off}");
                 return;
             case InputView iv:
-                var shown = string.IsNullOrEmpty(iv.Text) ? $"({iv.Placeholder})" : iv is Entry { IsPassword: true } ? new string('*', iv.Text.Length) : iv.Text;
+                var shown = string.IsNullOrEmpty(iv.Text) ? $"({(string.IsNullOrEmpty(iv.Placeholder) ? "empty" : iv.Placeholder)})" : iv is Entry { IsPassword: true } ? new string('*', iv.Text.Length) : iv.Text;
                 Line(depth, $"{Num(Add(new Target(iv)))}{iv.GetType().Name}: {shown}{off}");
                 return;
             case Image img:
@@ -133,11 +134,8 @@ public sealed partial class HostSession
             case WebView w:
                 Line(depth, $"{tap}WebView: {(w.Source is UrlWebViewSource u ? u.Url : w.Source is HtmlWebViewSource h ? HtmlText(h.Html) : "")}");
                 return;
-            case CheckBox cb:
-                Line(depth, $"{Num(Add(new Target(cb)))}CheckBox: {(cb.IsChecked ? "[x]" : "[ ]")}{off}");
-                return;
-            case Switch sw:
-                Line(depth, $"{Num(Add(new Target(sw)))}Switch: {(sw.IsToggled ? "on" : "off")}{off}");
+            case Maui.PDFView.PdfView pdf:
+                Line(depth, $"{tap}PdfView: {pdf.Uri}");
                 return;
             case ActivityIndicator ai:
                 if (ai.IsRunning) Line(depth, "(busy...)");
@@ -149,11 +147,6 @@ public sealed partial class HostSession
                 foreach (var si in new[] { sv.LeftItems, sv.RightItems, sv.TopItems, sv.BottomItems }.Where(x => x != null).SelectMany(x => x).OfType<SwipeItem>())
                     Line(depth, $"{Num(Add(new Target(si)))}(swipe) {si.Text}");
                 break;
-        }
-        if (e.GetType().FullName == "Maui.PDFView.PdfView")
-        {
-            Line(depth, $"{tap}PdfView: {e.GetType().GetProperty("Uri")?.GetValue(e)}");
-            return;
         }
         if (tap != "") Line(depth++, $"{tap}({e.GetType().Name}){off}");
         foreach (var child in ((IVisualTreeElement)e).GetVisualChildren().OfType<Element>()) Walk(child, depth);
@@ -184,13 +177,6 @@ public sealed partial class HostSession
             }
             Walk(view, d);
         }
-        void Extra(object content, DataTemplate tpl)
-        {
-            if (tpl != null) Item(content, tpl, depth + 1, false);
-            else if (content is View v) Walk(v, depth + 1);
-            else if (content != null) Line(depth + 1, content.ToString());
-        }
-
         if (iv is CarouselView cv)
         {
             var pos = Math.Clamp(cv.Position, 0, Math.Max(0, items.Count - 1));
@@ -201,9 +187,7 @@ public sealed partial class HostSession
         {
             var selectable = iv is SelectableItemsView { SelectionMode: not SelectionMode.None };
             Line(depth, $"{iv.GetType().Name} ({items.Count} items):");
-            if (iv is StructuredItemsView st) Extra(st.Header, st.HeaderTemplate);
-            if (items.Count == 0) Extra(iv.EmptyView, iv.EmptyViewTemplate);
-            else if (iv is GroupableItemsView { IsGrouped: true } g)
+            if (iv is GroupableItemsView { IsGrouped: true } g)
                 foreach (var group in items)
                 {
                     if (g.GroupHeaderTemplate != null) Item(group, g.GroupHeaderTemplate, depth + 1, false);
@@ -211,7 +195,6 @@ public sealed partial class HostSession
                         Item(item, iv.ItemTemplate, depth + 2, selectable);
                 }
             else foreach (var item in items) Item(item, iv.ItemTemplate, depth + 1, selectable);
-            if (iv is StructuredItemsView sf) Extra(sf.Footer, sf.FooterTemplate);
         }
         _itemViews.AddOrUpdate(iv, now);
     }
@@ -248,9 +231,7 @@ public sealed partial class HostSession
     {
         switch (t.Element)
         {
-            case Page p when Equals(t.Item, Menu):
-                if (p is FlyoutPage fp) fp.IsPresented = true; else Shell.FlyoutIsPresented = true;
-                break;
+            case Page when Equals(t.Item, Menu): OpenMenu(true); break;
             case SelectableItemsView s when t.Item != null:
                 if (s.SelectionMode == SelectionMode.Multiple)
                 {
@@ -263,12 +244,7 @@ public sealed partial class HostSession
             case Button b: b.SendClicked(); break;
             case ImageButton ib: ib.SendClicked(); break;
             case Entry en: en.SendCompleted(); break;
-            case SearchBar sb: sb.OnSearchButtonPressed(); break;
-            case CheckBox cb: cb.IsChecked = !cb.IsChecked; break;
-            case Switch sw: sw.IsToggled = !sw.IsToggled; break;
             case SwipeItem si: ((Microsoft.Maui.ISwipeItem)si).OnInvoked(); break;
-            case MenuItem mi: ((IMenuItemController)mi).Activate(); break;
-            case ShellItem item: Shell.FlyoutIsPresented = false; Shell.CurrentItem = item; break;
             case View v when Tappable(v):
                 foreach (var g in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) SendTapped.Invoke(g, new object[] { v, null });
                 break;
@@ -298,8 +274,7 @@ public sealed partial class HostSession
             popup.Close(null);
             return null;
         }
-        if (Shell?.FlyoutIsPresented == true) { Shell.FlyoutIsPresented = false; return null; }
-        if (Window?.Page is FlyoutPage { IsPresented: true } f) { f.IsPresented = false; return null; }
+        if (Shell?.FlyoutIsPresented == true || Window.Page is FlyoutPage { IsPresented: true }) { OpenMenu(false); return null; }
         return ((IWindow)Window).BackButtonClicked() ? null : "(first page: Android would close the app here)";
     }
 
