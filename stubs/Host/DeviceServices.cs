@@ -184,7 +184,7 @@ class HostBrowser : IBrowser
 
 class HostShare : IShare
 {
-    public Task RequestAsync(ShareTextRequest r) { DeviceServices.Record($"share: {r.Title} {r.Text} {r.Uri}".TrimEnd()); return Task.CompletedTask; }
+    public Task RequestAsync(ShareTextRequest r) { DeviceServices.Record("share: " + string.Join(" | ", new[] { r.Title, r.Subject, r.Text, r.Uri }.Where(x => !string.IsNullOrEmpty(x)))); return Task.CompletedTask; }
     public Task RequestAsync(ShareFileRequest r) { DeviceServices.Record($"share: file {r.File?.FullPath}"); return Task.CompletedTask; }
     public Task RequestAsync(ShareMultipleFilesRequest r) { DeviceServices.Record($"share: files {string.Join(", ", r.Files.Select(f => f.FullPath))}"); return Task.CompletedTask; }
 }
