@@ -67,7 +67,7 @@ public sealed partial class HostSession
         {
             var route = Shell != null ? $" ({Shell.CurrentState?.Location})" : "";
             Line(0, $"== {name}{(string.IsNullOrEmpty(page.Title) ? "" : $" \"{page.Title}\"")}{route} ==");
-            if (HasMenu(page)) Line(1, $"[{Add(new Target(page, Menu))}] (menu)");
+            if (HasMenu(page)) Line(1, $"{N(page, Menu)}(menu)");
             if (page is ContentPage c) Walk(c.Content, 1);
         }
         return _sb.ToString().TrimEnd();
@@ -82,9 +82,9 @@ public sealed partial class HostSession
         else Shell.FlyoutIsPresented = open;
     }
 
-    int Add(Target t) { _targets.Add(t); return _targets.Count; }
+    /// <summary>Numbers a tappable thing: "[n] ".</summary>
+    string N(Element e, object item = null) { _targets.Add(new Target(e, item)); return $"[{_targets.Count}] "; }
     void Line(int depth, string text) => _sb.Append(' ', depth * 2).AppendLine(text);
-    static string Num(int n) => $"[{n}] ";
 
     static bool Tappable(View v) => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any();
 
@@ -110,7 +110,7 @@ public sealed partial class HostSession
     void Walk(Element e, int depth)
     {
         if (e == null || e is VisualElement { IsVisible: false }) return;
-        var tap = e is View v && Tappable(v) ? Num(Add(new Target(e))) : "";
+        var tap = e is View v && Tappable(v) ? N(e) : "";
         var off = e is VisualElement { IsEnabled: false } ? " (disabled)" : "";
         switch (e)
         {
@@ -119,14 +119,14 @@ public sealed partial class HostSession
                 if (!string.IsNullOrWhiteSpace(text) || tap != "") Line(depth, $"{tap}{(string.IsNullOrWhiteSpace(text) ? "(Label)" : text)}{off}");
                 return;
             case Button b:
-                Line(depth, $"{Num(Add(new Target(b)))}Button: {(string.IsNullOrEmpty(b.Text) ? Source(b.ImageSource) : b.Text)}{off}");
+                Line(depth, $"{N(b)}Button: {(string.IsNullOrEmpty(b.Text) ? Source(b.ImageSource) : b.Text)}{off}");
                 return;
             case ImageButton ib:
-                Line(depth, $"{Num(Add(new Target(ib)))}ImageButton: {Source(ib.Source)}{off}");
+                Line(depth, $"{N(ib)}ImageButton: {Source(ib.Source)}{off}");
                 return;
             case InputView iv:
                 var shown = string.IsNullOrEmpty(iv.Text) ? $"({(string.IsNullOrEmpty(iv.Placeholder) ? "empty" : iv.Placeholder)})" : iv is Entry { IsPassword: true } ? new string('*', iv.Text.Length) : iv.Text;
-                Line(depth, $"{Num(Add(new Target(iv)))}{iv.GetType().Name}: {shown}{off}");
+                Line(depth, $"{N(iv)}{iv.GetType().Name}: {shown}{off}");
                 return;
             case Image img:
                 if (img.Source != null || tap != "") Line(depth, $"{tap}Image: {Source(img.Source)}");
@@ -145,7 +145,7 @@ public sealed partial class HostSession
                 return;
             case SwipeView sv:
                 foreach (var si in new[] { sv.LeftItems, sv.RightItems, sv.TopItems, sv.BottomItems }.Where(x => x != null).SelectMany(x => x).OfType<SwipeItem>())
-                    Line(depth, $"{Num(Add(new Target(si)))}(swipe) {si.Text}");
+                    Line(depth, $"{N(si)}(swipe) {si.Text}");
                 break;
         }
         if (tap != "") Line(depth++, $"{tap}({e.GetType().Name}){off}");
@@ -173,14 +173,14 @@ public sealed partial class HostSession
             if (selectable)
             {
                 var picked = iv is SelectableItemsView s && (Equals(s.SelectedItem, item) || s.SelectedItems?.Contains(item) == true);
-                Line(d++, $"{Num(Add(new Target(iv, item ?? "")))}(item{(picked ? ", selected" : "")})");
+                Line(d++, $"{N(iv, item ?? "")}(item{(picked ? ", selected" : "")})");
             }
             Walk(view, d);
         }
         if (iv is CarouselView cv)
         {
             var pos = Math.Clamp(cv.Position, 0, Math.Max(0, items.Count - 1));
-            Line(depth, $"{Num(Add(new Target(cv)))}Carousel: item {(items.Count == 0 ? 0 : pos + 1)} of {items.Count} (swipe {_targets.Count} next|prev)");
+            Line(depth, $"{N(cv)}Carousel: item {(items.Count == 0 ? 0 : pos + 1)} of {items.Count} (swipe {_targets.Count} next|prev)");
             if (items.Count > 0) Item(items[pos], cv.ItemTemplate, depth + 1, false);
         }
         else
