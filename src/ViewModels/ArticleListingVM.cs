@@ -64,11 +64,14 @@ namespace RENVIREL.ViewModels
             }
         }
 
-        /// <summary>Opens the Sort or Filter pane (the parameter) of the sort and filter popup for this listing.</summary>
+        /// <summary>
+        /// Opens the Sort or Filter pane (the parameter) of the sort and filter popup for this
+        /// listing; a listing opened from Search is refreshed in place on Done.
+        /// </summary>
         [RelayCommand]
         private void SortFilter(string sortFilterType)
         {
-            Shell.Current.CurrentPage.ShowPopup(new SortFilterPage(sortFilterType) { ArticleTypeName = _sortFilterName });
+            Shell.Current.CurrentPage.ShowPopup(new SortFilterPage(sortFilterType, _sortFilterName, IsVisibleBackPage));
         }
     }
 }
