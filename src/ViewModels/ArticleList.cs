@@ -54,7 +54,8 @@ namespace RENVIREL.ViewModels
         /// type the sort/filter popup was last opened for, kept in TempArticleTypename); choices
         /// saved for another type leave the list as it is. Filter: the articles related to one of
         /// the chosen topics and, for Case Study, to one of the chosen interests; nothing chosen
-        /// keeps all. Sort: most recent, most popular (Popular page views) or alphabetical.
+        /// keeps all. Sort: most recent, most popular (Popular page views) or alphabetical descending
+        /// (Z-A, as the option's key says).
         /// </summary>
         public static async Task<List<ArticleAuthor>> ApplySortFilterAsync(ICommonRepo repo, IEnumerable<ArticleAuthor> items, string articleTypeName)
         {
@@ -78,7 +79,7 @@ namespace RENVIREL.ViewModels
                 return list.OrderByDescending(a => views.GetValueOrDefault(a.Id)).ToList();
             }
             if (chosen.Contains("sortoptionalphabeticaldescending"))
-                return list.OrderBy(a => a.Title, StringComparer.CurrentCultureIgnoreCase).ToList();
+                return list.OrderByDescending(a => a.Title, StringComparer.CurrentCultureIgnoreCase).ToList();
             return list;
         }
 

@@ -171,11 +171,11 @@ namespace RENVIREL.ViewModels
                     ArticleTypeName == "Guide" || ArticleTypeName == "Video" || ArticleTypeName == "FAQ")
                 {
                     // With search topics hidden, the listing that opened the popup is replaced by a
-                    // new one ("../"). Otherwise the existing page already on the stack is refreshed
-                    // in place, with its back button set to "Search".
+                    // new one. Otherwise the existing page already on the stack is refreshed in
+                    // place, with its back button set to "Search".
                     if (VisibleSearchTopics == false)
                     {
-                        await Shell.Current.GoToAsync("../" + nameof(Views.ArticlesLandingPage), parameters);
+                        await ReplaceListingAsync(nameof(Views.ArticlesLandingPage), parameters);
                     }
                     else
                     {
@@ -193,7 +193,7 @@ namespace RENVIREL.ViewModels
                 {
                     if (VisibleSearchTopics == false)
                     {
-                        await Shell.Current.GoToAsync("../" + nameof(Views.JournalMainLandingPage), parameters);
+                        await ReplaceListingAsync(nameof(Views.JournalMainLandingPage), parameters);
                     }
                     else
                     {
@@ -205,7 +205,7 @@ namespace RENVIREL.ViewModels
                 else if (ArticleTypeName == "Favourites")
                 {
                     // Favourites always replaces its page and ignores VisibleSearchTopics.
-                    await Shell.Current.GoToAsync("../" + nameof(Views.EditFavouritesPage), parameters);
+                    await ReplaceListingAsync(nameof(Views.EditFavouritesPage), parameters);
                 }
                 else if (ArticleTypeName == "Membership guides")
                 {
@@ -223,7 +223,7 @@ namespace RENVIREL.ViewModels
                 {
                     if (VisibleSearchTopics == false)
                     {
-                        await Shell.Current.GoToAsync("../" + nameof(Views.TopicsArticlesLandingPage), parameters);
+                        await ReplaceListingAsync(nameof(Views.TopicsArticlesLandingPage), parameters);
                     }
                     else
                     {
@@ -239,6 +239,18 @@ namespace RENVIREL.ViewModels
             catch (Exception)
             {
             }
+        }
+
+        /// <summary>
+        /// Pushes a new listing page, which reads the saved choices, and drops the one that opened
+        /// the popup, so Back leads where it led before.
+        /// </summary>
+        private static async Task ReplaceListingAsync(string route, Dictionary<string, object> parameters)
+        {
+            var listing = Shell.Current.CurrentPage;
+            await Shell.Current.GoToAsync(route, parameters);
+            if (listing != null && listing != Shell.Current.CurrentPage)
+                Shell.Current.Navigation.RemovePage(listing);
         }
 
         /// <summary>
