@@ -197,6 +197,7 @@ namespace RENVIREL
             builder.Services.AddTransient<RENVIREL.ViewModels.SupportMembershipLandingVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.EditFavouritesVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.FAQsLandingVM>();
+            builder.Services.AddTransient<RENVIREL.ViewModels.FAQsDetailVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.MainNavMenuVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.HomePageVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.FeaturedArticleVM>();
@@ -211,6 +212,7 @@ namespace RENVIREL
             builder.Services.AddTransient<RENVIREL.ViewModels.SearchVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.JournalMainLandingVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.JournalSecLandingVM>();
+            builder.Services.AddTransient<RENVIREL.ViewModels.TopicsArticlesVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.JournalDetailVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.NewsInterestVM>();
             builder.Services.AddTransient<RENVIREL.ViewModels.NewsConfigurationVM>();
