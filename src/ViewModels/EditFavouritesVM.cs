@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.Input;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
+using RENVIREL.Models.Common;
 using RENVIREL.Views.SortFilter;
 
 namespace RENVIREL.ViewModels
@@ -34,7 +35,8 @@ namespace RENVIREL.ViewModels
         {
             try
             {
-                Noarticlesfavouritedmessage = (await _commonRepo.GetSingleDataAsync<Dictionaries>("noarticlesfavouritedmessage"))?.Value ?? string.Empty;
+                var texts = (await _commonRepo.GetAllDataAsync<Dictionaries>()).ToDictionary(d => d.Key, d => d.Value);
+                Noarticlesfavouritedmessage = HybridTextKeys.Text(texts, "noarticlesfavouritedmessage", HybridTextKeys.NoFavouritesMessage);
                 var favourites = (await _commonRepo.GetListOfData<FavArticles>(f => f.IsFavArt)).Select(f => f.Id).ToHashSet();
                 var cards = await ArticleList.LoadAsync(_commonRepo, a => favourites.Contains(a.Id));
                 ArticleAuthorListData = new ObservableCollection<ArticleAuthor>(await ArticleList.ApplySortFilterAsync(_commonRepo, cards, ArticleTypeName));
@@ -50,7 +52,7 @@ namespace RENVIREL.ViewModels
         [RelayCommand]
         private void SortFilter(string sortfilterType)
         {
-            Application.Current?.MainPage?.ShowPopup(new SortFilterPage(sortfilterType, ArticleTypeName));
+            Shell.Current.CurrentPage.ShowPopup(new SortFilterPage(sortfilterType, ArticleTypeName));
         }
 
         /// <summary>Takes the article off the favourites (its FavArticles row is kept with IsFavArt false).</summary>

@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.Input;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
+using RENVIREL.Models.Common;
 
 namespace RENVIREL.ViewModels
 {
@@ -21,6 +22,7 @@ namespace RENVIREL.ViewModels
         private List<ArticleAuthor> _articles = new();
         private Dictionary<string, List<ArticleAuthor>> _resultsByType = new();
         private int _searchNumber;
+        private string _viewall = string.Empty;
 
         [ObservableProperty] private string searchText = string.Empty;
         [ObservableProperty] private bool isSearchPerformed;
@@ -43,9 +45,11 @@ namespace RENVIREL.ViewModels
         {
             try
             {
-                TopicsMenuItems = await TextAsync("filtertopicsheadertext");
-                Searchsupporttitle = await TextAsync("searchsupporttitle");
-                Searchsupporttext = await TextAsync("searchsupporttext");
+                var texts = (await _commonRepo.GetAllDataAsync<Dictionaries>()).ToDictionary(d => d.Key, d => d.Value);
+                TopicsMenuItems = HybridTextKeys.Text(texts, "filtertopicsheadertext", HybridTextKeys.Topics);
+                Searchsupporttitle = HybridTextKeys.Text(texts, "searchsupporttitle", HybridTextKeys.SearchSupportTitle);
+                Searchsupporttext = HybridTextKeys.Text(texts, "searchsupporttext", HybridTextKeys.SearchSupportText);
+                _viewall = HybridTextKeys.Text(texts, "viewall", HybridTextKeys.ViewAll);
                 TopicsDetails = new ObservableCollection<Topics>((await _commonRepo.GetAllDataAsync<Topics>()).OrderBy(t => t.Order));
                 _articles = await ArticleList.LoadAsync(_commonRepo, _ => true);
             }
@@ -54,9 +58,6 @@ namespace RENVIREL.ViewModels
                 await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(LoadAsync));
             }
         }
-
-        private async Task<string> TextAsync(string key) =>
-            (await _commonRepo.GetSingleDataAsync<Dictionaries>(key))?.Value ?? string.Empty;
 
         partial void OnSearchTextChanged(string value) => _ = SearchAsync(value);
 
@@ -77,14 +78,13 @@ namespace RENVIREL.ViewModels
                     .GroupBy(a => a.ArticleTypeName)
                     .OrderBy(g => g.Key)
                     .ToDictionary(g => g.Key, g => g.ToList());
-                string viewall = groups.Count == 0 ? string.Empty : await TextAsync("viewall");
                 if (number != _searchNumber) return;
                 _resultsByType = groups;
                 SearchListData = new ObservableCollection<SearchItems>(groups.Select(g => new SearchItems
                 {
                     ArticleTypeName = g.Key,
                     ArticleListData = new ObservableCollection<ArticleAuthor>(g.Value.Take(GroupSize)),
-                    Viewall = viewall,
+                    Viewall = _viewall,
                     IsViewall = g.Value.Count > GroupSize,
                 }));
                 IsSearchPerformed = words.Length > 0;
