@@ -38,6 +38,7 @@ public static class DeviceServices
         Set(typeof(SecureStorage), "SetDefault", new HostSecureStorage(Path.Combine(dataDir, "securestorage.json")));
         Set(typeof(FileSystem), "SetCurrent", new HostFileSystem(dataDir));
         Set(typeof(Microsoft.Maui.Networking.Connectivity), "SetCurrent", Connectivity = new HostConnectivity(offline ? NetworkAccess.None : NetworkAccess.Internet));
+        HttpClient.DefaultProxy = new NoNetworkProxy();                  // offline, web requests fail as on a phone
         Set(typeof(Launcher), "SetDefault", new HostLauncher());
         Set(typeof(Browser), "SetDefault", new HostBrowser());
         Set(typeof(Share), "SetDefault", new HostShare());
@@ -58,7 +59,7 @@ class HostAppInfo : IAppInfo
     public string PackageName => "com.renvirel.app";
     public string Name => "RENVIREL";
     public string VersionString => "1.0.0";
-    public Version Version => new(1, 0, 0);
+    public Version Version => new(VersionString);
     public string BuildString => "1";
     public void ShowSettingsUI() => DeviceServices.Record("settings: app settings");
     public AppTheme RequestedTheme => AppTheme.Light;
@@ -108,7 +109,6 @@ class HostPreferences : FileStore, IPreferences
         Values[K(key, sharedName)] = value switch
         {
             DateTime d => d.ToBinary().ToString(CultureInfo.InvariantCulture),
-            DateTimeOffset o => o.ToString("O", CultureInfo.InvariantCulture),
             IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
             _ => value.ToString(),
         };
@@ -118,7 +118,6 @@ class HostPreferences : FileStore, IPreferences
     {
         if (!Values.TryGetValue(K(key, sharedName), out var s)) return defaultValue;
         object v = typeof(T) == typeof(DateTime) ? DateTime.FromBinary(long.Parse(s, CultureInfo.InvariantCulture))
-            : typeof(T) == typeof(DateTimeOffset) ? DateTimeOffset.Parse(s, CultureInfo.InvariantCulture)
             : Convert.ChangeType(s, typeof(T), CultureInfo.InvariantCulture);
         return (T)v;
     }
@@ -162,6 +161,14 @@ public class HostConnectivity : IConnectivity
     }
 }
 
+/// <summary>Online: every request goes direct. Offline: through a proxy address nothing listens on, so it fails.</summary>
+class NoNetworkProxy : System.Net.IWebProxy
+{
+    public System.Net.ICredentials Credentials { get; set; }
+    public Uri GetProxy(Uri destination) => new("http://127.0.0.1:9");
+    public bool IsBypassed(Uri host) => DeviceServices.Online;
+}
+
 class HostLauncher : ILauncher
 {
     public Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(true);
@@ -177,7 +184,7 @@ class HostBrowser : IBrowser
 
 class HostShare : IShare
 {
-    public Task RequestAsync(ShareTextRequest r) { DeviceServices.Record($"share: {r.Title} {r.Text} {r.Uri}".TrimEnd()); return Task.CompletedTask; }
+    public Task RequestAsync(ShareTextRequest r) { DeviceServices.Record("share: " + string.Join(" | ", new[] { r.Title, r.Subject, r.Text, r.Uri }.Where(x => !string.IsNullOrEmpty(x)))); return Task.CompletedTask; }
     public Task RequestAsync(ShareFileRequest r) { DeviceServices.Record($"share: file {r.File?.FullPath}"); return Task.CompletedTask; }
     public Task RequestAsync(ShareMultipleFilesRequest r) { DeviceServices.Record($"share: files {string.Join(", ", r.Files.Select(f => f.FullPath))}"); return Task.CompletedTask; }
 }
