@@ -96,13 +96,10 @@ namespace RENVIREL.ViewModels
         {
             try
             {
-                var fetched = (await _apiService.MembershipApiAsync())?.MembershipCardInfo;
-                if (!string.IsNullOrEmpty(fetched?.MembershipNumber))
-                {
-                    await _commonRepo.TruncateTableAsync<MembershipCardInfo>();
-                    await _membershipDataService.DatabaseValidation(new MembershipRoot { MembershipCardInfo = fetched });
-                }
-                var card = (await _commonRepo.GetAllDataAsync<MembershipCardInfo>()).LastOrDefault(c => !string.IsNullOrEmpty(c.MembershipNumber));
+                // The data service replaces the stored card with a fetched one and keeps it when
+                // the fetch fails.
+                await _membershipDataService.DatabaseValidation(await _apiService.MembershipApiAsync());
+                var card = (await _commonRepo.GetAllDataAsync<MembershipCardInfo>()).FirstOrDefault();
                 if (card == null)
                     return;
 
