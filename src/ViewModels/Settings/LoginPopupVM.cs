@@ -31,12 +31,12 @@ namespace RENVIREL.ViewModels.Settings
         {
             try
             {
-                var dict = (await _contentRepo.GetListOfData<Dictionaries>(d => d.Key.StartsWith("loginpopup") || d.Key == "memberloginheaderone"))
+                var dict = (await _contentRepo.GetListOfData<Dictionaries>(d => d.Key.StartsWith("loginpopup")))
                     .ToDictionary(d => d.Key, d => d.Value);
-                PopupTitle = dict.GetValueOrDefault("loginpopuptitle") ?? dict.GetValueOrDefault("memberloginheaderone");
+                PopupTitle = dict.GetValueOrDefault("loginpopuptitle");
                 // A message already given by the login response stays.
-                PopupMessage ??= dict.GetValueOrDefault("loginpopupmessage") ?? "The sign-in could not be completed. Please try again.";
-                OkButtonText = dict.GetValueOrDefault("loginpopupokbutton") ?? "OK";
+                PopupMessage ??= dict.GetValueOrDefault("loginpopupmessage");
+                OkButtonText = dict.GetValueOrDefault("loginpopupokbutton");
             }
             catch (Exception ex)
             {
