@@ -7,7 +7,6 @@ using Microsoft.Maui.Storage;
 using PhoneHost;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
-using RENVIREL.ViewModels.Settings;
 using SQLite;
 using Xunit;
 
@@ -72,6 +71,15 @@ public class OnboardingTests : IAsyncLifetime
         return Tap("Button: Sign in");
     }
 
+    void SkipPastTheHints()
+    {
+        Tap("Skip");
+        Tap("Button: Show me");
+        Tap("Button: Next");
+        Tap("Button: Next");
+        Tap("Got it");
+    }
+
     [Fact]
     public void Landing_page_leads_to_join_member_login_privacy_and_terms()
     {
@@ -115,6 +123,12 @@ public class OnboardingTests : IAsyncLifetime
         Start();
         Tap("Member sign in");
         Tap("United Kingdom");
+        Tap("Continue");
+        Tap("Forgotten your details?");
+        Assert.Equal("launcher: https://www.members-portal.example/forgotten-details", DeviceServices.Opened.Last());
+        Assert.Equal("PrivacyPolicyPage", Page(Tap("Privacy policy")));
+        Tap("Back");
+        Assert.Equal("MemberCountryPage", Page(Tap("Back")));
         Tap("Continue");
         Assert.Contains("Button: Sign in (disabled)", Type(1, "jsmith"));       // password still empty
 
@@ -166,16 +180,26 @@ public class OnboardingTests : IAsyncLifetime
     public void Each_first_run_hint_shows_only_once()
     {
         SignIn();
-        Tap("Skip");
-        Tap("Button: Show me");
-        Tap("Button: Next");
-        Tap("Button: Next");
-        Tap("Got it");
+        SkipPastTheHints();
 
         app.OnUi(() => Shell.Current.GoToAsync("GetStartedPage"));
         var again = Tap("Skip");
         Assert.Equal("HomePage", Page(again));
         Assert.DoesNotContain("== popup", again);
+    }
+
+    [Fact]
+    public void A_returning_member_sent_to_login_by_the_splash_page_has_no_back()
+    {
+        Start();                                         // the first start stores the content
+        Preferences.Set("loginflag", "jsmith");
+        var login = Start();
+        Assert.Equal("MemberLoginPage", Page(login));
+        Assert.Contains("Forgotten your details?", login);
+        Assert.DoesNotContain("Back", login);
+        Type(1, "jsmith");
+        Type(2, "Renvirel#2024");
+        Assert.Equal("GetStartedPage", Page(Tap("Button: Sign in")));
     }
 
     [Fact]
@@ -228,9 +252,9 @@ public class OnboardingTests : IAsyncLifetime
     public async Task Sign_out_ends_the_session_and_the_next_start_opens_the_landing_page()
     {
         SignIn();
-        await app.OnUi(() => Service<CustomSignOutVM>().SignOutAsync());
-        var after = app.Screen();
-        Assert.Equal("LandingPage", Page(after));
+        SkipPastTheHints();
+        app.OnUi(() => Shell.Current.GoToAsync("SettingsPage"));
+        Assert.Equal("LandingPage", Page(Tap("Sign out")));
 
         Assert.Empty(await Service<ICommonRepo>().GetAllDataAsync<LoginRoot>());
         Assert.Null(Secure("LoginSessionGuid"));
