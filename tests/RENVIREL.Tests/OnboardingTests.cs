@@ -36,7 +36,7 @@ public class OnboardingTests : IAsyncLifetime
         return app.Screen();
     }
 
-    /// <summary>Taps the numbered item whose line (or the line under it) shows <paramref name="text"/>.</summary>
+    /// <summary>Taps the first line showing <paramref name="text"/>, or the numbered item it sits in.</summary>
     string Tap(string text)
     {
         var lines = app.Screen().Split('\n');
@@ -60,14 +60,15 @@ public class OnboardingTests : IAsyncLifetime
 
     static string Secure(string key) => SecureStorage.Default.GetAsync(key).GetAwaiter().GetResult();
 
-    string SignIn(string password = "Renvirel#2024")
+    /// <summary>A first start, then the member signs in from the landing page.</summary>
+    string SignIn()
     {
         Start();
         Tap("Member sign in");
         Tap("United Kingdom");
         Tap("Continue");
         Type(1, "jsmith");
-        Type(2, password);
+        Type(2, "Renvirel#2024");
         return Tap("Button: Sign in");
     }
 
@@ -91,12 +92,7 @@ public class OnboardingTests : IAsyncLifetime
         Assert.Equal("ShowWebsitePage", Page(join));
         Assert.Contains("WebView: https://www.members-portal.example/join", join);
         Assert.Equal("LandingPage", Page(Tap("Back")));
-
-        Assert.Equal("PrivacyPolicyPage", Page(Tap("Privacy policy")));
-        Assert.Equal("LandingPage", Page(Tap("Back")));
-        Assert.Equal("TermsAndConditionsPage", Page(Tap("Terms and conditions")));
-        Assert.Equal("LandingPage", Page(Tap("Back")));
-        Assert.Equal("MemberCountryPage", Page(Tap("Member sign in")));
+        Assert.Equal("MemberCountryPage", Page(Tap("Member sign in")));   // privacy and terms: see below
     }
 
     [Fact]
@@ -223,17 +219,14 @@ public class OnboardingTests : IAsyncLifetime
             app.Settle();
             Assert.True(args.Cancel);
             Assert.Equal("launcher: https://www.renvirel.example/membership", DeviceServices.Opened.Last());
-            Tap("Back");
+            Assert.Equal("LandingPage", Page(Tap("Back")));
         }
     }
 
     [Fact]
     public void Web_pages_show_their_address_and_their_back_returns()
     {
-        Start();
-        Assert.Contains("WebView: https://www.members-portal.example/join", Tap("Join RENVIREL"));
-        Assert.Equal("LandingPage", Page(Tap("Back")));
-
+        Start();                                          // ShowWebsitePage: see the landing page's test
         Tap("Member sign in");
         Tap("United Kingdom");
         Tap("Continue");
