@@ -96,6 +96,20 @@ public class OnboardingTests : IAsyncLifetime
     }
 
     [Fact]
+    public void A_failed_content_check_is_tried_again_instead_of_leaving_the_splash_page_stuck()
+    {
+        Directory.CreateDirectory(dataDir);
+        using (var db = new SQLiteConnection(Path.Combine(dataDir, "RENVIREL.db3")))
+            db.Execute("CREATE VIEW Regions AS SELECT 1 AS x");          // the content's Regions table can't be made
+        Assert.Equal("SplashPage", Page(Start()));
+
+        using (var db = new SQLiteConnection(Path.Combine(dataDir, "RENVIREL.db3")))
+            db.Execute("DROP VIEW Regions");
+        Thread.Sleep(6000);
+        Assert.Equal("LandingPage", Page(app.Screen()));
+    }
+
+    [Fact]
     public void Choosing_a_country_stores_it_and_only_then_enables_continue()
     {
         Start();
