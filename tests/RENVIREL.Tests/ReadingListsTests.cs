@@ -1,0 +1,216 @@
+// The issue-5 reading jobs 1-7 (home tabs, Featured, Popular, My News, type, topic and journal
+// listings), each run in the phone host as a signed-in member sees them, then the rules they rest on.
+using System.Text.RegularExpressions;
+using CommunityToolkit.Maui.Views;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Storage;
+using PhoneHost;
+using RENVIREL.DataModels;
+using RENVIREL.Interfaces;
+using RENVIREL.Views;
+using SQLite;
+using Xunit;
+
+namespace RENVIREL.Tests;
+
+public class ReadingListsTests : IAsyncLifetime
+{
+    readonly string dataDir = Path.Combine(Path.GetTempPath(), "renvirel-tests", Guid.NewGuid().ToString("N"));
+    HostSession session;
+
+    public Task InitializeAsync() => BackendFixture.EnsureStartedAsync();
+
+    public Task DisposeAsync()
+    {
+        SQLiteAsyncConnection.ResetPool();
+        try { Directory.Delete(dataDir, true); } catch (IOException) { }
+        return Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// A member who signed in earlier (content, session and region stored) starts the app: the
+    /// splash downloads the articles of the region and opens HomePage.
+    /// </summary>
+    async Task StartSignedInAsync(string region = "uk")
+    {
+        DeviceServices.Install(dataDir);
+        var services = MauiProgram.CreateMauiApp().Services;
+        await services.GetRequiredService<ICustomDataService>().InitializeDatabaseAsync();
+        var api = services.GetRequiredService<IApiService>();
+        Assert.True(await services.GetRequiredService<IContentDataService>().DatabaseValidation(await api.ContentApisAsync()));
+        var login = await api.LoginApiAsync("jsmith", "Renvirel#2024");
+        await services.GetRequiredService<ICommonRepo>().InsertDataAsync(login);
+        await SecureStorage.SetAsync("LoginSessionGuid", login.SessionGuid);
+        await SecureStorage.SetAsync("RegionId", region);
+        Preferences.Set("loginflag", "jsmith");
+        Preferences.Set("IsLoggedIn", true);
+        session = HostSession.Start(dataDir);
+        if (session.Alerts.Count > 0)
+            session.Command("answer cancel"); // the store's newer version
+        Assert.IsType<HomePage>(session.CurrentPage);
+    }
+
+    ICommonRepo Repo => session.MauiApp.Services.GetRequiredService<ICommonRepo>();
+
+    /// <summary>Taps the numbered thing on the line with the text, or the nearest numbered line above it.</summary>
+    string Tap(string text, int occurrence = 0)
+    {
+        var lines = session.Screen().Split('\n');
+        var at = lines.Select((l, i) => (l, i)).Where(x => x.l.Contains(text)).ElementAt(occurrence).i;
+        for (var i = at; i >= 0; i--)
+        {
+            var m = Regex.Match(lines[i], @"\[(\d+)\]");
+            if (m.Success)
+                return session.Command($"tap {m.Groups[1].Value}");
+        }
+        throw new InvalidOperationException(text);
+    }
+
+    /// <summary>Taps the "+"/"✓" mark that follows the title of a My News choice.</summary>
+    string Toggle(string title)
+    {
+        var lines = session.Screen().Split('\n').ToList();
+        var mark = lines.Skip(lines.FindIndex(l => l.Trim() == title)).First(l => Regex.IsMatch(l, @"\[\d+\] [+✓]"));
+        return session.Command($"tap {Regex.Match(mark, @"\[(\d+)\]").Groups[1].Value}");
+    }
+
+    void GoTo(string route, Dictionary<string, object> query = null)
+    {
+        session.OnUi(() => query == null ? session.Shell.GoToAsync(route) : session.Shell.GoToAsync(route, query));
+        session.Settle();
+    }
+
+    /// <summary>The titles of the cards in the list on screen, in order.</summary>
+    static List<string> Titles(string screen, IEnumerable<string> known) =>
+        screen.Split('\n').Select(l => l.Trim()).Where(known.Contains).ToList();
+
+    async Task<List<string>> ArticleTitles(Func<Articles, bool> where) =>
+        (await Repo.GetAllDataAsync<Articles>()).Where(where).Select(a => a.Title).ToList();
+
+    [Fact]
+    public async Task Home_tabs_move_the_carousel_to_Featured_My_news_and_Popular()
+    {
+        await StartSignedInAsync();
+        var home = (HomePage)session.CurrentPage;
+        Assert.Equal(0, session.OnUi(() => home.HomePageViewModel.CarouselPosition));
+
+        Assert.Contains("Make the news yours", Tap("Button: My news"));
+        Assert.Equal(1, session.OnUi(() => home.HomePageViewModel.CarouselPosition));
+        Tap("Button: Popular");
+        Assert.Equal(2, session.OnUi(() => home.HomePageViewModel.CarouselPosition));
+        Assert.Contains("Carousel: item 1 of 3", Tap("Button: Featured"));
+    }
+
+    [Fact]
+    public async Task Featured_lists_each_types_lead_article_and_opens_it()
+    {
+        await StartSignedInAsync();
+        var all = await Repo.GetAllDataAsync<Articles>();
+        var expected = all.Where(a => a.SortOrder == 1).OrderBy(a => a.ArticleType).Select(a => a.Title).ToList();
+        Assert.True(expected.Count > 1);
+        Assert.Equal(expected, Titles(session.Screen(), all.Select(a => a.Title)));
+
+        var detail = Tap(expected[1]);
+        Assert.IsType<ArticleDetailPage>(session.CurrentPage);
+        Assert.Contains($"item 2 of {expected.Count}", detail);
+    }
+
+    [Fact]
+    public async Task Popular_lists_articles_by_page_views_most_first_and_opens_one()
+    {
+        await StartSignedInAsync();
+        var all = await Repo.GetAllDataAsync<Articles>();
+        var views = (await Repo.GetAllDataAsync<Popular>()).ToDictionary(p => p.Id, p => p.PageViews);
+        var expected = all.Where(a => views.ContainsKey(a.Id)).OrderByDescending(a => views[a.Id]).Select(a => a.Title).ToList();
+
+        var screen = Tap("Button: Popular");
+        Assert.Equal(expected, Titles(screen, all.Select(a => a.Title)));
+        Assert.Contains(expected[0], Tap(expected[0]));
+        Assert.IsType<ArticleDetailPage>(session.CurrentPage);
+    }
+
+    [Fact]
+    public async Task My_news_steps_store_the_choices_and_show_their_articles()
+    {
+        await StartSignedInAsync();
+        Tap("Button: My news");
+        Assert.Contains("Your interests", Tap("Choose my news"));
+        Toggle("General practice");
+        Assert.Contains("Your topics", Tap("Button: Continue"));
+        Toggle("Prescribing");
+        var feed = Tap("Button: Continue");
+
+        Assert.Equal(new[] { "i-gp" }, (await Repo.GetAllDataAsync<NewsInterests>()).Where(n => n.IsSelected).Select(n => n.Id));
+        Assert.Equal(new[] { "t-prescribing" }, (await Repo.GetAllDataAsync<NewsTopicsItems>()).Where(n => n.IsSelected).Select(n => n.Id));
+        var related = (await Repo.GetAllDataAsync<InterestsArticleRelations>()).Where(r => r.ObjectId == "i-gp").Select(r => r.ArticleId)
+            .Union((await Repo.GetAllDataAsync<TopicsArticleRelations>()).Where(r => r.ObjectId == "t-prescribing").Select(r => r.ArticleId)).ToHashSet();
+        var all = await Repo.GetAllDataAsync<Articles>();
+        var expected = all.Where(a => related.Contains(a.Id)).OrderByDescending(a => a.Date).Select(a => a.Title).ToList();
+        Assert.Equal(expected, Titles(feed, all.Select(a => a.Title)));
+
+        Tap(expected[0]);
+        Assert.IsType<ArticleDetailPage>(session.CurrentPage);
+    }
+
+    [Fact]
+    public async Task Articles_of_a_type_list_that_type_and_open_sort_and_filter()
+    {
+        await StartSignedInAsync();
+        GoTo("ArticlesLandingPage?articleTypeName=Case Study");
+        var all = await Repo.GetAllDataAsync<Articles>();
+        var expected = all.Where(a => a.ArticleTypeName == "Case Study").OrderByDescending(a => a.Date).Select(a => a.Title).ToList();
+        var screen = session.Screen();
+        Assert.Equal(expected, Titles(screen, all.Select(a => a.Title)));
+        Assert.Contains("casestudy.png", screen);
+
+        Tap("Button: Filter");
+        Assert.Equal("Case Study", session.OnUi(() => Popup.OpenPopups.OfType<Views.SortFilter.SortFilterPage>().Single().ArticleTypeName));
+        session.OnUi(() => { Popup.OpenPopups.Single().Close(); return 0; });
+
+        Tap(expected[1]);
+        Assert.IsType<ArticleDetailPage>(session.CurrentPage);
+    }
+
+    [Fact]
+    public async Task Articles_of_a_topic_list_those_related_to_it_and_open_one()
+    {
+        await StartSignedInAsync();
+        GoTo("TopicsArticlesLandingPage", new() { ["topicsItems"] = "Consent" });
+        var ids = (await Repo.GetAllDataAsync<TopicsArticleRelations>()).Where(r => r.ObjectId == "t-consent").Select(r => r.ArticleId).ToHashSet();
+        var all = await Repo.GetAllDataAsync<Articles>();
+        var expected = all.Where(a => ids.Contains(a.Id)).OrderByDescending(a => a.Date).Select(a => a.Title).ToList();
+        var screen = session.Screen();
+        Assert.Contains("Consent", screen);
+        Assert.True(expected.Count > 1);
+        Assert.Equal(expected, Titles(screen, all.Select(a => a.Title)));
+
+        Tap(expected[0]);
+        Assert.IsType<ArticleDetailPage>(session.CurrentPage);
+    }
+
+    [Fact]
+    public async Task Journals_open_an_authored_issue_or_an_issue_page_of_its_own_articles()
+    {
+        await StartSignedInAsync();
+        // An issue without an author, and its own articles (ParentId = the issue's Id).
+        await Repo.InsertDataAsync(new Articles { Id = "j-3", ParentId = "journals", Title = "Journal: spring issue", ArticleTypeName = "Journals", Date = new DateTime(2025, 3, 1) });
+        await Repo.InsertDataAsync(new Articles { Id = "j-3-1", ParentId = "j-3", Title = "Spring: chaperones", ArticleTypeName = "Journals", Date = new DateTime(2025, 3, 2) });
+        await Repo.InsertDataAsync(new Articles { Id = "j-3-2", ParentId = "j-3", Title = "Spring: a year of complaints", ArticleTypeName = "Journals", Date = new DateTime(2025, 3, 1) });
+
+        GoTo("JournalMainLandingPage");
+        var screen = session.Screen();
+        Assert.Equal(new[] { "Journal: spring issue", "Journal: winter issue", "Journal: autumn issue" },
+            Titles(screen, await ArticleTitles(a => true)));
+
+        Tap("Journal: winter issue");
+        Assert.IsType<JournalDetailPage>(session.CurrentPage);
+        session.Command("back");
+
+        var issue = Tap("Journal: spring issue");
+        Assert.IsType<JournalSecLandingPage>(session.CurrentPage);
+        Assert.Equal(new[] { "Journal: spring issue", "Spring: chaperones", "Spring: a year of complaints" },
+            Titles(issue, await ArticleTitles(a => true)));
+        Tap("Spring: a year of complaints");
+        Assert.IsType<JournalDetailPage>(session.CurrentPage);
+    }
+}
