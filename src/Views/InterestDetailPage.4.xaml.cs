@@ -129,6 +129,18 @@ public partial class InterestDetailPage : ContentPage
         dateLabel.SetBinding(Label.TextProperty, "FormattedPublishedDate");
         stack.Children.Add(dateLabel);
 
+        var authorLabel = new Label
+        {
+            Margin = new Thickness(15, 0, 0, 0),
+            FontFamily = "FreightText-Pro-Book",
+            FontSize = 14,
+            TextColor = Colors.Black,
+            VerticalOptions = LayoutOptions.Start
+        };
+        authorLabel.SetBinding(VisualElement.IsVisibleProperty, "IsVisibleAuthorName");
+        authorLabel.SetBinding(Label.TextProperty, "AuthorName");
+        stack.Children.Add(authorLabel);
+
         var subtitleLabel = new Label
         {
             Margin = new Thickness(15),

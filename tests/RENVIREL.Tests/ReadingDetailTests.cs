@@ -156,6 +156,7 @@ public class ReadingDetailTests : IAsyncLifetime
         Assert.IsType<InterestDetailPage>(session.CurrentPage);
         Assert.Contains("item 2 of 2", screen);
         Assert.Contains("A missed referral", screen);
+        Assert.Contains("Dr Anna Clarke", screen);
 
         Assert.Contains("Remove from favourites", Tap("Add to favourites"));
         Assert.True(Favourite("c-1"));
