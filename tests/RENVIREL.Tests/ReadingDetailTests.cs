@@ -242,6 +242,11 @@ public class ReadingDetailTests : IAsyncLifetime
         Assert.False(Favourite("g-1"));
         Tap("Share this");
         Assert.Contains(DeviceServices.Opened, o => o.StartsWith("share:") && o.Contains("guide/g-1"));
+
+        SetUrl("g-2", "https://www.renvirel.example/advice/guides/g-2");
+        FollowLink("https://www.renvirel.example/advice/guides/g-2");
+        Assert.Contains("Responding to a complaint", session.Screen());
+        session.Command("back");
         Tap("A missed referral");
         Assert.IsType<InterestDetailPage>(session.CurrentPage);
     }
