@@ -276,4 +276,13 @@ public class MenuSettingsTests : IAsyncLifetime
         Tap("search.png");
         Assert.IsType<SearchPage>(app.CurrentPage);
     }
+
+    [Fact]
+    public void A_pushed_page_header_goes_back()
+    {
+        Tap("New guidance on remote consultations");
+        Assert.IsType<ArticleDetailPage>(app.CurrentPage);
+        Tap("Button: <");
+        Assert.IsType<HomePage>(app.CurrentPage);
+    }
 }
