@@ -138,16 +138,17 @@ public class MenuSettingsTests : IAsyncLifetime
         Assert.Equal("Record keeping", page.TopicsItems);
     }
 
-    [Theory]
-    [InlineData("Membership card", typeof(MembershipCardPage))]
-    [InlineData("Proof of membership", typeof(ProofOfMembershipPage))]
-    [InlineData("Get help and support", typeof(SupportMainLandingPage))]
-    [InlineData("Privacy policy", typeof(PrivacyPolicyPage))]
-    public void Membership_and_help_items_open_their_pages(string item, Type page)
+    [Fact]
+    public void Membership_and_help_items_open_their_pages()
     {
-        OpenMenu();
-        Tap(item);
-        Assert.IsType(page, app.CurrentPage);
+        foreach (var (item, page) in new[] { ("Membership card", typeof(MembershipCardPage)), ("Get help and support", typeof(SupportMainLandingPage)),
+            ("Privacy policy", typeof(PrivacyPolicyPage)), ("Proof of membership", typeof(ProofOfMembershipPage)) })
+        {
+            OpenMenu();
+            Tap(item);
+            Assert.IsType(page, app.CurrentPage);
+            app.Command("back");
+        }
     }
 
     [Fact]
