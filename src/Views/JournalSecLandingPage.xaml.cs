@@ -5,13 +5,13 @@ using RENVIREL.ViewModels;
 namespace RENVIREL.Views;
 
 /// <summary>One journal's own articles, reached from JournalMainLandingPage with ?id=&amp;name=.</summary>
-[QueryProperty(nameof(Id), "id")]
-[QueryProperty(nameof(Name), "name")]
+[QueryProperty(nameof(JournalId), "id")]
+[QueryProperty(nameof(JournalTitle), "name")]
 public partial class JournalSecLandingPage : ContentPage
 {
     private readonly ILogService _errorLog;
-    public string Id { get; set; }
-    public string Name { get; set; }
+    public string JournalId { get; set; }
+    public string JournalTitle { get; set; }
 
     public JournalSecLandingPage()
     {
@@ -26,7 +26,7 @@ public partial class JournalSecLandingPage : ContentPage
         base.OnAppearing();
         // Loaded once; returning from an article keeps the list.
         if (BindingContext is JournalSecLandingVM vm && vm.JournalName == null)
-            await vm.LoadJournalArticles(Id, Uri.UnescapeDataString(Name ?? string.Empty));
+            await vm.LoadJournalArticles(JournalId, JournalTitle);
     }
 
     private async void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
