@@ -2,6 +2,7 @@
 // listings), each run in the phone host as a signed-in member sees them, then the rules they rest on.
 using System.Text.RegularExpressions;
 using CommunityToolkit.Maui.Views;
+using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Storage;
 using PhoneHost;
@@ -44,10 +45,17 @@ public class ReadingListsTests : IAsyncLifetime
         await SecureStorage.SetAsync("RegionId", region);
         Preferences.Set("loginflag", "jsmith");
         Preferences.Set("IsLoggedIn", true);
+        Launch();
+        Assert.IsType<HomePage>(session.CurrentPage);
+    }
+
+    /// <summary>Starts the app in a new process, as far as one test process can: no recipients of the last app's messages.</summary>
+    void Launch()
+    {
+        WeakReferenceMessenger.Default.Reset();
         session = HostSession.Start(dataDir);
         if (session.Alerts.Count > 0)
             session.Command("answer cancel"); // the store's newer version
-        Assert.IsType<HomePage>(session.CurrentPage);
     }
 
     ICommonRepo Repo => session.MauiApp.Services.GetRequiredService<ICommonRepo>();
@@ -212,5 +220,56 @@ public class ReadingListsTests : IAsyncLifetime
             Titles(issue, await ArticleTitles(a => true)));
         Tap("Spring: a year of complaints");
         Assert.IsType<JournalDetailPage>(session.CurrentPage);
+    }
+
+    [Fact]
+    public async Task My_news_resumes_at_the_step_reached_and_keeps_only_items_left_chosen()
+    {
+        await StartSignedInAsync();
+        Tap("Button: My news");
+        Tap("Choose my news");
+        Toggle("General practice");
+        Toggle("General practice");
+        Toggle("Dentistry");
+        Assert.Contains("Your topics", Tap("Button: Continue"));
+
+        // The app is closed on the topics step and started again.
+        Launch();
+        Assert.Contains("Your topics", Tap("Button: My news"));
+        var feed = Tap("Button: Continue");
+
+        Assert.Equal(new[] { "i-dental" }, (await Repo.GetAllDataAsync<NewsInterests>()).Select(n => n.Id));
+        Assert.Empty(await Repo.GetAllDataAsync<NewsTopicsItems>());
+        var related = (await Repo.GetAllDataAsync<InterestsArticleRelations>()).Where(r => r.ObjectId == "i-dental").Select(r => r.ArticleId).ToHashSet();
+        var all = await Repo.GetAllDataAsync<Articles>();
+        Assert.Equal(all.Where(a => related.Contains(a.Id)).OrderByDescending(a => a.Date).Select(a => a.Title),
+            Titles(feed, all.Select(a => a.Title)));
+    }
+
+    [Fact]
+    public async Task A_sort_chosen_in_the_popup_orders_the_listing()
+    {
+        await StartSignedInAsync();
+        GoTo("ArticlesLandingPage?articleTypeName=News");
+        Tap("Button: Sort");
+        Tap("Alphabetical (Z-A)");
+        var listing = Tap("Button: Done");
+
+        var news = await ArticleTitles(a => a.ArticleTypeName == "News");
+        Assert.True(news.Count > 1);
+        Assert.Equal(news.OrderByDescending(t => t, StringComparer.CurrentCultureIgnoreCase), Titles(listing, news));
+    }
+
+    [Fact]
+    public async Task A_listing_with_no_articles_shows_the_empty_message()
+    {
+        await StartSignedInAsync("hk"); // no guide is published for Hong Kong
+        GoTo("ArticlesLandingPage?articleTypeName=Guide");
+        var screen = session.Screen();
+        Assert.Contains("There are no articles here yet.", screen);
+        Assert.Contains("CollectionView (0 items)", screen);
+
+        GoTo("ArticlesLandingPage?articleTypeName=News");
+        Assert.DoesNotContain("There are no articles here yet.", session.Screen());
     }
 }
