@@ -82,7 +82,7 @@ public class MenuSettingsTests : IAsyncLifetime
     /// <summary>Opens the menu's resource folder (its chevron opens and closes it) and taps the type.</summary>
     void OpenResource(string type)
     {
-        if (!OpenMenu().Contains(type)) Tap("\uf054");
+        if (!OpenMenu().Contains(type)) Tap("] >");
         Tap(type);
     }
 
