@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Input;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
-using RENVIREL.Models.Common;
 using RENVIREL.Views.SortFilter;
 using System.Collections.ObjectModel;
 
@@ -51,7 +50,7 @@ namespace RENVIREL.ViewModels
             try
             {
                 var texts = (await _commonRepo.GetAllDataAsync<Dictionaries>()).ToDictionary(d => d.Key, d => d.Value);
-                Noarticlesfavouritedmessage = HybridTextKeys.Text(texts, "noarticlesmessage", HybridTextKeys.NoArticlesMessage);
+                Noarticlesfavouritedmessage = texts.GetValueOrDefault("noarticlesmessage");
                 var items = (await ArticleList.LoadAsync(_commonRepo, predicate)).OrderByDescending(i => i.PublishedDate).ToList();
                 if (_sortFilterName != null)
                     items = await ArticleList.ApplySortFilterAsync(_commonRepo, items, _sortFilterName);

@@ -5,7 +5,6 @@ using CommunityToolkit.Mvvm.Input;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
-using RENVIREL.Models.Common;
 using RENVIREL.Views.SortFilter;
 
 namespace RENVIREL.ViewModels
@@ -36,7 +35,7 @@ namespace RENVIREL.ViewModels
             try
             {
                 var texts = (await _commonRepo.GetAllDataAsync<Dictionaries>()).ToDictionary(d => d.Key, d => d.Value);
-                Noarticlesfavouritedmessage = HybridTextKeys.Text(texts, "noarticlesfavouritedmessage", HybridTextKeys.NoFavouritesMessage);
+                Noarticlesfavouritedmessage = texts.GetValueOrDefault("noarticlesfavouritedmessage");
                 var favourites = (await _commonRepo.GetListOfData<FavArticles>(f => f.IsFavArt)).Select(f => f.Id).ToHashSet();
                 var cards = await ArticleList.LoadAsync(_commonRepo, a => favourites.Contains(a.Id));
                 ArticleAuthorListData = new ObservableCollection<ArticleAuthor>(await ArticleList.ApplySortFilterAsync(_commonRepo, cards, ArticleTypeName));

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
-using RENVIREL.Models.Common;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 
@@ -47,9 +46,9 @@ namespace RENVIREL.ViewModels
             try
             {
                 var texts = (await _contentRepo.GetAllDataAsync<Dictionaries>()).ToDictionary(d => d.Key, d => d.Value);
-                NewsTopicsHeader = HybridTextKeys.Text(texts, "newstopicsheader", HybridTextKeys.NewsTopicsHeader);
-                NewsTopicsDescription = HybridTextKeys.Text(texts, "newstopicsdescription", HybridTextKeys.NewsTopicsDescription);
-                NewsTopicsContinue = HybridTextKeys.Text(texts, "newstopicscontinue", HybridTextKeys.NewsContinue);
+                NewsTopicsHeader = texts.GetValueOrDefault("newstopicsheader");
+                NewsTopicsDescription = texts.GetValueOrDefault("newstopicsdescription");
+                NewsTopicsContinue = texts.GetValueOrDefault("newstopicscontinue");
                 ManageTopics = await NewsChoices.LoadAsync<Topics, NewsTopicsItems>(_contentRepo);
             }
             catch (Exception ex)

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
-using RENVIREL.Models.Common;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 
@@ -47,9 +46,9 @@ namespace RENVIREL.ViewModels
             try
             {
                 var texts = (await _contentRepo.GetAllDataAsync<Dictionaries>()).ToDictionary(d => d.Key, d => d.Value);
-                NewsInterestsHeader = HybridTextKeys.Text(texts, "newsinterestsheader", HybridTextKeys.NewsInterestsHeader);
-                NewsInterestsDescription = HybridTextKeys.Text(texts, "newsinterestsdescription", HybridTextKeys.NewsInterestsDescription);
-                NewsInterestsContinue = HybridTextKeys.Text(texts, "newsinterestscontinue", HybridTextKeys.NewsContinue);
+                NewsInterestsHeader = texts.GetValueOrDefault("newsinterestsheader");
+                NewsInterestsDescription = texts.GetValueOrDefault("newsinterestsdescription");
+                NewsInterestsContinue = texts.GetValueOrDefault("newsinterestscontinue");
                 ManageInterests = await NewsChoices.LoadAsync<Interests, NewsInterests>(_contentRepo);
             }
             catch (Exception ex)

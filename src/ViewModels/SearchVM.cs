@@ -5,7 +5,6 @@ using CommunityToolkit.Mvvm.Input;
 using RENVIREL.DataModels;
 using RENVIREL.Interfaces;
 using RENVIREL.Models;
-using RENVIREL.Models.Common;
 
 namespace RENVIREL.ViewModels
 {
@@ -46,10 +45,10 @@ namespace RENVIREL.ViewModels
             try
             {
                 var texts = (await _commonRepo.GetAllDataAsync<Dictionaries>()).ToDictionary(d => d.Key, d => d.Value);
-                TopicsMenuItems = HybridTextKeys.Text(texts, "filtertopicsheadertext", HybridTextKeys.Topics);
-                Searchsupporttitle = HybridTextKeys.Text(texts, "searchsupporttitle", HybridTextKeys.SearchSupportTitle);
-                Searchsupporttext = HybridTextKeys.Text(texts, "searchsupporttext", HybridTextKeys.SearchSupportText);
-                _viewall = HybridTextKeys.Text(texts, "viewall", HybridTextKeys.ViewAll);
+                TopicsMenuItems = texts.GetValueOrDefault("filtertopicsheadertext");
+                Searchsupporttitle = texts.GetValueOrDefault("searchsupporttitle");
+                Searchsupporttext = texts.GetValueOrDefault("searchsupporttext");
+                _viewall = texts.GetValueOrDefault("viewall");
                 TopicsDetails = new ObservableCollection<Topics>((await _commonRepo.GetAllDataAsync<Topics>()).OrderBy(t => t.Order));
                 _articles = await ArticleList.LoadAsync(_commonRepo, _ => true);
             }

@@ -48,6 +48,7 @@ public static class BackendServer
         {
             if (RegionArticles(region) is not { } articles) return Error(400, "REGION", $"Unknown region '{region}'.");
             var content = Load("content.json");
+            var paths = Load("articles.json")["Paths"]!;
             var types = Load("articles.json")["Types"]!.AsArray().Select(t => (string)t!).ToList();
             var ids = articles.Select(a => (string)a["Id"]!).ToHashSet();
             string Titles(JsonObject a, string list, string table) => string.Join(", ", Ids(a, list)
@@ -65,11 +66,11 @@ public static class BackendServer
                     var video = (string?)a["Video"];
                     return (JsonNode)new JsonObject
                     {
-                        ["Id"] = a["Id"]!.DeepClone(), ["ParentId"] = slug, ["Title"] = a["Title"]!.DeepClone(),
+                        ["Id"] = a["Id"]!.DeepClone(), ["ParentId"] = (string?)a["Parent"] ?? slug, ["Title"] = a["Title"]!.DeepClone(),
                         ["Metadescription"] = a["Summary"]?.DeepClone() ?? "",
                         ["Metakeywords"] = string.Join(", ", new[] { Titles(a, "Topics", "Topics"), Titles(a, "Interests", "Interests") }.Where(s => s != "")),
                         ["Updated"] = (a["Updated"] ?? a["Date"])!.DeepClone(), ["Body"] = a["Body"]!.DeepClone(), ["Date"] = a["Date"]!.DeepClone(),
-                        ["Url"] = $"https://www.renvirel.example/{slug}/{a["Id"]}",
+                        ["Url"] = $"https://www.renvirel.example/{(string?)paths[type] ?? slug}/{a["Id"]}",
                         ["Video"] = string.IsNullOrEmpty(video) ? "" : $"{req.Scheme}://{req.Host}{video}",
                         ["AudioFile"] = (string?)a["AudioFile"] ?? "", ["Image"] = (string?)a["Image"] ?? "",
                         ["SortOrder"] = (int?)a["SortOrder"] ?? 0, ["ArticleType"] = types.IndexOf(type) + 1, ["ArticleTypeName"] = type,

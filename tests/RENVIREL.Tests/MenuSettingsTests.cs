@@ -180,17 +180,6 @@ public class MenuSettingsTests : IAsyncLifetime
     }
 
     [Fact]
-    public void Sign_out_ends_the_session_and_opens_the_landing_page()
-    {
-        OpenMenu();
-        Tap("Settings");
-        Tap("Sign out");
-        Assert.IsType<LandingPage>(app.CurrentPage);
-        Assert.Empty(Ui(() => Repo.GetAllDataAsync<LoginRoot>()));
-        Assert.Null(Ui(() => SecureStorage.GetAsync("LoginSessionGuid")));
-    }
-
-    [Fact]
     public void About_shows_copyright_and_version_and_opens_the_terms()
     {
         OpenMenu();

@@ -145,7 +145,7 @@ public class ReadingDetailTests : IAsyncLifetime
     {
         Tap("A guide to record keeping");
         Tap("Share this");
-        Assert.Contains(DeviceServices.Opened, o => o.StartsWith("share:") && o.Contains("https://www.renvirel.example/guide/g-1"));
+        Assert.Contains(DeviceServices.Opened, o => o.StartsWith("share:") && o.Contains("https://www.renvirel.example/advice/guides/g-1"));
     }
 
     [Fact]
@@ -241,7 +241,7 @@ public class ReadingDetailTests : IAsyncLifetime
         Assert.Contains("Add to favourites", Tap("Remove from favourites"));
         Assert.False(Favourite("g-1"));
         Tap("Share this");
-        Assert.Contains(DeviceServices.Opened, o => o.StartsWith("share:") && o.Contains("guide/g-1"));
+        Assert.Contains(DeviceServices.Opened, o => o.StartsWith("share:") && o.Contains("advice/guides/g-1"));
 
         SetUrl("g-2", "https://www.renvirel.example/advice/guides/g-2");
         FollowLink("https://www.renvirel.example/advice/guides/g-2");

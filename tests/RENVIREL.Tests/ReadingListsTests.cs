@@ -200,25 +200,21 @@ public class ReadingListsTests : IAsyncLifetime
     public async Task Journals_open_an_authored_issue_or_an_issue_page_of_its_own_articles()
     {
         await StartSignedInAsync();
-        // An issue without an author, and its own articles (ParentId = the issue's Id).
-        await Repo.InsertDataAsync(new Articles { Id = "j-3", ParentId = "journals", Title = "Journal: spring issue", ArticleTypeName = "Journals", Date = new DateTime(2025, 3, 1) });
-        await Repo.InsertDataAsync(new Articles { Id = "j-3-1", ParentId = "j-3", Title = "Spring: chaperones", ArticleTypeName = "Journals", Date = new DateTime(2025, 3, 2) });
-        await Repo.InsertDataAsync(new Articles { Id = "j-3-2", ParentId = "j-3", Title = "Spring: a year of complaints", ArticleTypeName = "Journals", Date = new DateTime(2025, 3, 1) });
-
         GoTo("JournalMainLandingPage");
         var screen = session.Screen();
-        Assert.Equal(new[] { "Journal: spring issue", "Journal: winter issue", "Journal: autumn issue" },
+        Assert.Equal(new[] { "Journal: winter issue", "Journal: autumn issue", "Journal: spring issue" },
             Titles(screen, await ArticleTitles(a => true)));
 
         Tap("Journal: winter issue");
         Assert.IsType<JournalDetailPage>(session.CurrentPage);
         session.Command("back");
 
+        // The spring issue has no author: it opens the page of its own articles (ParentId = its Id).
         var issue = Tap("Journal: spring issue");
         Assert.IsType<JournalSecLandingPage>(session.CurrentPage);
-        Assert.Equal(new[] { "Journal: spring issue", "Spring: chaperones", "Spring: a year of complaints" },
+        Assert.Equal(new[] { "Journal: spring issue", "Chaperones: what to record", "Working abroad for a season" },
             Titles(issue, await ArticleTitles(a => true)));
-        Tap("Spring: a year of complaints");
+        Tap("Working abroad for a season");
         Assert.IsType<JournalDetailPage>(session.CurrentPage);
     }
 
