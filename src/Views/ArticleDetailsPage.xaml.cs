@@ -57,7 +57,7 @@ public partial class JournalDetailPage : ContentPage
 					new DataTrigger(typeof(BoxView))
 					{
 						Binding = new Binding("ArticleTypeName"),
-						Value = "Journal",
+						Value = "Journals",
 						Setters =
 						{
 							new Setter { Property = BoxView.ColorProperty, Value = Application.Current.Resources["RENVIRELGreen"] }
@@ -138,7 +138,7 @@ public partial class JournalDetailPage : ContentPage
 					new DataTrigger(typeof(BoxView))
 					{
 						Binding = new Binding("ArticleTypeName"),
-						Value = "Journal",
+						Value = "Journals",
 						Setters =
 						{
 							new Setter { Property = BoxView.ColorProperty, Value = Application.Current.Resources["RENVIRELGreen"] }

@@ -141,7 +141,7 @@ public partial class EditFavouritesDetailPage : ContentPage
 		marker.Triggers.Add(CreateArticleTypeTrigger("News", "RENVIRELBlue"));
 		marker.Triggers.Add(CreateArticleTypeTrigger("Case Study", "RENVIRELOrange"));
 		marker.Triggers.Add(CreateArticleTypeTrigger("Guide", "RENVIRELPink"));
-		marker.Triggers.Add(CreateArticleTypeTrigger("Journal", "RENVIRELGreen"));
+		marker.Triggers.Add(CreateArticleTypeTrigger("Journals", "RENVIRELGreen"));
 		marker.Triggers.Add(CreateArticleTypeTrigger("Video", "RENVIRELLightGreen"));
 		marker.Triggers.Add(CreateArticleTypeTrigger("FAQ", "RENVIRELPurple"));
 	}

@@ -130,7 +130,7 @@ namespace RENVIREL.Views
             AddColorTrigger(boxView, "News", "RENVIRELBlue");
             AddColorTrigger(boxView, "Case Study", "RENVIRELOrange");
             AddColorTrigger(boxView, "Guide", "RENVIRELPink");
-            AddColorTrigger(boxView, "Journal", "RENVIRELGreen");
+            AddColorTrigger(boxView, "Journals", "RENVIRELGreen");
             AddColorTrigger(boxView, "Video", "RENVIRELLightGreen");
             AddColorTrigger(boxView, "FAQ", "RENVIRELPurple");
         }
