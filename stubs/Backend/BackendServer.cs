@@ -23,7 +23,12 @@ public static class BackendServer
         builder.Logging.ClearProviders();
         builder.WebHost.UseUrls(url);
         var app = builder.Build();
-        var sessions = new ConcurrentDictionary<string, string>(); // session GUID -> member user name
+        // Session GUID -> member user name. Issued sessions are kept in a file too, so that they
+        // outlive a restart of this stand-in as a real backend's sessions do.
+        var sessionFile = Path.Combine(Path.GetTempPath(), "renvirel-backend-sessions.txt");
+        var sessions = new ConcurrentDictionary<string, string>(File.Exists(sessionFile)
+            ? File.ReadAllLines(sessionFile).Select(l => l.Split(' ')).Where(p => p.Length == 2).Select(p => KeyValuePair.Create(p[0], p[1]))
+            : []);
 
         JsonObject Load(string file) => (JsonObject)ResolveDates(JsonNode.Parse(File.ReadAllText(Path.Combine(dataDir, file)), IgnoreCase)!);
 
@@ -132,6 +137,7 @@ public static class BackendServer
 
             var session = Guid.NewGuid().ToString();
             sessions[session] = (string)member["UserName"]!;
+            lock (sessions) File.AppendAllText(sessionFile, $"{session} {sessions[session]}\n");
             var current = CurrentProduct(member);
             return Json(new JsonObject
             {
