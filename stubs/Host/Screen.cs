@@ -133,6 +133,9 @@ public sealed partial class HostSession
                 return;
             case WebView w:
                 Line(depth, $"{tap}WebView: {(w.Source is UrlWebViewSource u ? u.Url : w.Source is HtmlWebViewSource h ? HtmlText(h.Html) : "")}");
+                if (w.Source is HtmlWebViewSource page)                 // the page's links, each tappable
+                    foreach (Match m in Regex.Matches(page.Html ?? "", "<a\\s[^>]*href=\"([^\"]+)\"[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                        Line(depth + 1, $"{N(w, m.Groups[1].Value)}link: {HtmlText(m.Groups[2].Value)} ({m.Groups[1].Value})");
                 return;
             case Maui.PDFView.PdfView pdf:
                 Line(depth, $"{tap}PdfView: {pdf.Uri}");
@@ -244,6 +247,11 @@ public sealed partial class HostSession
             case Button b: b.SendClicked(); break;
             case ImageButton ib: ib.SendClicked(); break;
             case Entry en: en.SendCompleted(); break;
+            case WebView w when t.Item is string url:                   // a link in the page: the WebView asks the app first
+                var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, w.Source, url);
+                ((IWebViewController)w).SendNavigating(args);
+                if (!args.Cancel) w.Source = new UrlWebViewSource { Url = url };
+                break;
             case SwipeItem si: ((Microsoft.Maui.ISwipeItem)si).OnInvoked(); break;
             case View v when Tappable(v):
                 foreach (var g in v.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) SendTapped.Invoke(g, new object[] { v, null });
