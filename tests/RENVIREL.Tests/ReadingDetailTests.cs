@@ -18,19 +18,7 @@ public class ReadingDetailTests : IAsyncLifetime
     public async Task InitializeAsync()
     {
         await BackendFixture.EnsureStartedAsync();
-        var first = HostSession.Start(dataDir);
-        SecureStorage.SetAsync("RegionId", "uk").Wait();   // as choosing the country does
-        first.OnUi(() => Shell.Current.GoToAsync("MemberLoginPage"));
-        first.Settle();
-        first.OnUi(() =>
-        {
-            var vm = (MemberLoginVM)first.CurrentPage.BindingContext;
-            vm.Username = "jsmith";
-            vm.Password = "Renvirel#2024";
-            vm.GoToNextPage.Execute(null);
-            return 0;
-        });
-        first.Settle();
+        SignIn.OnTheLoginPage(dataDir);
         session = HostSession.Start(dataDir);                 // signed in: articles stored, home page
         session.Command("answer cancel");                     // the store's update alert
     }

@@ -42,20 +42,7 @@ public class SearchSortFavouritesTests : IAsyncLifetime
     static string SignIn()
     {
         var dir = Path.Combine(Path.GetTempPath(), "renvirel-tests", "search-signed-in-" + Guid.NewGuid().ToString("N"));
-        var s = HostSession.Start(dir);
-        SecureStorage.SetAsync("RegionId", "uk").Wait();
-        s.OnUi(() => Shell.Current.GoToAsync("MemberLoginPage"));
-        s.Settle();
-        s.OnUi(() =>
-        {
-            var vm = (MemberLoginVM)s.CurrentPage.BindingContext;
-            vm.Username = "jsmith";
-            vm.Password = "Renvirel#2024";
-            vm.GoToNextPage.Execute(null);
-            return 0;
-        });
-        s.Settle();
-        Assert.IsType<GetStartedPage>(s.CurrentPage);
+        Tests.SignIn.OnTheLoginPage(dir);
         SQLite.SQLiteAsyncConnection.ResetPool();
         return dir;
     }

@@ -58,7 +58,7 @@ public class StartupTests : IAsyncLifetime
     [Fact]
     public void Start_with_a_stored_session_downloads_articles_and_opens_home()
     {
-        SignInThroughTheLoginPage();
+        SignIn.OnTheLoginPage(dataDir);
 
         var session = HostSession.Start(dataDir);
         Assert.IsType<HomePage>(session.CurrentPage);
@@ -79,24 +79,5 @@ public class StartupTests : IAsyncLifetime
         Assert.IsType<MemberLoginPage>(session.CurrentPage);
         var repo = Service<ICommonRepo>();
         Assert.NotEmpty(session.OnUi(() => repo.GetAllDataAsync<Articles>()).GetAwaiter().GetResult());
-    }
-
-    /// <summary>A first start, then the member signs in on the login page as a user would.</summary>
-    void SignInThroughTheLoginPage()
-    {
-        var session = HostSession.Start(dataDir);
-        SecureStorage.SetAsync("RegionId", "uk").Wait();   // as choosing the country does
-        session.OnUi(() => Shell.Current.GoToAsync("MemberLoginPage"));
-        session.Settle();
-        session.OnUi(() =>
-        {
-            var vm = (MemberLoginVM)session.CurrentPage.BindingContext;
-            vm.Username = "jsmith";
-            vm.Password = "Renvirel#2024";
-            vm.GoToNextPage.Execute(null);
-            return 0;
-        });
-        session.Settle();
-        Assert.IsType<GetStartedPage>(session.CurrentPage);
     }
 }
