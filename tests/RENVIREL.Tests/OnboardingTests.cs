@@ -64,6 +64,11 @@ public class OnboardingTests : IAsyncLifetime
     string SignIn()
     {
         Start();
+        return SignInFromTheLandingPage();
+    }
+
+    string SignInFromTheLandingPage()
+    {
         Tap("Member sign in");
         Tap("United Kingdom");
         Tap("Continue");
@@ -256,7 +261,7 @@ public class OnboardingTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Sign_out_ends_the_session_and_the_next_start_opens_the_landing_page()
+    public async Task Sign_out_ends_the_session_a_new_sign_in_goes_back_and_the_next_start_opens_the_landing_page()
     {
         SignIn();
         SkipPastTheHints();
@@ -269,6 +274,14 @@ public class OnboardingTests : IAsyncLifetime
         Assert.False(Preferences.Get("IsLoggedIn", false));
         Assert.NotNull(Secure("logoutflag"));
 
+        var before = Page(SignInFromTheLandingPage());                   // a new sign-in, then Back from Settings
+        app.OnUi(() => Shell.Current.GoToAsync("SettingsPage"));
+        HostSession.Loop.Errors.Clear();
+        Assert.Equal(before, Page(Tap("Back")));
+        Assert.Empty(HostSession.Loop.Errors);
+
+        app.OnUi(() => Shell.Current.GoToAsync("SettingsPage"));
+        Tap("Sign out");
         Assert.Equal("LandingPage", Page(Start()));
     }
 }

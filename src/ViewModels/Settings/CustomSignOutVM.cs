@@ -21,7 +21,7 @@ namespace RENVIREL.ViewModels.Settings
 
         /// <summary>
         /// Removes what login stored (LoginRoot rows, LoginSessionGuid, loginflag; IsLoggedIn false), sets
-        /// logoutflag and opens the landing page, where a signed-out member starts.
+        /// logoutflag and opens the landing page on the stack a first start builds (over the splash page).
         /// </summary>
         public async Task SignOutAsync()
         {
@@ -32,7 +32,7 @@ namespace RENVIREL.ViewModels.Settings
                 Preferences.Remove("loginflag");
                 Preferences.Set("IsLoggedIn", false);
                 await SecureStorage.Default.SetAsync("logoutflag", "true");
-                await Shell.Current.GoToAsync($"//{nameof(LandingPage)}");
+                await Shell.Current.GoToAsync($"//{nameof(SplashPage)}/{nameof(LandingPage)}");
             }
             catch (Exception ex)
             {
