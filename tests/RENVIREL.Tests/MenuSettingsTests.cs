@@ -23,19 +23,7 @@ public class MenuSettingsTests : IAsyncLifetime
     public async Task InitializeAsync()
     {
         await BackendFixture.EnsureStartedAsync();
-        DeviceServices.Install(dataDir);
-        var services = MauiProgram.CreateMauiApp().Services;
-        await Get<ICustomDataService>(services).InitializeDatabaseAsync();
-        var api = Get<IApiService>(services);
-        await Get<IContentDataService>(services).DatabaseValidation(await api.ContentApisAsync());
-        await SecureStorage.SetAsync("RegionId", "uk");              // as choosing the country does
-        // What the login page keeps after a sign-in.
-        var login = await api.LoginApiAsync("jsmith", "Renvirel#2024");
-        await Get<ICommonRepo>(services).InsertDataAsync(login);
-        await SecureStorage.SetAsync("LoginSessionGuid", login.SessionGuid);
-        Preferences.Set("loginflag", "jsmith");
-        Preferences.Set("IsLoggedIn", true);
-
+        await SignIn.KeptByTheLoginPageAsync(dataDir);
         app = HostSession.Start(dataDir);
         while (app.Alerts.Count > 0) app.Command("answer cancel");
         Assert.IsType<HomePage>(app.CurrentPage);
@@ -53,24 +41,7 @@ public class MenuSettingsTests : IAsyncLifetime
     ICommonRepo Repo => Get<ICommonRepo>(app.MauiApp.Services);
     T Ui<T>(Func<Task<T>> f) => app.OnUi(f).GetAwaiter().GetResult();
 
-    /// <summary>Taps the numbered thing showing the text: on its own line, or on a line inside it.</summary>
-    string Tap(string text)
-    {
-        var lines = app.Screen().Split('\n');
-        static int Indent(string l) => l.Length - l.TrimStart().Length;
-        for (int i = 0; i < lines.Length; i++)
-        {
-            if (!lines[i].Contains(text)) continue;
-            for (int j = i; j >= 0; j--)
-            {
-                if (j < i && Indent(lines[j]) >= Indent(lines[i])) continue;   // a sibling line
-                var m = Regex.Match(lines[j], @"^\s*\[(\d+)\]");
-                if (m.Success) return app.Command("tap " + m.Groups[1].Value);
-                if (j < i) break;                                               // its container is not tappable
-            }
-        }
-        throw new Xunit.Sdk.XunitException($"nothing shows '{text}':\n{string.Join('\n', lines)}");
-    }
+    string Tap(string text) => OnScreen.Tap(app, text);
 
     string OpenMenu()
     {

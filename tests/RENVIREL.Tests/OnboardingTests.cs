@@ -36,16 +36,7 @@ public class OnboardingTests : IAsyncLifetime
         return app.Screen();
     }
 
-    /// <summary>Taps the first line showing <paramref name="text"/>, or the numbered item it sits in.</summary>
-    string Tap(string text)
-    {
-        var lines = app.Screen().Split('\n');
-        var i = Array.FindIndex(lines, l => l.Contains(text));
-        Assert.True(i >= 0, $"'{text}' is not on the screen:\n{string.Join('\n', lines)}");
-        for (; i >= 0; i--)
-            if (Regex.Match(lines[i], @"\[(\d+)\]") is { Success: true } m) return app.Command($"tap {m.Groups[1].Value}");
-        throw new InvalidOperationException(text);
-    }
+    string Tap(string text) => OnScreen.Tap(app, text);
 
     /// <summary>Types into the n-th entry on the screen (1 = first).</summary>
     string Type(int entry, string text)

@@ -34,21 +34,7 @@ public class ReadingDetailTests : IAsyncLifetime
 
     T Run<T>(Func<Task<T>> f) => session.OnUi(f).GetAwaiter().GetResult();
 
-    /// <summary>Taps the numbered thing on the screen that shows the text (or holds the line that does).</summary>
-    string Tap(string text)
-    {
-        var lines = session.Screen().Split('\n');
-        int i = Array.FindIndex(lines, l => l.Contains(text));
-        Assert.True(i >= 0, $"'{text}' is not on the screen:\n{string.Join('\n', lines)}");
-        int indent = lines[i].Length - lines[i].TrimStart().Length;
-        for (int j = i; j >= 0; j--)
-        {
-            var line = lines[j].TrimStart();
-            if (line.StartsWith("[") && (j == i || lines[j].Length - line.Length < indent))
-                return session.Command("tap " + line[1..line.IndexOf(']')]);
-        }
-        throw new InvalidOperationException($"nothing to tap for '{text}'");
-    }
+    string Tap(string text) => OnScreen.Tap(session, text);
 
     string Swipe(string direction)
     {

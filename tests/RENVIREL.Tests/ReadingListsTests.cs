@@ -34,17 +34,7 @@ public class ReadingListsTests : IAsyncLifetime
     /// </summary>
     async Task StartSignedInAsync(string region = "uk")
     {
-        DeviceServices.Install(dataDir);
-        var services = MauiProgram.CreateMauiApp().Services;
-        await services.GetRequiredService<ICustomDataService>().InitializeDatabaseAsync();
-        var api = services.GetRequiredService<IApiService>();
-        Assert.True(await services.GetRequiredService<IContentDataService>().DatabaseValidation(await api.ContentApisAsync()));
-        var login = await api.LoginApiAsync("jsmith", "Renvirel#2024");
-        await services.GetRequiredService<ICommonRepo>().InsertDataAsync(login);
-        await SecureStorage.SetAsync("LoginSessionGuid", login.SessionGuid);
-        await SecureStorage.SetAsync("RegionId", region);
-        Preferences.Set("loginflag", "jsmith");
-        Preferences.Set("IsLoggedIn", true);
+        await SignIn.KeptByTheLoginPageAsync(dataDir, region);
         Launch();
         Assert.IsType<HomePage>(session.CurrentPage);
     }
@@ -60,19 +50,7 @@ public class ReadingListsTests : IAsyncLifetime
 
     ICommonRepo Repo => session.MauiApp.Services.GetRequiredService<ICommonRepo>();
 
-    /// <summary>Taps the numbered thing on the line with the text, or the nearest numbered line above it.</summary>
-    string Tap(string text, int occurrence = 0)
-    {
-        var lines = session.Screen().Split('\n');
-        var at = lines.Select((l, i) => (l, i)).Where(x => x.l.Contains(text)).ElementAt(occurrence).i;
-        for (var i = at; i >= 0; i--)
-        {
-            var m = Regex.Match(lines[i], @"\[(\d+)\]");
-            if (m.Success)
-                return session.Command($"tap {m.Groups[1].Value}");
-        }
-        throw new InvalidOperationException(text);
-    }
+    string Tap(string text, int occurrence = 0) => OnScreen.Tap(session, text, occurrence);
 
     /// <summary>Taps the "+"/"✓" mark that follows the title of a My News choice.</summary>
     string Toggle(string title)

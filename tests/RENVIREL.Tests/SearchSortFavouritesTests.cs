@@ -59,18 +59,7 @@ public class SearchSortFavouritesTests : IAsyncLifetime
     T Repo<T>(Func<ICommonRepo, Task<T>> f) =>
         session.OnUi(() => f(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>())).GetAwaiter().GetResult();
 
-    /// <summary>Taps the numbered thing on (or nearest above and around) the first line showing text.</summary>
-    string Tap(string text, int skip = 0)
-    {
-        var lines = session.Screen().Split('\n');
-        var at = lines.Select((l, i) => (l, i)).Where(x => x.l.Contains(text)).Skip(skip).First().i;
-        for (var i = at; i >= 0; i--)
-        {
-            var m = Regex.Match(lines[i], @"^\s*\[(\d+)\]");
-            if (m.Success) return session.Command("tap " + m.Groups[1].Value);
-        }
-        throw new InvalidOperationException($"nothing to tap at '{text}'");
-    }
+    string Tap(string text, int skip = 0) => OnScreen.Tap(session, text, skip);
 
     string Type(string text)
     {

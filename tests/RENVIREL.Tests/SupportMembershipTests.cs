@@ -34,25 +34,12 @@ public class SupportMembershipTests : IAsyncLifetime
     /// <summary>A first start (content stored), or a member signed in on the login page and the app started again.</summary>
     void Start(string userName = null, string password = null)
     {
+        if (userName != null)
+            SignIn.OnTheLoginPage(dataDir, userName, password);
         session = HostSession.Start(dataDir);
         session.Alerts.Clear();
-        if (userName == null)
-            return;
-        SecureStorage.SetAsync("RegionId", "uk").Wait();
-        session.OnUi(() => Shell.Current.GoToAsync("MemberLoginPage"));
-        session.Settle();
-        session.OnUi(() =>
-        {
-            var vm = (MemberLoginVM)session.CurrentPage.BindingContext;
-            vm.Username = userName;
-            vm.Password = password;
-            vm.GoToNextPage.Execute(null);
-            return 0;
-        });
-        session.Settle();
-        session = HostSession.Start(dataDir);
-        session.Alerts.Clear();
-        session.OnUi(() => { foreach (var p in Popup.OpenPopups.ToList()) p.Close(); return 0; });
+        if (userName != null)
+            session.OnUi(() => { foreach (var p in Popup.OpenPopups.ToList()) p.Close(); return 0; });
     }
 
     void Go(string route)
@@ -61,19 +48,7 @@ public class SupportMembershipTests : IAsyncLifetime
         session.Settle();
     }
 
-    /// <summary>Taps the numbered element on screen that holds the text (the nearest number at or above it).</summary>
-    string Tap(string text, int occurrence = 0)
-    {
-        var lines = session.Screen().Split('\n');
-        var at = lines.Select((l, i) => (l, i)).Where(x => x.l.Contains(text)).ElementAt(occurrence).i;
-        for (var i = at; i >= 0; i--)
-        {
-            var l = lines[i].TrimStart();
-            if (l.StartsWith('[') && l.IndexOf(']') is var end and > 1 && int.TryParse(l[1..end], out var n))
-                return session.Command($"tap {n}");
-        }
-        throw new InvalidOperationException($"nothing tappable holds '{text}'");
-    }
+    string Tap(string text, int occurrence = 0) => OnScreen.Tap(session, text, occurrence);
 
     Popup TopPopup => session.OnUi(() => Popup.OpenPopups.LastOrDefault());
 
