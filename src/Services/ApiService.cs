@@ -103,19 +103,18 @@ namespace RENVIREL.Services
             try
             {
                 HttpResponseMessage response = await httpClient.PostAsync(_baseUrl + "/v1/login", jsonContent);
-                response.EnsureSuccessStatusCode();
                 string result = await response.Content.ReadAsStringAsync();
                 var data = JsonConvert.DeserializeObject<LoginRoot>(result);
+                // An error status gives no session; only the reason the server gives is kept.
+                if (!response.IsSuccessStatusCode)
+                    return new LoginRoot { ValidationDescription = data?.ValidationDescription ?? string.Empty };
 
                 return data ?? new LoginRoot();
             }
             catch (Exception ex)
             {
                 await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "LoginApiAsync");
-                HttpResponseMessage reResponse = await httpClient.PostAsync(_baseUrl + "/v1/login", jsonContent);
-                string reResult = await reResponse.Content.ReadAsStringAsync();
-                var reData = JsonConvert.DeserializeObject<LoginRoot>(reResult);
-                return reData ?? new LoginRoot();
+                return new LoginRoot();
             }
         }
 

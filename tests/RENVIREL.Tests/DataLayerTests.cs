@@ -82,7 +82,7 @@ public class DataLayerTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Login_gives_a_session_for_the_right_password_and_a_told_apart_failure_for_a_wrong_one()
+    public async Task Login_gives_a_session_for_the_right_password_and_a_told_apart_failure_for_a_wrong_one_or_no_network()
     {
         var right = await Api.LoginApiAsync("jsmith", "Renvirel#2024");
         Assert.True(Guid.TryParse(right.SessionGuid, out _));
@@ -91,6 +91,9 @@ public class DataLayerTests : IAsyncLifetime
         var wrong = await Api.LoginApiAsync("jsmith", "renvirel#2024");
         Assert.Equal("", wrong.SessionGuid);
         Assert.False(string.IsNullOrEmpty(wrong.ValidationDescription));
+
+        PhoneHost.DeviceServices.Online = false;
+        Assert.Equal("", (await Api.LoginApiAsync("jsmith", "Renvirel#2024")).SessionGuid);
     }
 
     [Fact]
