@@ -128,6 +128,7 @@ namespace RENVIREL.Services
                 // download.
                 CancellationTokenSource _cancellation = new CancellationTokenSource(TimeSpan.FromMinutes(4));
                 HttpResponseMessage response = await httpClient.GetAsync(_baseUrl + "/v1/mediasync?region=" + GetDCID, _cancellation.Token).ConfigureAwait(false);
+                response.EnsureSuccessStatusCode();
                 string zipFilePath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "Output.zip");
                 string apiFolderPath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "ApiFiles");
                 string mediaFolderPath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "MediaFiles");
@@ -140,7 +141,7 @@ namespace RENVIREL.Services
                     await fileStream.FlushAsync();
                 }
 
-                //If MediaFiles folder exists, extract into ApiFiles and re-extract MediaFiles when the file counts differ
+                //If MediaFiles folder exists, extract into ApiFiles and re-extract MediaFiles when the files differ
                 if (Directory.Exists(mediaFolderPath))
                 {
                     if (Directory.Exists(apiFolderPath))
@@ -149,13 +150,17 @@ namespace RENVIREL.Services
                     }
                     Directory.CreateDirectory(apiFolderPath);
                     System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, apiFolderPath, overwriteFiles: true);
-                    // The bundle has just been unpacked into ApiFiles, so its file count can be
-                    // compared with what MediaFiles already holds. Only the number of files is
-                    // compared, not their names or contents. A bundle with the same count but
-                    // different files leaves MediaFiles as it was.
+                    // The bundle has just been unpacked into ApiFiles, so its files can be
+                    // compared with what MediaFiles already holds: their number, and for each
+                    // file whether MediaFiles has one of that name with the same bytes.
                     int apiFilesCount = Directory.GetFiles(apiFolderPath, "*", SearchOption.AllDirectories).Length;
                     int mediaFilesCount = Directory.GetFiles(mediaFolderPath, "*", SearchOption.AllDirectories).Length;
-                    if (apiFilesCount != mediaFilesCount)
+                    bool filesChanged = Directory.GetFiles(apiFolderPath, "*", SearchOption.AllDirectories).Any(apiFile =>
+                    {
+                        string mediaFile = Path.Combine(mediaFolderPath, Path.GetRelativePath(apiFolderPath, apiFile));
+                        return !File.Exists(mediaFile) || !File.ReadAllBytes(mediaFile).AsSpan().SequenceEqual(File.ReadAllBytes(apiFile));
+                    });
+                    if (apiFilesCount != mediaFilesCount || filesChanged)
                     {
                         // MediaFiles is deleted and recreated before extracting so that files from
                         // an older bundle that are not in the new one do not stay behind.

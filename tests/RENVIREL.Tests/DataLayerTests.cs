@@ -135,6 +135,13 @@ public class DataLayerTests : IAsyncLifetime
         Assert.Contains("news.png", files);
         Assert.DoesNotContain("guide.png", files);
         Assert.False(File.Exists(Path.Combine(FileSystem.AppDataDirectory, "Output.zip")));
+
+        // A picture changed on the server, with as many files as before, replaces the stored one.
+        var news = Path.Combine(FileSystem.AppDataDirectory, "MediaFiles", "news.png");
+        var fetched = File.ReadAllBytes(news);
+        File.WriteAllText(news, "an older picture");
+        await Api.MediaApisAsync();
+        Assert.Equal(fetched, File.ReadAllBytes(news));
     }
 
     [Fact]
