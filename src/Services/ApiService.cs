@@ -280,11 +280,12 @@ namespace RENVIREL.Services
                 using (HttpClient httpClient = CreateHttpClientWithDefaultHeaders())
                 {
                     string url = _baseUrl + "/v2/members/" + userNameId + "/MembershipCardInfo";
-                    // This call does not check the status code, so an error response body is still
-                    // passed to the deserializer.
+                    // A non-success status throws here, so an error body is never deserialized
+                    // into a card.
                     HttpResponseMessage reResponse = await httpClient.GetAsync(url);
+                    reResponse.EnsureSuccessStatusCode();
                     string reResult = await reResponse.Content.ReadAsStringAsync();
-                    membershipRoot = JsonConvert.DeserializeObject<MembershipRoot>(reResult);
+                    membershipRoot = JsonConvert.DeserializeObject<MembershipRoot>(reResult) ?? new MembershipRoot();
                     return membershipRoot;
                 }
             }
