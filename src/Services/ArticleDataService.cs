@@ -98,8 +98,11 @@ namespace RENVIREL.Services
                     if (!string.IsNullOrEmpty(videoId))
                     {
                         string videoLength = await GetVideoLengthAsync(videoId);
-                        // The text stored here may be an error message, because
-                        // GetVideoLengthAsync returns one instead of throwing.
+                        // GetVideoLengthAsync returns an error message instead of throwing, so
+                        // only a length in its hh:mm:ss form is stored, and the stored one is kept
+                        // otherwise.
+                        if (!TimeSpan.TryParseExact(videoLength, @"hh\:mm\:ss", null, out _))
+                            continue;
                         article.YouTubeVideoLength = videoLength;
                         tasks.Add(_commonRepo.UpdateDataAsync(article));
                     }

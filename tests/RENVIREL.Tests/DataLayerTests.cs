@@ -82,6 +82,20 @@ public class DataLayerTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task A_video_length_that_cannot_be_looked_up_is_not_stored()
+    {
+        await SecureStorage.SetAsync("RegionId", "hk");
+        var articles = await Api.ArticleApisAsync();
+        PhoneHost.DeviceServices.Online = false;                              // the network goes before the lookups
+        await Get<IArticleDataService>().DatabaseValidation(articles);
+
+        string length = "";
+        for (var i = 0; i < 20 && length == ""; i++, await Task.Delay(100))
+            length = (await Repo.GetSingleDataAsync<Articles>("v-1")).YouTubeVideoLength;
+        Assert.Equal("", length);
+    }
+
+    [Fact]
     public async Task Login_gives_a_session_for_the_right_password_and_a_told_apart_failure_for_a_wrong_one_or_no_network()
     {
         var right = await Api.LoginApiAsync("jsmith", "Renvirel#2024");
