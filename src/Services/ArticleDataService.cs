@@ -40,7 +40,7 @@ namespace RENVIREL.Services
                 // returns.
                 using (var conn = new SQLiteConnection(dbPath))
                 {
-                    if (!AllTablesExist(conn))
+                    if (!RequiredTables.Any(table => TableExists(conn, table)))
                     {
                         await InitializeDatabaseAsync(conn, articleRootData);
                         // The video-length lookup is started without being awaited so validation
@@ -48,10 +48,13 @@ namespace RENVIREL.Services
                         _ = Task.Run(() => YoutubeVideoLengthInsert());
                         return true;
                     }
+                    foreach (var tableName in RequiredTables.Where(table => !TableExists(conn, table)))
+                        conn.CreateTable(Type.GetType($"RENVIREL.DataModels.{tableName}"));
 
 
-                    // Counts are compared only when every required table exists. A missing table
-                    // sends the whole database back through initialisation.
+                    // Only a database without any of the tables goes through initialisation. A
+                    // table missing next to stored ones is created empty above, so the count
+                    // comparison refills it without inserting the other tables' rows again.
                     var dbCounts = GetDatabaseRecordCounts(conn);
                     var apiCounts = GetApiRecordCounts(articleRootData);
 

@@ -29,12 +29,16 @@ namespace RENVIREL.Services
                 using (var conn = new SQLiteConnection(dbPath))
                 {
                     // On a first run the file may be missing, because opening the connection
-                    // creates it.
-                    if (!File.Exists(dbPath) || !AllTablesExist(conn))
+                    // creates it. A table missing next to stored ones (one added since) is created
+                    // empty instead, and the count comparison below fills it without inserting the
+                    // other tables' rows again.
+                    if (!File.Exists(dbPath) || !RequiredTables.Any(table => TableExists(conn, table)))
                     {
                         await InitializeDatabaseAsync(conn, contentRootData);
                         return true;
                     }
+                    foreach (var tableName in RequiredTables.Where(table => !TableExists(conn, table)))
+                        conn.CreateTable(Type.GetType($"RENVIREL.DataModels.{tableName}"));
                     var dbCounts = GetDatabaseRecordCounts(conn);
                     var apiCounts = GetApiRecordCounts(contentRootData);
 

@@ -60,6 +60,19 @@ public class DataLayerTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task A_content_table_added_since_the_first_run_is_filled_without_storing_the_others_again()
+    {
+        var content = await Api.ContentApisAsync();
+        await Get<IContentDataService>().DatabaseValidation(content);
+        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetConnection()))
+            db.Execute("DROP TABLE Topics");                                  // as an older version left it
+
+        Assert.True(await Get<IContentDataService>().DatabaseValidation(content));
+        Assert.Equal(content.Topics.Count, (await Repo.GetAllDataAsync<Topics>()).Count);
+        Assert.Equal(content.Dictionaries.Count, (await Repo.GetAllDataAsync<Dictionaries>()).Count);
+    }
+
+    [Fact]
     public async Task Articles_and_popular_for_the_stored_region_are_downloaded_and_stored()
     {
         await SecureStorage.SetAsync("RegionId", "hk");
