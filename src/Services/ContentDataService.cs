@@ -46,7 +46,8 @@ namespace RENVIREL.Services
                     if (mismatchedTables.Count > 0)
                     {
                         await UpdateMismatchedTablesAsync(conn, contentRootData, mismatchedTables);
-                        // Unlike the article service, a reload also returns true here.
+                        // Unlike the article service, a reload also returns true here; a failed
+                        // one ends in the catch below with false.
                         return true;
                     }
                     else
@@ -136,7 +137,7 @@ namespace RENVIREL.Services
             {
                 conn.Rollback();
                 await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(UpdateMismatchedTablesAsync));
-
+                throw;
             }
         }
 
@@ -189,7 +190,7 @@ namespace RENVIREL.Services
                 // Wait() blocks this worker thread until the log write finishes, since this method
                 // is synchronous.
                 _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(InsertDataIntoDatabase)).Wait();
-
+                throw;
             }
         }
 
