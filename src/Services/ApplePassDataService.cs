@@ -46,10 +46,13 @@ namespace RENVIREL.Services
                 string dbPath = _sqliteDb.GetConnection();
                 using (var conn = new SQLiteConnection(dbPath, true))
                 {
+                    // No pass data at all is a fetch that brought nothing, as an empty pass is, so
+                    // every call takes the branch below and the count comparison is not reached.
+                    applePassRootData ??= new ApplePassRoot();
                     if (applePassRootData != null)
                     {
-                        // When pass data is present, the table is created if needed and the data
-                        // is inserted.
+                        // The table is created if needed and the data is inserted; a failed insert
+                        // throws to the catch below, which returns false.
                         await InitializeDatabaseAsync(conn, applePassRootData);
                         return true;
                     }
@@ -133,7 +136,7 @@ namespace RENVIREL.Services
             }
             await Task.Run(() => InsertDataIntoDatabase(conn, applePassRootData));
         }
-        private async void InsertDataIntoDatabase(SQLiteConnection conn, ApplePassRoot applePassRootData)
+        private async Task InsertDataIntoDatabase(SQLiteConnection conn, ApplePassRoot applePassRootData)
         {
             try
             {
@@ -148,6 +151,7 @@ namespace RENVIREL.Services
             catch (Exception ex)
             {
                 await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "InsertDataIntoDatabase");
+                throw;
             }
         }
         private bool AllTablesExist(SQLiteConnection conn)

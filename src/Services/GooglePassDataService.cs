@@ -36,9 +36,10 @@ public class GooglePassDataService : IGooglePassDataService
             using (var conn = new SQLiteConnection(dbPath, true))
             {
                 
-                // A non-null payload always takes the create-and-insert path and returns true
-                // without comparing counts. The count comparison below runs only when the payload
-                // is null.
+                // No payload at all is a fetch that brought nothing, as an empty pass is, so every
+                // call takes the create-and-insert path without comparing counts. It returns true,
+                // or false when the insert fails.
+                googlePassRootData ??= new GooglePassRoot();
                 if (googlePassRootData != null)
                 {
                     await InitializeDatabaseAsync(conn, googlePassRootData);
@@ -137,7 +138,7 @@ public class GooglePassDataService : IGooglePassDataService
         await Task.Run(() => InsertDataIntoDatabase(conn, googlePassRootData));
     }
 
-    private async void InsertDataIntoDatabase(SQLiteConnection conn, GooglePassRoot googlePassRootData)
+    private async Task InsertDataIntoDatabase(SQLiteConnection conn, GooglePassRoot googlePassRootData)
     {
         try
         {
@@ -153,6 +154,7 @@ public class GooglePassDataService : IGooglePassDataService
         catch (Exception ex)
         {
             await _errorLog.InsertErrorLogAsync(ex, GetType().Name);
+            throw;
         }
     }
     private bool AllTablesExist(SQLiteConnection conn)

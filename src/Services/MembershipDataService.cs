@@ -39,8 +39,10 @@ public class MembershipDataService : IMembershipDataService
 
             using (var conn = new SQLiteConnection(dbPath, true))
             {
-                // A non-null payload always takes the create-and-insert path and returns true. The
-                // count comparison below runs only when the payload is null.
+                // No payload at all is a fetch that brought nothing, as a card without a name is,
+                // so every call takes the create-and-insert path without comparing counts. It
+                // returns true, or false when the insert fails.
+                membershipRootData ??= new MembershipRoot();
                 if (membershipRootData != null)
                 {
                     await InitializeDatabaseAsync(conn, membershipRootData);
@@ -134,7 +136,7 @@ public class MembershipDataService : IMembershipDataService
         await Task.Run(() => InsertDataIntoDatabase(conn, membershipRootData));
     }
 
-    private async void InsertDataIntoDatabase(SQLiteConnection conn, MembershipRoot membershipRootData)
+    private async Task InsertDataIntoDatabase(SQLiteConnection conn, MembershipRoot membershipRootData)
     {
         try
         {
@@ -168,6 +170,7 @@ public class MembershipDataService : IMembershipDataService
         {
             conn.Rollback();
             await _errorLog.InsertErrorLogAsync(ex, GetType().Name);
+            throw;
         }
     }
     private bool AllTablesExist(SQLiteConnection conn)

@@ -31,8 +31,10 @@ namespace RENVIREL.Services
                 // ends, so every helper must finish with it before returning.
                 using (var conn = new SQLiteConnection(connectionString))
                 {
-                    // When product data is supplied, tables are created and filled, and the
-                    // record-count comparison below is not reached.
+                    // No product data at all is a fetch that brought nothing, as an empty root is,
+                    // so tables are always created and filled, and the record-count comparison
+                    // below is not reached.
+                    productRootData ??= new ProductRoot();
                     if(productRootData is not null)
                     {
                         await InitializeDatabaseAsync(conn, productRootData, documentRoot);
@@ -87,7 +89,7 @@ namespace RENVIREL.Services
      
         /// <summary>
         /// All deletes and inserts share one transaction, so a failure restores the previous rows.
-        /// The error is logged and not rethrown, so the caller still reports success.
+        /// The error is logged and rethrown, so the caller reports the failure.
         /// </summary>
         private async Task UpdateMismatchedTablesAsync(SQLiteConnection conn, ProductRoot productRootData, List<DocumentRoot> documentRoot, List<string> mismatchedTables)
         {
@@ -160,6 +162,7 @@ namespace RENVIREL.Services
             {
                 conn.Rollback();
                 await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(UpdateMismatchedTablesAsync));
+                throw;
             }
         }
 
@@ -266,8 +269,9 @@ namespace RENVIREL.Services
             catch (Exception ex)
             {
                 conn.Rollback();
-                // The method is synchronous, so the log write is waited on before returning.
+                // The method is synchronous, so the log write is waited on before rethrowing.
                 _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(InsertDataIntoDatabase)).Wait();
+                throw;
             }
         }
 

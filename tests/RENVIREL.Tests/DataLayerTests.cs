@@ -184,6 +184,11 @@ public class DataLayerTests : IAsyncLifetime
         documents[0].Documents.PdfContent = Convert.ToBase64String(Encoding.ASCII.GetBytes("%PDF-1.4 reissued"));
         await service.DatabaseValidation(products, documents);
         await service.DatabaseValidation(new ProductRoot(), new List<DocumentRoot>()); // offline
+        Assert.True(await service.DatabaseValidation(null, new List<DocumentRoot>()));
+        // A store that fails (a trigger stands in for a full disk) is reported and keeps the stored rows.
+        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetConnection()))
+            db.Execute("CREATE TRIGGER RefuseDocuments BEFORE UPDATE ON Documents BEGIN SELECT RAISE(ABORT, 'disk full'); END");
+        Assert.False(await service.DatabaseValidation(await Api.ProductApisAsync(), documents));
 
         Assert.True(Assert.Single(await Repo.GetAllDataAsync<ProductList>()).IsActive);
         Assert.Single(await Repo.GetAllDataAsync<WorkCircumstance>());
@@ -200,12 +205,21 @@ public class DataLayerTests : IAsyncLifetime
         card.MembershipCardInfo.CardName = "Retired membership";
         await membership.DatabaseValidation(card);
         await membership.DatabaseValidation(new MembershipRoot());
-        Assert.Equal("Retired membership", Assert.Single(await Repo.GetAllDataAsync<MembershipCardInfo>()).CardName);
+        Assert.True(await membership.DatabaseValidation(null)); // nothing fetched, as a failed fetch
 
         var google = await Api.GooglePassDataAsync();
         var apple = await Api.ApplePassDataAsync();
-        foreach (var pass in new[] { google, google, new GooglePassRoot() }) await Get<IGooglePassDataService>().DatabaseValidation(pass);
-        foreach (var pass in new[] { apple, apple, new ApplePassRoot() }) await Get<IApplePassDataService>().DatabaseValidation(pass);
+        foreach (var pass in new[] { google, google, new GooglePassRoot(), null }) Assert.True(await Get<IGooglePassDataService>().DatabaseValidation(pass));
+        foreach (var pass in new[] { apple, apple, new ApplePassRoot(), null }) Assert.True(await Get<IApplePassDataService>().DatabaseValidation(pass));
+
+        // A store that fails (a trigger stands in for a full disk) is reported and keeps the stored rows.
+        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetConnection()))
+            foreach (var table in new[] { "MembershipCardInfo", "GooglePassRoot", "ApplePassRoot" })
+                db.Execute($"CREATE TRIGGER Refuse{table} BEFORE INSERT ON {table} BEGIN SELECT RAISE(ABORT, 'disk full'); END");
+        Assert.False(await membership.DatabaseValidation(await Api.MembershipApiAsync()));
+        Assert.False(await Get<IGooglePassDataService>().DatabaseValidation(google));
+        Assert.False(await Get<IApplePassDataService>().DatabaseValidation(apple));
+        Assert.Equal("Retired membership", Assert.Single(await Repo.GetAllDataAsync<MembershipCardInfo>()).CardName);
         Assert.Equal(google.Content, Assert.Single(await Repo.GetAllDataAsync<GooglePassRoot>()).Content);
         Assert.Equal(apple.FileContents, Assert.Single(await Repo.GetAllDataAsync<ApplePassRoot>()).FileContents);
     }
