@@ -22,8 +22,9 @@ namespace RENVIREL.Services
         #endregion
 
         /// <summary>
-        /// Table names must match both the type names in RENVIREL.DataModels and the property names
-        /// on ApplePassRoot, because they are resolved by reflection.
+        /// Table names must match the type names in RENVIREL.DataModels and, apart from
+        /// ApplePassRoot itself, the property names on ApplePassRoot, because they are resolved by
+        /// reflection.
         /// </summary>
         public List<string> RequiredTables
         {
@@ -94,10 +95,15 @@ namespace RENVIREL.Services
                 var jsonDataType = typeof(ApplePassRoot);
                 foreach (var table in mismatchedTables)
                 {
-                    // A table is refilled only when ApplePassRoot has a property with the same
-                    // name whose value is a sequence. Any other table is only cleared.
+                    // The table named after ApplePassRoot takes the pass itself. Another table is
+                    // refilled only when ApplePassRoot has a property with the same name whose
+                    // value is a sequence, and is otherwise only cleared.
                     var property = jsonDataType.GetProperty(table);
-                    if (property != null)
+                    if (table == jsonDataType.Name)
+                    {
+                        conn.Insert(applePassRootData);
+                    }
+                    else if (property != null)
                     {
                         if (property.GetValue(applePassRootData) is IEnumerable<object> items)
                         {

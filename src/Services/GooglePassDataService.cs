@@ -89,11 +89,16 @@ public class GooglePassDataService : IGooglePassDataService
             var rootDataProperties = typeof(GooglePassRoot);
             foreach (var table in mismatchedTables)
             {
-                // Table names double as GooglePassRoot property names. A name with no matching
-                // property is cleared but never refilled, and only properties that hold a sequence
-                // of reference-type items are inserted.
+                // The table named after GooglePassRoot takes the pass itself. Other table names
+                // double as GooglePassRoot property names. A name with no matching property is
+                // cleared but never refilled, and only properties that hold a sequence of
+                // reference-type items are inserted.
                 var property = rootDataProperties.GetProperty(table);
-                if (property != null)
+                if (table == rootDataProperties.Name)
+                {
+                    conn.Insert(googlePassRootData);
+                }
+                else if (property != null)
                 {
                     var data = property.GetValue(googlePassRootData) as IEnumerable<object>;
                     if (data != null)

@@ -95,6 +95,9 @@ namespace RENVIREL.Services
         {
             try
             {
+                // Work circumstances are written only with their products, so the two tables are
+                // cleared and refilled together.
+                if (mismatchedTables.Contains("ProductList") || mismatchedTables.Contains("WorkCircumstance")) mismatchedTables = mismatchedTables.Union(new[] { "ProductList", "WorkCircumstance" }).ToList();
                 conn.BeginTransaction();
 
                 // Every mismatched table is emptied before anything is inserted, so no table is
@@ -138,8 +141,8 @@ namespace RENVIREL.Services
                     }
                 }
 
-                // Documents are inserted on every call here, whichever tables were found to
-                // mismatch.
+                // Documents are written on every call here, whichever tables were found to
+                // mismatch, so a stored statement is replaced.
                 var documentPropInfos = typeof(DocumentRoot).GetProperties();
                 foreach (var docRoot in documentRoot)
                 {
@@ -150,7 +153,7 @@ namespace RENVIREL.Services
                             var documents = (Documents)docPropInfo.GetValue(docRoot);
                             if (documents != null)
                             {
-                                conn.Insert(documents);
+                                conn.InsertOrReplace(documents);
                             }
                         }
                     }
