@@ -22,8 +22,9 @@ namespace RENVIREL.Services
         #endregion
 
         /// <summary>
-        /// Table names must match both the type names in RENVIREL.DataModels and the property names
-        /// on ApplePassRoot, because they are resolved by reflection.
+        /// Table names must match the type names in RENVIREL.DataModels and, apart from
+        /// ApplePassRoot itself, the property names on ApplePassRoot, because they are resolved by
+        /// reflection.
         /// </summary>
         public List<string> RequiredTables
         {
@@ -46,10 +47,13 @@ namespace RENVIREL.Services
                 string dbPath = _sqliteDb.GetConnection();
                 using (var conn = new SQLiteConnection(dbPath, true))
                 {
+                    // No pass data at all is a fetch that brought nothing, as an empty pass is, so
+                    // every call takes the branch below and the count comparison is not reached.
+                    applePassRootData ??= new ApplePassRoot();
                     if (applePassRootData != null)
                     {
-                        // When pass data is present, the table is created if needed and the data
-                        // is inserted.
+                        // The table is created if needed and the data is inserted; a failed insert
+                        // throws to the catch below, which returns false.
                         await InitializeDatabaseAsync(conn, applePassRootData);
                         return true;
                     }
@@ -91,10 +95,15 @@ namespace RENVIREL.Services
                 var jsonDataType = typeof(ApplePassRoot);
                 foreach (var table in mismatchedTables)
                 {
-                    // A table is refilled only when ApplePassRoot has a property with the same
-                    // name whose value is a sequence. Any other table is only cleared.
+                    // The table named after ApplePassRoot takes the pass itself. Another table is
+                    // refilled only when ApplePassRoot has a property with the same name whose
+                    // value is a sequence, and is otherwise only cleared.
                     var property = jsonDataType.GetProperty(table);
-                    if (property != null)
+                    if (table == jsonDataType.Name)
+                    {
+                        conn.Insert(applePassRootData);
+                    }
+                    else if (property != null)
                     {
                         if (property.GetValue(applePassRootData) is IEnumerable<object> items)
                         {
@@ -133,7 +142,7 @@ namespace RENVIREL.Services
             }
             await Task.Run(() => InsertDataIntoDatabase(conn, applePassRootData));
         }
-        private async void InsertDataIntoDatabase(SQLiteConnection conn, ApplePassRoot applePassRootData)
+        private async Task InsertDataIntoDatabase(SQLiteConnection conn, ApplePassRoot applePassRootData)
         {
             try
             {
@@ -148,6 +157,7 @@ namespace RENVIREL.Services
             catch (Exception ex)
             {
                 await _errorLog.InsertErrorLogAsync(ex, GetType().Name, "InsertDataIntoDatabase");
+                throw;
             }
         }
         private bool AllTablesExist(SQLiteConnection conn)

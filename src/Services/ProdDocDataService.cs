@@ -31,8 +31,10 @@ namespace RENVIREL.Services
                 // ends, so every helper must finish with it before returning.
                 using (var conn = new SQLiteConnection(connectionString))
                 {
-                    // When product data is supplied, tables are created and filled, and the
-                    // record-count comparison below is not reached.
+                    // No product data at all is a fetch that brought nothing, as an empty root is,
+                    // so tables are always created and filled, and the record-count comparison
+                    // below is not reached.
+                    productRootData ??= new ProductRoot();
                     if(productRootData is not null)
                     {
                         await InitializeDatabaseAsync(conn, productRootData, documentRoot);
@@ -87,12 +89,15 @@ namespace RENVIREL.Services
      
         /// <summary>
         /// All deletes and inserts share one transaction, so a failure restores the previous rows.
-        /// The error is logged and not rethrown, so the caller still reports success.
+        /// The error is logged and rethrown, so the caller reports the failure.
         /// </summary>
         private async Task UpdateMismatchedTablesAsync(SQLiteConnection conn, ProductRoot productRootData, List<DocumentRoot> documentRoot, List<string> mismatchedTables)
         {
             try
             {
+                // Work circumstances are written only with their products, so the two tables are
+                // cleared and refilled together.
+                if (mismatchedTables.Contains("ProductList") || mismatchedTables.Contains("WorkCircumstance")) mismatchedTables = mismatchedTables.Union(new[] { "ProductList", "WorkCircumstance" }).ToList();
                 conn.BeginTransaction();
 
                 // Every mismatched table is emptied before anything is inserted, so no table is
@@ -136,8 +141,8 @@ namespace RENVIREL.Services
                     }
                 }
 
-                // Documents are inserted on every call here, whichever tables were found to
-                // mismatch.
+                // Documents are written on every call here, whichever tables were found to
+                // mismatch, so a stored statement is replaced.
                 var documentPropInfos = typeof(DocumentRoot).GetProperties();
                 foreach (var docRoot in documentRoot)
                 {
@@ -148,7 +153,7 @@ namespace RENVIREL.Services
                             var documents = (Documents)docPropInfo.GetValue(docRoot);
                             if (documents != null)
                             {
-                                conn.Insert(documents);
+                                conn.InsertOrReplace(documents);
                             }
                         }
                     }
@@ -160,6 +165,7 @@ namespace RENVIREL.Services
             {
                 conn.Rollback();
                 await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(UpdateMismatchedTablesAsync));
+                throw;
             }
         }
 
@@ -266,8 +272,9 @@ namespace RENVIREL.Services
             catch (Exception ex)
             {
                 conn.Rollback();
-                // The method is synchronous, so the log write is waited on before returning.
+                // The method is synchronous, so the log write is waited on before rethrowing.
                 _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(InsertDataIntoDatabase)).Wait();
+                throw;
             }
         }
 
