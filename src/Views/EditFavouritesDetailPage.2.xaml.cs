@@ -11,7 +11,7 @@ public partial class EditFavouritesDetailPage : ContentPage
 	public EditFavouritesDetailPage(EditFavouritesDetailVM editFavouritesDetailVM)
 	{
 		InitializeComponent();
-		BindingContext = editFavouritesDetailVM;
+		BindingContext = _viewModel = editFavouritesDetailVM;
 		// Must follow InitializeComponent, which creates carouselView; earlier, the view model
 		// would receive a null carousel.
 		editFavouritesDetailVM.scrollView = carouselView;

@@ -11,6 +11,7 @@ public partial class EditFavouritesDetailPage : ContentPage
     public EditFavouritesDetailPage()
     {
         InitializeComponent();
+        _viewModel = MauiProgram.CreateMauiApp().Services.GetService<EditFavouritesDetailVM>();
     }
 
     private double _initialScrollPosition;

@@ -8,6 +8,7 @@ namespace RENVIREL.Views
         {
             // Loads the XAML layout; named elements stay null until this runs.
             InitializeComponent();
+            _viewModel = MauiProgram.CreateMauiApp().Services.GetService<ViewModels.InterestDetailVM>();
         }
     }
 }

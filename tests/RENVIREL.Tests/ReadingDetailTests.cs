@@ -201,6 +201,19 @@ public class ReadingDetailTests : IAsyncLifetime
     }
 
     [Fact]
+    public void The_reading_pages_open_by_their_routes()
+    {
+        HostSession.Loop.Errors.Clear();
+        foreach (var route in new[] { "EditFavouritesDetailPage", "JournalDetailPage", "InterestDetailPage" })
+        {
+            session.OnUi(() => Shell.Current.GoToAsync(route));
+            session.Settle();
+            Assert.Equal(route, session.CurrentPage.GetType().Name);
+        }
+        Assert.Empty(HostSession.Loop.Errors);
+    }
+
+    [Fact]
     public void A_favourite_opens_in_EditFavouritesDetailPage_and_can_be_turned_off()
     {
         Tap("A guide to record keeping");
