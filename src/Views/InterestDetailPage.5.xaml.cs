@@ -85,6 +85,7 @@ public partial class InterestDetailPage : ContentPage
         var row = new HorizontalStackLayout();
 
         var tap = new TapGestureRecognizer();
+        tap.SetBinding(TapGestureRecognizer.CommandProperty, ViewModelBinding("ButtonCommand"));
         // Binding "." makes the parameter the whole bound item, not one of its properties.
         tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
         row.GestureRecognizers.Add(tap);

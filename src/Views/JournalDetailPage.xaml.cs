@@ -100,7 +100,7 @@ public partial class JournalDetailPage : ContentPage
         }
         catch (Exception ex)
         {
-
+            await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnWebViewNavigating));
         }
     }
 
