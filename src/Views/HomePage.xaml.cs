@@ -11,9 +11,8 @@ public partial class HomePage : ContentPage
     public HomePage()
     {
         InitializeComponent(); ;
-        // Builds a separate app host to resolve the view model, so it does not share the running
-        // app's service instances.
-        HomePageViewModel = MauiProgram.CreateMauiApp().Services.GetService<HomePageVM>();
+        // Resolves the view model from the running app's services, so it shares their instances.
+        HomePageViewModel = Application.Current.Handler.MauiContext.Services.GetService<HomePageVM>();
         BindingContext = HomePageViewModel;
         // The cast throws if MainPage is not an AppShell.
         appShell = (AppShell)Application.Current.MainPage;

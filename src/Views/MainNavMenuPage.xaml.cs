@@ -28,8 +28,8 @@ public partial class MainNavMenuPage : ContentView
         // Hides the Shell navigation bar for this view; the XAML sets the same flag.
         Shell.SetNavBarIsVisible(this, false);
 
-        // The view model comes from the service provider of a newly built MauiApp instance.
-        BindingContext = MauiProgram.CreateMauiApp().Services.GetService<MainNavMenuVM>();
+        // The view model comes from the running app's service provider, so it shares its services.
+        BindingContext = Application.Current.Handler.MauiContext.Services.GetService<MainNavMenuVM>();
     }
 
     private async void SettingMenuItem_Clicked(object sender, EventArgs e)

@@ -1,5 +1,6 @@
 // The menu, settings and hints jobs (issue 8), each run in the phone-host stand-in as a signed-in
 // member would, against the replacement backend; then the rules those jobs rest on.
+using System.Reflection;
 using System.Text.RegularExpressions;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Storage;
@@ -75,6 +76,13 @@ public class MenuSettingsTests : IAsyncLifetime
         Tap("Home");
         Assert.IsType<HomePage>(app.CurrentPage);
         Assert.False(app.OnUi(() => Shell.Current.FlyoutIsPresented));
+    }
+
+    [Fact]
+    public void The_menu_view_model_holds_the_running_apps_services()
+    {
+        var vm = app.OnUi(() => Assert.IsType<MainNavMenuVM>(((View)Shell.Current.FlyoutContent).BindingContext));
+        Assert.Same(Repo, typeof(MainNavMenuVM).GetField("_contentRepo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // The issue-5 reading jobs 1-7 (home tabs, Featured, Popular, My News, type, topic and journal
 // listings), each run in the phone host as a signed-in member sees them, then the rules they rest on.
+using System.Reflection;
 using System.Text.RegularExpressions;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
@@ -85,6 +86,14 @@ public class ReadingListsTests : IAsyncLifetime
         Tap("Button: Popular");
         Assert.Equal(2, session.OnUi(() => home.HomePageViewModel.CarouselPosition));
         Assert.Contains("Carousel: item 1 of 3", Tap("Button: Featured"));
+    }
+
+    [Fact]
+    public async Task Home_view_model_holds_the_running_apps_services()
+    {
+        await StartSignedInAsync();
+        var vm = ((HomePage)session.CurrentPage).HomePageViewModel;
+        Assert.Same(Repo, typeof(ViewModels.HomePageVM).GetField("_contentRepo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm));
     }
 
     [Fact]
