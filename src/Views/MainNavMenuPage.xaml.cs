@@ -21,6 +21,7 @@ public partial class MainNavMenuPage : ContentView
 {
     string Topics;
     private string _lastArticleType = null;
+    private Page _lastArticlePage;
 
     public MainNavMenuPage()
 	{
@@ -77,16 +78,16 @@ public partial class MainNavMenuPage : ContentView
 
         if (routeMap.TryGetValue(buttonText, out var route))
         {
-            // Tapping the resource type already recorded in _lastArticleType does nothing. It is
-            // only replaced when a different mapped type is chosen, so reopening the same type
-            // twice in a row is ignored.
-            if (_lastArticleType == buttonText)
+            // Tapping the resource type recorded in _lastArticleType does nothing while the page it
+            // opened is still the one shown; once the user has gone elsewhere it opens again.
+            if (_lastArticleType == buttonText && Shell.Current.CurrentPage == _lastArticlePage)
                 return;
 
             await Shell.Current.GoToAsync(route);
             // This is recorded only after GoToAsync completes, so a navigation that throws leaves
             // the previous type in place.
             _lastArticleType = buttonText;
+            _lastArticlePage = Shell.Current.CurrentPage;
 
             var popupMap = new Dictionary<string, PagePopupPair>
         {
