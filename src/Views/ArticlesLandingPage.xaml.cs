@@ -21,12 +21,12 @@ public partial class ArticlesLandingPage : ContentPage
 
     public void RefreshCollection(string articleTypeName, string visiblebackbtn)
     {
+        ArticleTypeName = articleTypeName;
         if (!string.IsNullOrEmpty(this.ArticleTypeName))
         {
             BindingContext = new ArticlesLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(),
                       _errorLog, this.ArticleTypeName, visiblebackbtn);
         }
-        InitializeComponent();
     }
 
     protected override void OnAppearing()

@@ -22,11 +22,8 @@ namespace RENVIREL.Views
             // Ensure the page is bound to the correct ViewModel with the new collection
             if (!string.IsNullOrEmpty(ArticleTypeName))
             {
-                // The third argument is always "Membership FAQs" here. articleTypeName only
-                // decides whether the view model is replaced.
-                BindingContext = new MembershipFaqLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, "Membership FAQs");
+                BindingContext = new MembershipFaqLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName);
             }
-            InitializeComponent();
         }
         protected override void OnAppearing()
         {

@@ -24,11 +24,11 @@ public partial class MembershipGuideLandingPage : ContentPage
 
     public void RefreshCollection(string articleTypeName)
     {
+        this.ArticleTypeName = articleTypeName;
         if (!string.IsNullOrEmpty(this.ArticleTypeName))
         {
             this.BindingContext = new MembershipGuideLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, this.ArticleTypeName); ;
         }
-        InitializeComponent();
     }
     protected override void OnAppearing()
     {

@@ -24,6 +24,8 @@ public partial class TopicsArticlesLandingPage : ContentPage
      }
     public void RefreshCollection(string articleTypeName, string visiblebackbtn)
     {
+        ArticleTypeName = articleTypeName;
+        Visiblebackbtn = visiblebackbtn;
         if (ArticleTypeName != null)
             TopicsItems = ArticleTypeName;
         if (!string.IsNullOrEmpty(TopicsItems))
@@ -32,8 +34,6 @@ public partial class TopicsArticlesLandingPage : ContentPage
 
             BindingContext = new TopicsArticlesVM(_commonRepo, _errorLog, TopicsItems, Visiblebackbtn);
         }
-
-        InitializeComponent();
     }
     protected override void OnAppearing()
     {

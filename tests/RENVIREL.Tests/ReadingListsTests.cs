@@ -167,6 +167,19 @@ public class ReadingListsTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task A_type_listing_refreshed_for_another_type_lists_that_type()
+    {
+        await StartSignedInAsync();
+        GoTo("ArticlesLandingPage?articleTypeName=News");
+        var page = (ArticlesLandingPage)session.CurrentPage;
+        session.OnUi(() => { page.RefreshCollection("Case Study", "Search"); return 0; });
+        session.Settle();
+        var all = await Repo.GetAllDataAsync<Articles>();
+        var expected = all.Where(a => a.ArticleTypeName == "Case Study").OrderByDescending(a => a.Date).Select(a => a.Title).ToList();
+        Assert.Equal(expected, Titles(session.Screen(), all.Select(a => a.Title)));
+    }
+
+    [Fact]
     public async Task Articles_of_a_topic_list_those_related_to_it_and_open_one()
     {
         await StartSignedInAsync();

@@ -141,6 +141,23 @@ public class SupportMembershipTests : IAsyncLifetime
     }
 
     [Fact]
+    public void Membership_listings_refreshed_for_another_type_show_that_type()
+    {
+        Start();
+        Go("MembershipGuideLandingPage?articleTypeName=Membership guides");
+        var guides = (MembershipGuideLandingPage)session.CurrentPage;
+        session.OnUi(() => { guides.RefreshCollection("Membership FAQs"); return 0; });
+        session.Settle();
+        Assert.Equal("Membership FAQs", Vm<MembershipGuideLandingVM>().ArticleTypeNameHeader);
+
+        Go("MembershipFaqLandingPage?articleTypeName=Membership FAQs");
+        var faqs = (MembershipFaqLandingPage)session.CurrentPage;
+        session.OnUi(() => faqs.RefreshCollection("Membership guides"));
+        session.Settle();
+        Assert.Equal("Membership guides", Vm<MembershipFaqLandingVM>().ArticleTypeNameHeader);
+    }
+
+    [Fact]
     public void Membership_card_shows_the_member_turns_over_and_closes_also_after_the_website()
     {
         Start("jsmith", "Renvirel#2024");
