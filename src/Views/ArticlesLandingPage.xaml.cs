@@ -72,9 +72,9 @@ public partial class ArticlesLandingPage : ContentPage
                 }
             }
         }
-        catch(Exception)
+        catch(Exception ex)
         {
-
+            await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnSelectionChanged));
         }
         
     }

@@ -68,7 +68,7 @@ namespace RENVIREL.Views
             }
             catch (Exception ex)
             {
-
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnSelectionChanged));
             }
         }
     }

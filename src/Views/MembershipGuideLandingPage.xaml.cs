@@ -67,7 +67,7 @@ public partial class MembershipGuideLandingPage : ContentPage
             }
 
         }
-        catch (Exception ex) { }
+        catch (Exception ex) { await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnSelectionChanged)); }
     }
 
 }

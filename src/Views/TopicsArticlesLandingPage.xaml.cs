@@ -76,7 +76,7 @@ public partial class TopicsArticlesLandingPage : ContentPage
         }
         catch (Exception ex)
         {
-
+            await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnSelectionChanged));
         }
     }
 }
