@@ -1,5 +1,6 @@
 // The issue-5 reading jobs 1-7 (home tabs, Featured, Popular, My News, type, topic and journal
 // listings), each run in the phone host as a signed-in member sees them, then the rules they rest on.
+using System.Reflection;
 using System.Text.RegularExpressions;
 using CommunityToolkit.Maui.Views;
 using CommunityToolkit.Mvvm.Messaging;
@@ -88,6 +89,14 @@ public class ReadingListsTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task Home_view_model_holds_the_running_apps_services()
+    {
+        await StartSignedInAsync();
+        var vm = ((HomePage)session.CurrentPage).HomePageViewModel;
+        Assert.Same(Repo, typeof(ViewModels.HomePageVM).GetField("_contentRepo", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(vm));
+    }
+
+    [Fact]
     public async Task Featured_lists_each_types_lead_article_and_opens_it()
     {
         await StartSignedInAsync();
@@ -155,6 +164,19 @@ public class ReadingListsTests : IAsyncLifetime
 
         Tap(expected[1]);
         Assert.IsType<ArticleDetailPage>(session.CurrentPage);
+    }
+
+    [Fact]
+    public async Task A_type_listing_refreshed_for_another_type_lists_that_type()
+    {
+        await StartSignedInAsync();
+        GoTo("ArticlesLandingPage?articleTypeName=News");
+        var page = (ArticlesLandingPage)session.CurrentPage;
+        session.OnUi(() => { page.RefreshCollection("Case Study", "Search"); return 0; });
+        session.Settle();
+        var all = await Repo.GetAllDataAsync<Articles>();
+        var expected = all.Where(a => a.ArticleTypeName == "Case Study").OrderByDescending(a => a.Date).Select(a => a.Title).ToList();
+        Assert.Equal(expected, Titles(session.Screen(), all.Select(a => a.Title)));
     }
 
     [Fact]
