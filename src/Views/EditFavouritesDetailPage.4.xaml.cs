@@ -11,7 +11,7 @@ public partial class EditFavouritesDetailPage : ContentPage
     public EditFavouritesDetailPage()
     {
         InitializeComponent();
-        _viewModel = MauiProgram.CreateMauiApp().Services.GetService<EditFavouritesDetailVM>();
+        _viewModel = Microsoft.Maui.Controls.Application.Current.Handler.MauiContext.Services.GetService<EditFavouritesDetailVM>();
     }
 
     private double _initialScrollPosition;

@@ -9,7 +9,7 @@ public partial class InterestDetailPage : ContentPage
     public InterestDetailPage(string url, LinkArticlesVM viewModel, int selectedIndex)
     {
         InitializeComponent();
-        _viewModel = MauiProgram.CreateMauiApp().Services.GetService<InterestDetailVM>();
+        _viewModel = Application.Current.Handler.MauiContext.Services.GetService<InterestDetailVM>();
         // The handler does nothing until the view model raises a change for ArticleAuthorListData,
         // and it runs again on every later change to that list while the page lives.
         viewModel.PropertyChanged += async (sender, args) =>

@@ -8,7 +8,7 @@ namespace RENVIREL.Views
         {
             // Loads the XAML layout; named elements stay null until this runs.
             InitializeComponent();
-            _viewModel = MauiProgram.CreateMauiApp().Services.GetService<ViewModels.InterestDetailVM>();
+            _viewModel = Application.Current.Handler.MauiContext.Services.GetService<ViewModels.InterestDetailVM>();
         }
     }
 }

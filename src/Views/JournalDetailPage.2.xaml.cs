@@ -18,7 +18,7 @@ public partial class JournalDetailPage : ContentPage
     public JournalDetailPage()
 	{
 		InitializeComponent();
-		_viewModel = MauiProgram.CreateMauiApp().Services.GetService<JournalDetailVM>();
+		_viewModel = Application.Current.Handler.MauiContext.Services.GetService<JournalDetailVM>();
 	}
 
     Label StickyTitleLabel;
