@@ -28,7 +28,6 @@ public partial class JournalMainLandingPage : ContentPage
             MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(),
             _errorLog,visiblebackbtn
         );
-        InitializeComponent();
     }
 
     protected override void OnAppearing()
