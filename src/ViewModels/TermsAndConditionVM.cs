@@ -47,6 +47,9 @@ namespace RENVIREL.ViewModels
 
         public async Task GetContentAsync()
         {
+            // The constructor discards this task, so failures are logged here.
+            try
+            {
             // These Dictionaries entries hold the localized labels for the back button and the two
             // titles.
             var back = await _contentRepo.GetSingleDataAsync<Dictionaries>("back");
@@ -58,20 +61,19 @@ namespace RENVIREL.ViewModels
 
 
             var re = await _contentRepo.GetSingleDataAsync<Content>("termsandconditions");
-            HeaderText = re.Title;
+            // With no terms stored, the terms page gets an empty body and the privacy policy below
+            // still loads.
+            HeaderText = re?.Title;
            
-            // The &nbsp; entities become plain spaces before encoding, because encoding would turn
-            // them into &amp;nbsp; and the restore step below does not undo that.
-            var tl = re.Body.Replace("&nbsp;", " ");
+            // The &nbsp; entities become plain spaces.
+            var tl = re?.Body.Replace("&nbsp;", " ");
             // The same variable is reused for the privacy policy page.
             string content = null;
                 
-            // Links are stripped before encoding, since afterwards their quotes are &quot; and the
-            // match in RemoveTargetBlank would fail.
-            var data = HttpUtility.HtmlEncode(RemoveTargetBlank(tl));
-                // Double braces are literal CSS braces in the interpolated string. Only &lt;, &gt;
-                // and &quot; are restored, so tags and quoted attributes work again while
-                // ampersands stay encoded as &amp;.
+            // The body is already HTML, so the rest goes into the page as it is, other entities
+            // and link addresses included, with only target="_blank" removed.
+            var data = RemoveTargetBlank(tl);
+                // Double braces are literal CSS braces in the interpolated string.
                 content = $@"
                 <html>
                 <head>
@@ -148,7 +150,7 @@ namespace RENVIREL.ViewModels
                 </head>
                 <body>
                     <h4>{HeaderText}</h4>
-                    {data.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"")}
+                    {data}
                 </body>
                 </html>";
             TermsAndConditionsBodyText = content;
@@ -162,9 +164,8 @@ namespace RENVIREL.ViewModels
 
                 var t = pp.Body.Replace("&nbsp;", " ");
 
-                // Same order as for the terms: strip links, encode, then restore the markup
-                // characters.
-                var dt = HttpUtility.HtmlEncode(RemoveTargetBlank(t));
+                // As for the terms, the HTML goes in as it is.
+                var dt = RemoveTargetBlank(t);
 
                     content = $@"
               <html>
@@ -196,7 +197,7 @@ namespace RENVIREL.ViewModels
                   </head>
                   <body>
                   <h4>{PrivacyPolicyHeaderText}</h4>
-                      {dt.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"")}
+                      {dt}
                   </body>
                   </html>";
                 PrivacyPolicyBodyText = content;
@@ -205,7 +206,11 @@ namespace RENVIREL.ViewModels
             {
                 PrivacyPolicyHeaderText = "";
             }
-           
+            }
+            catch (Exception ex)
+            {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(GetContentAsync));
+            }
         }
         private string RemoveTargetBlank(string htmlContent)
         {

@@ -234,6 +234,21 @@ public class OnboardingTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task Terms_show_their_entities_as_text_and_privacy_shows_with_no_terms_stored()
+    {
+        Start();
+        var repo = Service<ICommonRepo>();
+        var terms = await repo.GetSingleDataAsync<Content>("termsandconditions");
+        terms.Body = "<p>Fees &amp; subscriptions</p>";
+        await repo.UpdateDataAsync(terms);
+        Assert.Contains("Fees & subscriptions", Tap("Terms and conditions"));
+
+        Tap("Back");
+        await repo.DeleteDataAsync(terms);
+        Assert.Contains("favourites on this device", Tap("Privacy policy"));
+    }
+
+    [Fact]
     public void Web_pages_show_their_address_and_their_back_returns()
     {
         Start();                                          // ShowWebsitePage: see the landing page's test
