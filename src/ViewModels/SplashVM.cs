@@ -58,7 +58,7 @@ public partial class SplashVM : ObservableObject
     {
         try
         {
-            _customDataService.InitializeDatabaseAsync();
+            await _customDataService.InitializeDatabaseAsync();
             var loginFlag = Preferences.Get("loginflag", string.Empty);
 
             // Only sessions with a non-empty, non-zero GUID count as logged in. ToDictionary
