@@ -44,8 +44,9 @@ namespace RENVIREL.ViewModels
             _contentRepo = contentRepo;
             _errorLog = errorLog;
             NavigateCommand = new Command<string>(OnNavigate);
-            // Not awaited, so CarouselItems is filled some time after the constructor returns.
-            Task.Run(() => InitializeDataAsync());
+            // The carousel's pages are views, so they are built on the UI thread: at once when the
+            // constructor runs there, as it does for HomePage.
+            MainThread.BeginInvokeOnMainThread(() => InitializeDataAsync());
             CarouselPosition = 0;
             SelectedButton = "Featured";
             // All three senders share one message type, and the token (the sender type) tells them apart.
