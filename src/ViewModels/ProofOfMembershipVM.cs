@@ -38,8 +38,8 @@ namespace RENVIREL.ViewModels
             try
             {
                 DisplayContentPage = true;
-                List<DataModels.ProductList> products = await _commonRepo.GetAllDataAsync<DataModels.ProductList>().ConfigureAwait(false);
-                var work = await _commonRepo.GetAllDataAsync<DataModels.WorkCircumstance>().ConfigureAwait(false);
+                List<DataModels.ProductList> products = await _commonRepo.GetAllDataAsync<DataModels.ProductList>();
+                var work = await _commonRepo.GetAllDataAsync<DataModels.WorkCircumstance>();
 
                 // Inner join on display reference, so products with no matching work circumstance
                 // are dropped. A reference with several circumstances yields several rows until
@@ -79,8 +79,7 @@ namespace RENVIREL.ViewModels
                 else
                 {
                     DisplayContentPage = false;
-                    // The awaits above use ConfigureAwait(false) and may resume off the UI thread,
-                    // so the popup is shown on the main thread.
+                    // The popup is shown on the main thread.
                     await MainThread.InvokeOnMainThreadAsync(() =>
                     {
                         var page = Application.Current.MainPage;
@@ -95,8 +94,7 @@ namespace RENVIREL.ViewModels
             catch (Exception)
             {
                 DisplayContentPage = false;
-                // The awaits above may have resumed off the UI thread, so the popup is shown on
-                // the main thread as in the branch above.
+                // The popup is shown on the main thread, as in the branch above.
                 await MainThread.InvokeOnMainThreadAsync(() =>
                 {
                     var page = Application.Current.MainPage;
