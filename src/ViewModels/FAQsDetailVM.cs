@@ -60,7 +60,6 @@ public partial class FAQsDetailVM : ObservableObject
          _commonRepo = commonRepo;    
          _errorLog = logService;
         ArticleListData = new ObservableCollection<Article>();
-        LoadContentDetailsAsync();
     }
 
     public Article Article
@@ -69,18 +68,20 @@ public partial class FAQsDetailVM : ObservableObject
         set
         {
             // SetProperty returns false when the same article is assigned again, so the author
-            // lookup only reruns for a different article.
+            // lookup, favourite state and related list only rerun for a different article. The
+            // article arrives through navigation after the constructor, and UpdateArticleDetailsAsync
+            // sets Id and MetaKeyWords before its first await, so the loading below reads them.
             if (SetProperty(ref article, value))
             {
                 UpdateArticleDetailsAsync();
+                LoadContentDetailsAsync();
             }
         }
     }
 
     /// <summary>
-    /// This runs from the constructor without being awaited, so it reads Id and MetaKeyWords as
-    /// they stand at that moment. Failures are logged here because async void lets nothing reach a
-    /// caller.
+    /// This runs when an article is passed in, without being awaited. Failures are logged here
+    /// because async void lets nothing reach a caller.
     /// </summary>
     private async void LoadContentDetailsAsync()
     {
@@ -106,8 +107,7 @@ public partial class FAQsDetailVM : ObservableObject
             {
                 SelectionFavourites = AddFavourites;
             }
-            // This runs after the labels are set, and the related list depends on MetaKeyWords. A
-            // null MetaKeyWords throws in Split and is logged.
+            // This runs after the labels are set, and the related list depends on MetaKeyWords.
             await LoadArticlesAsync();
         }
         catch (Exception ex)
@@ -121,7 +121,7 @@ public partial class FAQsDetailVM : ObservableObject
         try
         {
             var allData = await _commonRepo.GetAllDataAsync<Articles>();
-            string metaKeyWords = MetaKeyWords;
+            string metaKeyWords = MetaKeyWords ?? string.Empty;
             // Splits on commas, drops empty entries and trims, so "a, b,,c" gives ["a","b","c"].
             List<string> keywordsList = metaKeyWords.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                                                 .Select(k => k.Trim())
@@ -129,12 +129,16 @@ public partial class FAQsDetailVM : ObservableObject
 
             string imageDirectory = Path.Combine(FileSystem.AppDataDirectory, "MediaFiles");
             // The match is an ordinal, case-sensitive substring test against any keyword. It keeps
-            // the first three matches in store order and leaves a null image as null.
-            var likeData = allData.Where(item => keywordsList.Any(keyword => item.Metakeywords.Contains(keyword, StringComparison.Ordinal))).Take(3).Select(item => new Article
+            // the first three matches in store order, skips articles with no keywords and leaves a
+            // null image as null.
+            var likeData = allData.Where(item => keywordsList.Any(keyword => item.Metakeywords?.Contains(keyword, StringComparison.Ordinal) == true)).Take(3).Select(item => new Article
                 {
+                    Id = item.Id,
                     Title = item.Title,
                     MetaKeyWords = item.Metakeywords,
                     Description = item.Metadescription,
+                    Body = item.Body,
+                    PublishedDate = item.Date,
                     Image = item.Image != null ? Path.Combine(imageDirectory, item.Image) : null
                 });
             // The collection is replaced rather than filled item by item, so the view gets a
