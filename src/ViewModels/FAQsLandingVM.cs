@@ -71,8 +71,9 @@ namespace RENVIREL.ViewModels
                     Subtitle = item.Subtitle
                 }));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(LoadArticleData));
             }
         }
 

@@ -114,6 +114,7 @@ namespace RENVIREL.ViewModels
             }
             catch (Exception ex)
             {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(InitializeDataAsync));
             }
             // Built after the type check, so the tabs show the choices saved for this type;
             // a tab already chosen (Filternavigation) is kept.
@@ -236,8 +237,9 @@ namespace RENVIREL.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnItemTapped));
             }
         }
 

@@ -167,16 +167,14 @@ namespace RENVIREL.ViewModels
             }
             catch(Exception ex)
             {
-                // Errors go only to the console here; the injected log service is not used in this
-                // method.
-                Console.WriteLine(ex);
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(GetContentAsync));
             }
         }
 
 
         /// <summary>
         /// Being async void, this relies on its own catch. Any exception, including a null support
-        /// argument, is swallowed without being logged.
+        /// argument, is logged.
         /// </summary>
         private async void OnItemTapped(SupportItem support)
         {
@@ -207,8 +205,9 @@ namespace RENVIREL.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnItemTapped));
             }
 
         }
