@@ -219,7 +219,8 @@ namespace RENVIREL.ViewModels
 
         private string UpdateImage(int index)
         {
-            string imageName = index switch
+            // The images repeat from the fourth slide on, as the slide colours do.
+            string imageName = (index % 3) switch
             {
                 0 => "get_started_support.png",
                 1 => "get_started_defend.png",
