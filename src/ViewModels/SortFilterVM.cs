@@ -184,9 +184,9 @@ namespace RENVIREL.ViewModels
                         var queryParams = new Dictionary<string, object>();
                         queryParams.Add("articleTypeName", ArticleTypeName);
                         queryParams.Add("visibleBackBtn", Visiblebackbtn);
-                        // Only the first matching page on the stack is refreshed. If none is
-                        // present, nothing happens.
-                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.ArticlesLandingPage>().FirstOrDefault();
+                        // The last matching page on the stack, the one the popup was opened on, is
+                        // refreshed. If none is present, nothing happens.
+                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.ArticlesLandingPage>().LastOrDefault();
                         pages?.RefreshCollection(ArticleTypeName, Visiblebackbtn);
                     }
                 }
@@ -199,7 +199,7 @@ namespace RENVIREL.ViewModels
                     else
                     {
                         Visiblebackbtn = "Search";
-                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.JournalMainLandingPage>().FirstOrDefault();
+                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.JournalMainLandingPage>().LastOrDefault();
                         pages?.RefreshCollection(Visiblebackbtn);
                     }
                 }
@@ -211,12 +211,12 @@ namespace RENVIREL.ViewModels
                 else if (ArticleTypeName == "Membership guides")
                 {
                     // Membership listings are only ever refreshed in place, never navigated to.
-                    var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipGuideLandingPage>().FirstOrDefault();
+                    var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipGuideLandingPage>().LastOrDefault();
                     pages?.RefreshCollection(ArticleTypeName);
                 }
                 else if (ArticleTypeName == "Membership FAQs")
                 {
-                    var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipFaqLandingPage>().FirstOrDefault();
+                    var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipFaqLandingPage>().LastOrDefault();
                     pages?.RefreshCollection(ArticleTypeName);
                 }
 
@@ -232,7 +232,7 @@ namespace RENVIREL.ViewModels
                         var queryParams = new Dictionary<string, object>();
                         queryParams.Add("articleTypeName", ArticleTypeName);
                         queryParams.Add("visibleBackBtn", Visiblebackbtn);
-                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.TopicsArticlesLandingPage>().FirstOrDefault();
+                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.TopicsArticlesLandingPage>().LastOrDefault();
                         pages?.RefreshCollection(ArticleTypeName, Visiblebackbtn);
                     }
                 }

@@ -179,6 +179,20 @@ public class SearchSortFavouritesTests : IAsyncLifetime
         Assert.IsType<HomePage>(session.CurrentPage);
     }
 
+    [Fact]
+    public void Sort_done_from_search_reorders_the_listing_on_screen_not_an_earlier_one()
+    {
+        StartAtHome();
+        OpenListing("ArticlesLandingPage", "News");
+        Tap("ImageButton: search.png");
+        Type("referral");
+        Tap("View all");
+        Tap("Button: Sort");
+        Tap("Alphabetical");
+        Tap("Button: Done");
+        Assert.Equal(new[] { "Consent for a dental extraction", "A missed referral" }, Titles());
+    }
+
     // Job 6
     [Fact]
     public void Filter_shows_the_related_articles_and_clearing_it_shows_all()
