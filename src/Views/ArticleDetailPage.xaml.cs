@@ -204,9 +204,9 @@ public partial class ArticleDetailPage : ContentPage
                 await Launcher.Default.OpenAsync(url);
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-           
+            await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnWebViewNavigating));
         }
 
     }

@@ -210,8 +210,9 @@ public partial class EditFavouritesDetailPage : ContentPage
                 }
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnWebViewNavigating));
         }
     }
 }

@@ -180,6 +180,7 @@ public partial class InterestDetailPage : ContentPage
         }
         catch (Exception ex)
         {
+            await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(OnWebViewNavigating));
         }
 
     }
