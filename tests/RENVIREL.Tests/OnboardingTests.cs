@@ -234,17 +234,17 @@ public class OnboardingTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Terms_show_their_entities_as_text_and_privacy_shows_with_no_terms_stored()
+    public void Terms_show_their_entities_as_text_and_privacy_shows_with_no_terms_stored()
     {
         Start();
         var repo = Service<ICommonRepo>();
-        var terms = await repo.GetSingleDataAsync<Content>("termsandconditions");
+        var terms = repo.GetSingleDataAsync<Content>("termsandconditions").GetAwaiter().GetResult();
         terms.Body = "<p>Fees &amp; subscriptions</p>";
-        await repo.UpdateDataAsync(terms);
+        repo.UpdateDataAsync(terms).GetAwaiter().GetResult();
         Assert.Contains("Fees & subscriptions", Tap("Terms and conditions"));
 
         Tap("Back");
-        await repo.DeleteDataAsync(terms);
+        repo.DeleteDataAsync(terms).GetAwaiter().GetResult();
         Assert.Contains("favourites on this device", Tap("Privacy policy"));
     }
 
