@@ -153,9 +153,10 @@ namespace RENVIREL.Services
                     // The bundle has just been unpacked into ApiFiles, so its files can be
                     // compared with what MediaFiles already holds: their number, and for each
                     // file whether MediaFiles has one of that name with the same bytes.
-                    int apiFilesCount = Directory.GetFiles(apiFolderPath, "*", SearchOption.AllDirectories).Length;
+                    string[] apiFiles = Directory.GetFiles(apiFolderPath, "*", SearchOption.AllDirectories);
+                    int apiFilesCount = apiFiles.Length;
                     int mediaFilesCount = Directory.GetFiles(mediaFolderPath, "*", SearchOption.AllDirectories).Length;
-                    bool filesChanged = Directory.GetFiles(apiFolderPath, "*", SearchOption.AllDirectories).Any(apiFile =>
+                    bool filesChanged = apiFiles.Any(apiFile =>
                     {
                         string mediaFile = Path.Combine(mediaFolderPath, Path.GetRelativePath(apiFolderPath, apiFile));
                         return !File.Exists(mediaFile) || !File.ReadAllBytes(mediaFile).AsSpan().SequenceEqual(File.ReadAllBytes(apiFile));

@@ -6,7 +6,6 @@ using RENVIREL.ModelRepositories;
 using Microsoft.Maui.Controls;
 using System;
 using System.Threading.Tasks;
-using System.Web;
 using System.Windows.Input;
 
 namespace RENVIREL.ViewModels
