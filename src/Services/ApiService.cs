@@ -32,7 +32,7 @@ namespace RENVIREL.Services
             var loginFlag = Preferences.Get("loginflag", string.Empty);
             // The same stored session GUID is sent under both authentication_token and
             // SessionEGUID. The task result is read synchronously below.
-            var GetValues = SecureStorage.Default.GetAsync("LoginSessionGuid");
+            var sessionGuidTask = SecureStorage.Default.GetAsync("LoginSessionGuid");
             var httpClient = new HttpClient
             {
                 Timeout = TimeSpan.FromMinutes(4) // Set timeout to 4 minutes
@@ -41,8 +41,8 @@ namespace RENVIREL.Services
             // The headers are cleared first so that only the values set here are sent.
             httpClient.DefaultRequestHeaders.Clear();
             httpClient.DefaultRequestHeaders.Add("SiteName", _configuration["AppConfig:Name"]);
-            httpClient.DefaultRequestHeaders.Add("authentication_token", GetValues.Result);
-            httpClient.DefaultRequestHeaders.Add("SessionEGUID", GetValues.Result);
+            httpClient.DefaultRequestHeaders.Add("authentication_token", sessionGuidTask.Result);
+            httpClient.DefaultRequestHeaders.Add("SessionEGUID", sessionGuidTask.Result);
             httpClient.DefaultRequestHeaders.Add("platform_id", _configuration["AppConfig:PlatformId"]);
             httpClient.DefaultRequestHeaders.Add("installation_id", _configuration["AppConfig:InstallationId"]);
 
@@ -85,9 +85,9 @@ namespace RENVIREL.Services
         {
             var httpClient = CreateHttpClientWithDefaultHeaders();
 
-            var GetDCID = SecureStorage.Default.GetAsync("RegionId");
+            var regionIdTask = SecureStorage.Default.GetAsync("RegionId");
             // The region stored in secure storage is appended unencoded as the region query value.
-            var url = _baseUrl + "/v1/article?region=" + GetDCID.Result;
+            var url = _baseUrl + "/v1/article?region=" + regionIdTask.Result;
             return await GetApiResponseAsync<ArticleRoot>(httpClient, url);
         }
         public async Task<LoginRoot> LoginApiAsync(string userName, string password)
@@ -123,11 +123,11 @@ namespace RENVIREL.Services
             try
             {
                 HttpClient httpClient = CreateHttpClientWithDefaultHeaders();
-                var GetDCID = await SecureStorage.Default.GetAsync("RegionId");
+                var regionId = await SecureStorage.Default.GetAsync("RegionId");
                 // This token and the client's own timeout both allow four minutes for the media
                 // download.
-                CancellationTokenSource _cancellation = new CancellationTokenSource(TimeSpan.FromMinutes(4));
-                HttpResponseMessage response = await httpClient.GetAsync(_baseUrl + "/v1/mediasync?region=" + GetDCID, _cancellation.Token).ConfigureAwait(false);
+                CancellationTokenSource cancellation = new CancellationTokenSource(TimeSpan.FromMinutes(4));
+                HttpResponseMessage response = await httpClient.GetAsync(_baseUrl + "/v1/mediasync?region=" + regionId, cancellation.Token).ConfigureAwait(false);
                 response.EnsureSuccessStatusCode();
                 string zipFilePath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "Output.zip");
                 string apiFolderPath = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "ApiFiles");
@@ -283,10 +283,10 @@ namespace RENVIREL.Services
                     string url = _baseUrl + "/v2/members/" + userNameId + "/MembershipCardInfo";
                     // A non-success status throws here, so an error body is never deserialized
                     // into a card.
-                    HttpResponseMessage reResponse = await httpClient.GetAsync(url);
-                    reResponse.EnsureSuccessStatusCode();
-                    string reResult = await reResponse.Content.ReadAsStringAsync();
-                    membershipRoot = JsonConvert.DeserializeObject<MembershipRoot>(reResult) ?? new MembershipRoot();
+                    HttpResponseMessage response = await httpClient.GetAsync(url);
+                    response.EnsureSuccessStatusCode();
+                    string result = await response.Content.ReadAsStringAsync();
+                    membershipRoot = JsonConvert.DeserializeObject<MembershipRoot>(result) ?? new MembershipRoot();
                     return membershipRoot;
                 }
             }
@@ -360,8 +360,8 @@ namespace RENVIREL.Services
             try
             {
                 var httpClient = CreateHttpClientWithDefaultHeaders();
-                var GetDCID = SecureStorage.Default.GetAsync("RegionId");
-                var url = _baseUrl + "/v1/popular?region=" + GetDCID.Result;
+                var regionIdTask = SecureStorage.Default.GetAsync("RegionId");
+                var url = _baseUrl + "/v1/popular?region=" + regionIdTask.Result;
                 return await GetApiResponseAsync<PopularRoot>(httpClient, url);
             }
             catch (Exception)
