@@ -205,12 +205,10 @@ namespace RENVIREL.Services
                     NameValueCollection querystring = HttpUtility.ParseQueryString(string.Empty);
                     // The effective date uses the device's local date in the yyyyMMdd format, for
                     // example 20240131.
-                    var currentDate = DateTime.Now.ToString("yyyyMMdd");
-                    querystring["effectiveDate"] = currentDate;
+                    querystring["effectiveDate"] = DateTime.Now.ToString("yyyyMMdd");
                     querystring["status"] = "[K,P,G,L]";
                     builder.Query = querystring.ToString();
-                    var finalUrl = builder.ToString();
-                    return await GetApiResponseAsync<ProductRoot>(httpClient, finalUrl) ?? new ProductRoot();
+                    return await GetApiResponseAsync<ProductRoot>(httpClient, builder.ToString()) ?? new ProductRoot();
                 }
             }
             catch (Exception ex)
@@ -268,7 +266,6 @@ namespace RENVIREL.Services
         }
         public async Task<MembershipRoot> MembershipApiAsync()
         {
-            MembershipRoot membershipRoot = new MembershipRoot();
             try
             {
                 var userNameId = Microsoft.Maui.Storage.Preferences.Get("loginflag", string.Empty);
@@ -286,8 +283,7 @@ namespace RENVIREL.Services
                     HttpResponseMessage response = await httpClient.GetAsync(url);
                     response.EnsureSuccessStatusCode();
                     string result = await response.Content.ReadAsStringAsync();
-                    membershipRoot = JsonConvert.DeserializeObject<MembershipRoot>(result) ?? new MembershipRoot();
-                    return membershipRoot;
+                    return JsonConvert.DeserializeObject<MembershipRoot>(result) ?? new MembershipRoot();
                 }
             }
             catch (Exception ex)
@@ -298,7 +294,6 @@ namespace RENVIREL.Services
         }
         public async Task<GooglePassRoot> GooglePassDataAsync()
         {
-            GooglePassRoot googlePassRoot = new GooglePassRoot();
             try
             {
                 var userNameId = Microsoft.Maui.Storage.Preferences.Get("loginflag", string.Empty);
@@ -315,8 +310,7 @@ namespace RENVIREL.Services
                     HttpResponseMessage response = await httpClient.GetAsync(url);
                     response.EnsureSuccessStatusCode();
                     string result = await response.Content.ReadAsStringAsync();
-                    googlePassRoot = JsonConvert.DeserializeObject<GooglePassRoot>(result) ?? new GooglePassRoot();
-                    return googlePassRoot;
+                    return JsonConvert.DeserializeObject<GooglePassRoot>(result) ?? new GooglePassRoot();
                 }
             }
             catch (Exception ex)
@@ -327,7 +321,6 @@ namespace RENVIREL.Services
         }
         public async Task<ApplePassRoot> ApplePassDataAsync()
         {
-            ApplePassRoot applePassRoot = new ApplePassRoot();
             try
             {
                 var userNameId = Microsoft.Maui.Storage.Preferences.Get("loginflag", string.Empty);
@@ -344,8 +337,7 @@ namespace RENVIREL.Services
                     HttpResponseMessage response = await httpClient.GetAsync(url);
                     response.EnsureSuccessStatusCode();
                     string result = await response.Content.ReadAsStringAsync();
-                    applePassRoot = JsonConvert.DeserializeObject<ApplePassRoot>(result) ?? new ApplePassRoot();
-                    return applePassRoot;
+                    return JsonConvert.DeserializeObject<ApplePassRoot>(result) ?? new ApplePassRoot();
                 }
             }
             catch (Exception ex)
