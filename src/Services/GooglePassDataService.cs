@@ -86,15 +86,15 @@ public class GooglePassDataService : IGooglePassDataService
                 ClearTable(conn, table);
             }
 
-            var rootDataProperties = typeof(GooglePassRoot);
+            var googlePassRootType = typeof(GooglePassRoot);
             foreach (var table in mismatchedTables)
             {
                 // The table named after GooglePassRoot takes the pass itself. Other table names
                 // double as GooglePassRoot property names. A name with no matching property is
                 // cleared but never refilled, and only properties that hold a sequence of
                 // reference-type items are inserted.
-                var property = rootDataProperties.GetProperty(table);
-                if (table == rootDataProperties.Name)
+                var property = googlePassRootType.GetProperty(table);
+                if (table == googlePassRootType.Name)
                 {
                     conn.Insert(googlePassRootData);
                 }

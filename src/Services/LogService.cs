@@ -34,7 +34,7 @@ public class LogService : ILogService
 
     public void DeleteOldLogFiles()
     {
-        string currentLogFileName = DateTime.Now.ToString("yyyy-MM-dd");
+        string currentLogFileDate = DateTime.Now.ToString("yyyy-MM-dd");
         string[] logFiles = Directory.GetFiles(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "Error_*.log");
 
         foreach (var logFile in logFiles)
@@ -45,7 +45,7 @@ public class LogService : ILogService
             string logFileDate = logFileName.Replace("Error_", "");
 
             // Logları temizle
-            if (logFileDate != currentLogFileName)
+            if (logFileDate != currentLogFileDate)
             {
                 File.Delete(logFile);
             }

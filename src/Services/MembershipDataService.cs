@@ -86,10 +86,10 @@ public class MembershipDataService : IMembershipDataService
                 ClearTable(conn, table);
             }
 
-            var rootDataProperties = typeof(MembershipRoot);
+            var membershipRootType = typeof(MembershipRoot);
             foreach (var table in mismatchedTables)
             {
-                var property = rootDataProperties.GetProperty(table);
+                var property = membershipRootType.GetProperty(table);
                 // Only a property whose type is exactly MembershipCardInfo is written back, as a
                 // single row. A mismatched table name without such a property is left empty after
                 // clearing.

@@ -26,10 +26,10 @@ namespace RENVIREL.Services
         {
             try
             {
-                var connectionString = _sqliteDb.GetConnection();
+                var dbPath = _sqliteDb.GetConnection();
                 // A new synchronous connection is opened on each call and disposed when this block
                 // ends, so every helper must finish with it before returning.
-                using (var conn = new SQLiteConnection(connectionString))
+                using (var conn = new SQLiteConnection(dbPath))
                 {
                     // No product data at all is a fetch that brought nothing, as an empty root is,
                     // so tables are always created and filled, and the record-count comparison
@@ -206,9 +206,9 @@ namespace RENVIREL.Services
                                     // The lookup runs against the ProductList table, so the work
                                     // circumstances are inserted only while their parent product
                                     // is not yet stored.
-                                    var workData = conn.Table<ProductList>().FirstOrDefault(x => x.displayReference == workCircumstance.DisplayReference);
+                                    var parentProduct = conn.Table<ProductList>().FirstOrDefault(x => x.displayReference == workCircumstance.DisplayReference);
 
-                                    if (workData is null)
+                                    if (parentProduct is null)
                                         conn.Insert(workCircumstance);
                                 }
                             }
