@@ -107,7 +107,7 @@ namespace RENVIREL.Services
                     {
                         if (property.GetValue(applePassRootData) is IEnumerable<object> items)
                         {
-                            conn.InsertAll(items.Cast<object>().ToList(), true);
+                            conn.InsertAll(items.ToList(), true);
                         }
                     }
                 }

@@ -209,7 +209,7 @@ namespace RENVIREL.Services
                         {
                             // The true argument makes InsertAll run in its own transaction. Here
                             // that runs inside the outer transaction already begun.
-                            conn.InsertAll(dataSource.Cast<object>().ToList(), true);
+                            conn.InsertAll(dataSource.ToList(), true);
                         }
                     }
                 }
@@ -268,7 +268,7 @@ namespace RENVIREL.Services
                     var list = property.GetValue(articleRootData) as IEnumerable<object>;
                     if (list != null)
                     {
-                        conn.InsertAll(list.Cast<object>().ToList(), true);
+                        conn.InsertAll(list.ToList(), true);
                     }
                 }
 

@@ -100,7 +100,7 @@ namespace RENVIREL.Services
                         var dataSource = property.GetValue(contentRootData) as IEnumerable<object>;
                         if (dataSource != null)
                         {
-                            var items = dataSource.Cast<object>().ToList();
+                            var items = dataSource.ToList();
                             conn.InsertAll(items, true);
 
                             // Child rows are written after their sections, with each child stamped
@@ -154,7 +154,7 @@ namespace RENVIREL.Services
                     var list = property.GetValue(contentRootData) as IEnumerable<object>;
                     if (list != null)
                     {
-                        var items = list.Cast<object>().ToList();
+                        var items = list.ToList();
                         conn.InsertAll(items, true);
 
                         foreach (var item in items)

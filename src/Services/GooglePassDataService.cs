@@ -103,7 +103,7 @@ public class GooglePassDataService : IGooglePassDataService
                     var data = property.GetValue(googlePassRootData) as IEnumerable<object>;
                     if (data != null)
                     {
-                        conn.InsertAll(data.Cast<object>().ToList());
+                        conn.InsertAll(data.ToList());
                     }
                 }
             }

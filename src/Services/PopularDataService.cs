@@ -85,7 +85,7 @@ public class PopularDataService : IPopularDataService
                 var data = property.GetValue(popularRootData) as IEnumerable<object>;
                 if (data != null)
                 {
-                    conn.InsertAll(data.Cast<object>().ToList());
+                    conn.InsertAll(data.ToList());
                 }
             }
 
@@ -133,7 +133,7 @@ public class PopularDataService : IPopularDataService
                 var data = property.GetValue(popularRootData) as IEnumerable<object>;
                 if (data != null)
                 {
-                    conn.InsertAll(data.Cast<object>().ToList());
+                    conn.InsertAll(data.ToList());
                 }
             }
 

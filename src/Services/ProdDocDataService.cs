@@ -118,7 +118,7 @@ namespace RENVIREL.Services
                         var items = propInfo.GetValue(productRootData) as IEnumerable<object>;
                         if (items != null)
                         {
-                            var itemList = items.Cast<object>().ToList();
+                            var itemList = items.ToList();
                             foreach (var item in itemList)
                             {
                                 // Each child takes its parent's display reference before
@@ -188,7 +188,7 @@ namespace RENVIREL.Services
 
                     if (items != null)
                     {
-                        var itemList = items.Cast<object>().ToList();
+                        var itemList = items.ToList();
 
                         foreach (var item in itemList)
                         {
