@@ -10,10 +10,10 @@ namespace RENVIREL.Repositories
 
         public CommonRepo(ISQLiteDb sqliteDb)
         {
-            var dbConnection = sqliteDb.GetConnection();
+            var dbPath = sqliteDb.GetConnection();
             // The true flag stores DateTime values as ticks, so every reader of this database must
             // use the same setting.
-            _database = new SQLiteAsyncConnection(dbConnection, true);
+            _database = new SQLiteAsyncConnection(dbPath, true);
         }
 
         public async Task<List<T>> GetAllDataAsync<T>() where T : class, new()

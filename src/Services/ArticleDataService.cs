@@ -262,8 +262,8 @@ namespace RENVIREL.Services
             try
             {
                 var articleRootType = typeof(ArticleRoot);
-                var globalDataProperties = articleRootType.GetProperties();
-                foreach (var property in globalDataProperties)
+                var articleRootProperties = articleRootType.GetProperties();
+                foreach (var property in articleRootProperties)
                 {
                     var list = property.GetValue(articleRootData) as IEnumerable<object>;
                     if (list != null)

@@ -147,9 +147,9 @@ namespace RENVIREL.Services
             {
                 conn.BeginTransaction();
                 var contentRootType = typeof(ContentRoot);
-                var globalDataProperties = contentRootType.GetProperties();
+                var contentRootProperties = contentRootType.GetProperties();
 
-                foreach (var property in globalDataProperties)
+                foreach (var property in contentRootProperties)
                 {
                     var list = property.GetValue(contentRootData) as IEnumerable<object>;
                     if (list != null)
