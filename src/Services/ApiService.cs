@@ -227,7 +227,6 @@ namespace RENVIREL.Services
 
             foreach (var displayReference in displayReferences)
             {
-                var data = new DocumentRoot();
                 string url = _baseUrl +"/v2/products/"+ displayReference + "/documents";
                 try
                 {
@@ -248,7 +247,7 @@ namespace RENVIREL.Services
                         HttpResponseMessage response = await httpClient.SendAsync(request);
                         response.EnsureSuccessStatusCode(); // Ensure the response was successful
                         string result = await response.Content.ReadAsStringAsync();
-                        data = JsonConvert.DeserializeObject<DocumentRoot>(result) ?? new DocumentRoot();
+                        var data = JsonConvert.DeserializeObject<DocumentRoot>(result) ?? new DocumentRoot();
                         // The reference is stamped on each result so callers can match a document
                         // to the product it was requested for.
                         data.Documents.DisplayReference = displayReference;
