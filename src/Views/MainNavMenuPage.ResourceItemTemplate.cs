@@ -4,7 +4,7 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 
-public partial class MainNavMenuPage : global::Microsoft.Maui.Controls.ContentView
+public partial class MainNavMenuPage : ContentView
 {
     private DataTemplate CreateResourceMenuItemTemplate()
     {
