@@ -14,7 +14,7 @@ public partial class MemberCountryPage : ContentPage
         // the rest of the app gets; any state it holds lives only on this page.
         BindingContext = MauiProgram.CreateMauiApp().Services.GetService<MemberCountryVM>();
     }
-    async void PrivacyPolicyCommand(object sender, TappedEventArgs e)
+    async void OnPrivacyPolicyTapped(object sender, TappedEventArgs e)
     {
         await Shell.Current.GoToAsync($"PrivacyPolicyPage");
     }

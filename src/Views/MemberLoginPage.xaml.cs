@@ -49,7 +49,7 @@ public partial class MemberLoginPage : ContentPage
         return base.OnBackButtonPressed();
     }
 
-    private async void TapCommand1(object? sender, TappedEventArgs e)
+    private async void OnPrivacyPolicyTapped(object? sender, TappedEventArgs e)
     {
         await Shell.Current.GoToAsync(nameof(PrivacyPolicyPage));
     }
@@ -72,7 +72,7 @@ public partial class MemberLoginPage : ContentPage
         ContinueButton.IsEnabled = !viewModel.IsLoginInProgress && usernameLength > 0 && passwordLength > 0;
     }
 
-    private async void OnPageTabbed(object? sender, EventArgs e)
+    private async void OnPageTapped(object? sender, EventArgs e)
     {
         KeyboardHelper.HideKeyboard();
     }
