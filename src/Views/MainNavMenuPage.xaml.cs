@@ -19,7 +19,6 @@ namespace RENVIREL.Views;
 
 public partial class MainNavMenuPage : ContentView
 {
-    string Topics;
     private string _lastArticleType = null;
     private Page _lastArticlePage;
 
@@ -159,12 +158,11 @@ public partial class MainNavMenuPage : ContentView
                 // and topics sharing a title trigger a single navigation.
                 if (label.BindingContext == topicsItem)
                 {
-                    Topics = topicsItem.Title;
                     // The title is passed as a navigation parameter under "topicsItems", the name
                     // the receiving page must read.
                     var Params = new Dictionary<string, object>
                     {
-                        { "topicsItems", Topics }
+                        { "topicsItems", topicsItem.Title }
                     };
 
                     await Shell.Current.GoToAsync("TopicsArticlesLandingPage", Params);
