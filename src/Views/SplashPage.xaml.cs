@@ -44,11 +44,11 @@ public partial class SplashPage : ContentPage
             var _logService = MauiProgram.CreateMauiApp().Services.GetRequiredService<ILogService>();
             var _customDataService = MauiProgram.CreateMauiApp().Services.GetRequiredService<ICustomDataService>();
             var _memberService = MauiProgram.CreateMauiApp().Services.GetRequiredService<IMembershipDataService>();
-            var _blogDataService = MauiProgram.CreateMauiApp().Services.GetRequiredService<ICommonRepo>();
+            var commonRepo = MauiProgram.CreateMauiApp().Services.GetRequiredService<ICommonRepo>();
             var alertService = MauiProgram.CreateMauiApp().Services.GetRequiredService<IAlertDialog>();
             // SplashVM takes the popular data service as its last argument, after the alert
             // service, not in the order the services were resolved.
-            this.BindingContext = new SplashVM(_contentDataService, _apiService, _articleDataService, _productDocDataService, _logService, _customDataService, _memberService, _blogDataService,alertService, _popularDataService);
+            this.BindingContext = new SplashVM(_contentDataService, _apiService, _articleDataService, _productDocDataService, _logService, _customDataService, _memberService, commonRepo,alertService, _popularDataService);
         }
         else
         {
