@@ -67,8 +67,7 @@ public partial class MemberCountryPage : ContentPage
             previousSelected.IsSelected = false;
         }
     
-        var currentSelected = e.CurrentSelection.FirstOrDefault();
-        var selectedCountry = currentSelected as Country;
+        var selectedCountry = e.CurrentSelection.FirstOrDefault() as Country;
         if (selectedCountry != null)
         {
             selectedCountry.IsSelected = true;

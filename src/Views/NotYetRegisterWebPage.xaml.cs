@@ -12,8 +12,7 @@ public partial class NotYetRegisterWebPage : ContentPage
 		InitializeComponent();
 		// The view model comes from a fresh app build's service container, so the WebView binds
 		// Memberloginnotyetregistereduri on whatever instance that container returns.
-		var membervm = MauiProgram.CreateMauiApp().Services.GetService<MemberLoginVM>();
-		BindingContext = membervm;
+		BindingContext = MauiProgram.CreateMauiApp().Services.GetService<MemberLoginVM>();
 
 	}
 }

@@ -9,7 +9,6 @@ public partial class PolicyPdfPage : ContentPage
 	{
 		InitializeComponent();
 		// A null result leaves the PdfView bindings for Uri and IsHorizontal without a source.
-		var pdfvm = MauiProgram.CreateMauiApp().Services.GetService<PolicyPdfVM>();
-		BindingContext = pdfvm;
+		BindingContext = MauiProgram.CreateMauiApp().Services.GetService<PolicyPdfVM>();
 	}
 }

@@ -22,9 +22,8 @@ namespace RENVIREL.Views
             InitializeComponent();
 
             // Use same ViewModel as Terms page (Privacy Policy content is shown in TermsAndConditionVM)
-            var app = MauiProgram.CreateMauiApp();
             // Binds the Terms view model, which also holds PrivacyPolicyBodyText.
-            BindingContext = app.Services.GetService<TermsAndConditionVM>();
+            BindingContext = MauiProgram.CreateMauiApp().Services.GetService<TermsAndConditionVM>();
         }
 
         private async void OnWebViewNavigating(object sender, WebNavigatingEventArgs e)

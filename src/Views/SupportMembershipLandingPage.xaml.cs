@@ -12,10 +12,9 @@ namespace RENVIREL.Views
         {
             InitializeComponent();
 
-            var vm = MauiProgram.CreateMauiApp().Services.GetService<SupportMembershipLandingVM>();
             // GetService returns null if the view model is unregistered, leaving every binding
             // empty.
-            BindingContext = vm;
+            BindingContext = MauiProgram.CreateMauiApp().Services.GetService<SupportMembershipLandingVM>();
         }
 
         private void OnFrameTapped(object sender, EventArgs e)
