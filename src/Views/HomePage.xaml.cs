@@ -10,7 +10,7 @@ public partial class HomePage : ContentPage
     public HomePageVM HomePageViewModel { get; set; }
     public HomePage()
     {
-        InitializeComponent(); ;
+        InitializeComponent();
         // Resolves the view model from the running app's services, so it shares their instances.
         HomePageViewModel = Application.Current.Handler.MauiContext.Services.GetService<HomePageVM>();
         BindingContext = HomePageViewModel;

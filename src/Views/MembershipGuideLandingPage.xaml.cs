@@ -27,7 +27,7 @@ public partial class MembershipGuideLandingPage : ContentPage
         this.ArticleTypeName = articleTypeName;
         if (!string.IsNullOrEmpty(this.ArticleTypeName))
         {
-            this.BindingContext = new MembershipGuideLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, this.ArticleTypeName); ;
+            this.BindingContext = new MembershipGuideLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, this.ArticleTypeName);
         }
     }
     protected override void OnAppearing()
@@ -39,7 +39,7 @@ public partial class MembershipGuideLandingPage : ContentPage
         {
             if (!string.IsNullOrEmpty(this.ArticleTypeName))
             {
-                this.BindingContext = new MembershipGuideLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, this.ArticleTypeName); ;
+                this.BindingContext = new MembershipGuideLandingVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, this.ArticleTypeName);
             }
             else
             {
@@ -57,13 +57,11 @@ public partial class MembershipGuideLandingPage : ContentPage
             if (article != null)
             {
                 ((CollectionView)sender).SelectedItem = null;
-                #region Article List Enhancements
                 var vm = this.BindingContext as MembershipGuideLandingVM;
                 // The detail page gets the whole list and the tapped index, so it can page to
                 // neighbouring articles.
                 int index = vm.ArticleAuthorListData.IndexOf(article);
                 await Navigation.PushAsync(new ArticleDetailPage(vm.ArticleAuthorListData, index));
-                #endregion
             }
 
         }
