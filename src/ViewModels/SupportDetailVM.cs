@@ -96,7 +96,7 @@ namespace RENVIREL.ViewModels
                 {
                     // The braces in this CSS are doubled because the string is interpolated;
                     // single braces would be read as placeholders.
-                    var scriptBlock = $@"
+                    var styleBlock = $@"
                    <style>
 
                   body {{
@@ -173,7 +173,7 @@ namespace RENVIREL.ViewModels
                   }}
 
                   </style>";
-                    htmlContent = $"<html><head>{scriptBlock}</head><body>{value}</body></html>";
+                    htmlContent = $"<html><head>{styleBlock}</head><body>{value}</body></html>";
                     // Each new value cancels the pending update, so only the last value set within
                     // 300 ms reaches the view.
                     _throttleCts?.Cancel();
@@ -203,17 +203,17 @@ namespace RENVIREL.ViewModels
             var contactActions = await _commonRepo.GetAllDataAsync<ContactActions>();
             // ToDictionary throws on a duplicate Key, and the indexers below throw
             // KeyNotFoundException if a key is missing from the local store.
-            var mydctnryName = contentDetails.ToDictionary(d => d.Key, d => d.Value);
-            var mydctnryAction = contactActions.ToDictionary(d => d.Key, d => new { d.Title, d.Detail });
+            var texts = contentDetails.ToDictionary(d => d.Key, d => d.Value);
+            var contacts = contactActions.ToDictionary(d => d.Key, d => new { d.Title, d.Detail });
 
-            SupportFooterMedicoLegalTeamTitle = mydctnryName["supportfootermedicolegalteamtitle"];
-            SupportFooterMembershipTeamTitle = mydctnryName["supportfootermembershipteamtitle"];
-            MedicoLegalTeamPhoneUk = mydctnryAction["medicolegalteamphoneuk"].Title;
-            MedicoLegalDetails = mydctnryAction["medicolegalteamphoneuk"].Detail;
-            MedicoLegalInternational = mydctnryAction["medicolegalteamphoneinternational"].Title;
-            MedicoLegalInternationalDetail = mydctnryAction["medicolegalteamphoneinternational"].Detail;
-            MedicoLegalEmailTitle = mydctnryAction["medicolegalteamemail"].Title;
-            MedicoLegalEmail = mydctnryAction["medicolegalteamemail"].Detail;
+            SupportFooterMedicoLegalTeamTitle = texts["supportfootermedicolegalteamtitle"];
+            SupportFooterMembershipTeamTitle = texts["supportfootermembershipteamtitle"];
+            MedicoLegalTeamPhoneUk = contacts["medicolegalteamphoneuk"].Title;
+            MedicoLegalDetails = contacts["medicolegalteamphoneuk"].Detail;
+            MedicoLegalInternational = contacts["medicolegalteamphoneinternational"].Title;
+            MedicoLegalInternationalDetail = contacts["medicolegalteamphoneinternational"].Detail;
+            MedicoLegalEmailTitle = contacts["medicolegalteamemail"].Title;
+            MedicoLegalEmail = contacts["medicolegalteamemail"].Detail;
 
             // The query property may arrive before or after this load, so the item is applied
             // again once the contacts are in place.

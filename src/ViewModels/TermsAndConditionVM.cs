@@ -59,19 +59,19 @@ namespace RENVIREL.ViewModels
             Back = back.Value;
 
 
-            var re = await _contentRepo.GetSingleDataAsync<Content>("termsandconditions");
+            var terms = await _contentRepo.GetSingleDataAsync<Content>("termsandconditions");
             // With no terms stored, the terms page gets an empty body and the privacy policy below
             // still loads.
-            HeaderText = re?.Title;
+            HeaderText = terms?.Title;
            
             // The &nbsp; entities become plain spaces.
-            var tl = re?.Body.Replace("&nbsp;", " ");
+            var termsBody = terms?.Body.Replace("&nbsp;", " ");
             // The same variable is reused for the privacy policy page.
             string content = null;
                 
             // The body is already HTML, so the rest goes into the page as it is, other entities
             // and link addresses included, with only target="_blank" removed.
-            var data = RemoveTargetBlank(tl);
+            var termsHtml = RemoveTargetBlank(termsBody);
                 // Double braces are literal CSS braces in the interpolated string.
                 content = $@"
                 <html>
@@ -149,22 +149,22 @@ namespace RENVIREL.ViewModels
                 </head>
                 <body>
                     <h4>{HeaderText}</h4>
-                    {data}
+                    {termsHtml}
                 </body>
                 </html>";
             TermsAndConditionsBodyText = content;
 
-            var pp = await _contentRepo.GetSingleDataAsync<Content>("privacypolicy");
+            var privacy = await _contentRepo.GetSingleDataAsync<Content>("privacypolicy");
             // If no privacy policy is stored, the header is cleared and the body keeps its
             // previous value.
-            if (pp != null)
+            if (privacy != null)
             {
-                PrivacyPolicyHeaderText = pp.Title;
+                PrivacyPolicyHeaderText = privacy.Title;
 
-                var t = pp.Body.Replace("&nbsp;", " ");
+                var privacyBody = privacy.Body.Replace("&nbsp;", " ");
 
                 // As for the terms, the HTML goes in as it is.
-                var dt = RemoveTargetBlank(t);
+                var privacyHtml = RemoveTargetBlank(privacyBody);
 
                     content = $@"
               <html>
@@ -196,7 +196,7 @@ namespace RENVIREL.ViewModels
                   </head>
                   <body>
                   <h4>{PrivacyPolicyHeaderText}</h4>
-                      {dt}
+                      {privacyHtml}
                   </body>
                   </html>";
                 PrivacyPolicyBodyText = content;
