@@ -30,7 +30,7 @@ namespace RENVIREL.ViewModels
         [ObservableProperty]
         private int currentIndex;
         [ObservableProperty]
-        private ObservableCollection<ArticleAuthor> intesestedArticleAuthorListData = new ObservableCollection<ArticleAuthor>();
+        private ObservableCollection<ArticleAuthor> interestedArticleAuthorListData = new ObservableCollection<ArticleAuthor>();
         [ObservableProperty]
         private string shareArticle;
         [ObservableProperty]
@@ -148,19 +148,19 @@ namespace RENVIREL.ViewModels
 
         /// <summary>
         /// Builds the cards for the related articles that were tapped, in the order of the related
-        /// list, into IntesestedArticleAuthorListData.
+        /// list, into InterestedArticleAuthorListData.
         /// </summary>
-        public async Task LoadArticleData12(ObservableCollection<IntrestedArticle> intrestedArticles)
+        public async Task LoadRelatedArticleData(ObservableCollection<IntrestedArticle> intrestedArticles)
         {
             try
             {
                 var ids = intrestedArticles.Select(a => a.IntrestedID).ToList();
                 var cards = await ArticleList.LoadAsync(_commonRepo, a => ids.Contains(a.Id));
-                IntesestedArticleAuthorListData = new ObservableCollection<ArticleAuthor>(cards.OrderBy(c => ids.IndexOf(c.Id)));
+                InterestedArticleAuthorListData = new ObservableCollection<ArticleAuthor>(cards.OrderBy(c => ids.IndexOf(c.Id)));
             }
             catch (Exception ex)
             {
-                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(LoadArticleData12));
+                await _errorLog.InsertErrorLogAsync(ex, GetType().Name, nameof(LoadRelatedArticleData));
             }
         }
 

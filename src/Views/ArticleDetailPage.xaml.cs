@@ -47,9 +47,9 @@ public partial class ArticleDetailPage : ContentPage
                         // A copy of the related list is loaded, so the parent's collection is not
                         // handed on directly.
                         ObservableCollection<IntrestedArticle> latestlist = new ObservableCollection<IntrestedArticle>(correctArticleAuthor.IntrestedArticle);
-                        await viewModel.LoadArticleData12(latestlist);
+                        await viewModel.LoadRelatedArticleData(latestlist);
                        
-                        var items = viewModel.IntesestedArticleAuthorListData;
+                        var items = viewModel.InterestedArticleAuthorListData;
 
                         await Navigation.PushAsync(new InterestDetailPage(items, selectedIndex));
                     }

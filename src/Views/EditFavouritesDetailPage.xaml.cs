@@ -55,8 +55,8 @@ public partial class EditFavouritesDetailPage : ContentPage
                         int selectedIndex = parentArticleIndex.IntrestedArticle.IndexOf(selectedItem);
                         var article = new ObservableCollection<IntrestedArticle>(parentArticleIndex.IntrestedArticle);
 
-                        await viewModel.LoadArticleData12(article);
-                        var newData = viewModel.IntesestedArticleAuthorListData;
+                        await viewModel.LoadRelatedArticleData(article);
+                        var newData = viewModel.InterestedArticleAuthorListData;
                         await Navigation.PushAsync(new InterestDetailPage(newData, selectedIndex));
                     }
                 }

@@ -56,9 +56,9 @@ public partial class InterestDetailPage : ContentPage
                         int selectedIndex = relatedArticleAuthor.IntrestedArticle.IndexOf(selectedItem);
 
                         var intrestedArticles = new ObservableCollection<IntrestedArticle>(relatedArticleAuthor.IntrestedArticle);
-                        await viewModel.LoadArticleData12(intrestedArticles);
+                        await viewModel.LoadRelatedArticleData(intrestedArticles);
 
-                        var updatedItems = viewModel.IntesestedArticleAuthorListData;
+                        var updatedItems = viewModel.InterestedArticleAuthorListData;
                         await Navigation.PushAsync(new InterestDetailPage(updatedItems, selectedIndex));
                     }
                 }

@@ -132,8 +132,8 @@ public partial class JournalDetailPage : ContentPage
                             int selectedIndex = authorArticle.IntrestedArticle.IndexOf(selectedItem);
 
                             var filteredData = new ObservableCollection<IntrestedArticle>(authorArticle.IntrestedArticle);
-                            await viewModel.LoadArticleData12(filteredData);
-                            var itemList = viewModel.IntesestedArticleAuthorListData;
+                            await viewModel.LoadRelatedArticleData(filteredData);
+                            var itemList = viewModel.InterestedArticleAuthorListData;
                             await Navigation.PushAsync(new InterestDetailPage(itemList, selectedIndex));
                         }
                     }
