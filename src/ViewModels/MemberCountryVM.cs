@@ -19,9 +19,9 @@ namespace RENVIREL.ViewModels
         private readonly ICommonRepo _commonRepo;
         private readonly ILogService _errorLog;
         private readonly IApiService _apiService;
-        private readonly IArticleDataService _taskService;
+        private readonly IArticleDataService _articleDataService;
         public ICommand BackCommand { get; }
-        private readonly IPopularDataService _populartaskService;
+        private readonly IPopularDataService _popularDataService;
         private readonly MemberLoginVM memberLoginVM;
 
         [ObservableProperty]
@@ -42,13 +42,13 @@ namespace RENVIREL.ViewModels
         private string back;
         [ObservableProperty]
         private Country selectedCountry;
-        public MemberCountryVM(ICommonRepo commonRepo, ILogService errorLog, IApiService apiService, IArticleDataService taskService, IPopularDataService populartaskService)
+        public MemberCountryVM(ICommonRepo commonRepo, ILogService errorLog, IApiService apiService, IArticleDataService articleDataService, IPopularDataService popularDataService)
         {
             _commonRepo = commonRepo;
             _errorLog = errorLog;
             _apiService = apiService;
-            _taskService = taskService ?? throw new ArgumentNullException(nameof(taskService));
-            _populartaskService = populartaskService ?? throw new ArgumentNullException(nameof(populartaskService));
+            _articleDataService = articleDataService ?? throw new ArgumentNullException(nameof(articleDataService));
+            _popularDataService = popularDataService ?? throw new ArgumentNullException(nameof(popularDataService));
             BackCommand = new Command(onBack);
 
             // Not awaited, so the constructor returns before content loads; each bound property
@@ -78,14 +78,13 @@ namespace RENVIREL.ViewModels
         public async Task GoLoginPage()
         {
             var userNameId = Preferences.Get("loginflag", string.Empty);
-            var username = memberLoginVM?.Username;
             // Navigation is skipped while the login page is already showing, so a repeated tap
             // does not push it a second time.
             if (Shell.Current.CurrentPage is not MemberLoginPage)
             {
                 // Any stored logout flag is cleared before moving on.
-                var testVarRef = await SecureStorage.Default.GetAsync("logoutflag");
-                if (!string.IsNullOrEmpty(testVarRef))
+                var logoutFlag = await SecureStorage.Default.GetAsync("logoutflag");
+                if (!string.IsNullOrEmpty(logoutFlag))
                 {
                     SecureStorage.Default.Remove("logoutflag");
                 }

@@ -14,7 +14,7 @@ public partial class SplashVM : ObservableObject
 {
     private readonly IApiService _apiService;
     private readonly IContentDataService _dataService;
-    private readonly IArticleDataService _taskService;
+    private readonly IArticleDataService _articleDataService;
     private readonly IPopularDataService _popularDataService;
     private readonly ICustomDataService _customDataService;
     private readonly IProdDocDataService _prodDocDataService;
@@ -24,7 +24,7 @@ public partial class SplashVM : ObservableObject
     private readonly ICommonRepo _commonRepo;
 
     public SplashVM(IContentDataService dataService, IApiService apiService,
-        IArticleDataService taskService, IProdDocDataService prodDocDataService, ILogService errorLog,
+        IArticleDataService articleDataService, IProdDocDataService prodDocDataService, ILogService errorLog,
         ICustomDataService customDataService,
         IMembershipDataService membershipDataService, ICommonRepo commonRepo, IAlertDialog alertDialog,
         IPopularDataService popularDataService)
@@ -36,7 +36,7 @@ public partial class SplashVM : ObservableObject
             _commonRepo = commonRepo;
             _apiService = apiService ?? throw new ArgumentNullException(nameof(apiService));
             _dataService = dataService ?? throw new ArgumentNullException(nameof(dataService));
-            _taskService = taskService ?? throw new ArgumentNullException(nameof(taskService));
+            _articleDataService = articleDataService ?? throw new ArgumentNullException(nameof(articleDataService));
             _customDataService = customDataService ?? throw new ArgumentNullException(nameof(customDataService));
             _prodDocDataService = prodDocDataService ?? throw new ArgumentNullException(nameof(prodDocDataService));
             _errorLog = errorLog ?? throw new ArgumentNullException(nameof(errorLog));
@@ -100,7 +100,7 @@ public partial class SplashVM : ObservableObject
                 _ = Task.Run(async () =>
                 {
                     var articleRootData = await _apiService.ArticleApisAsync();
-                    await _taskService.DatabaseValidation(articleRootData);
+                    await _articleDataService.DatabaseValidation(articleRootData);
 
                     var popularRootData = await _apiService.PopularApisAsync();
                     await _popularDataService.DatabaseValidation(popularRootData);
@@ -111,10 +111,10 @@ public partial class SplashVM : ObservableObject
                 // Articles and popular content are awaited before the home screen opens, while
                 // products and documents finish in the background.
                 var articleRootData = await _apiService.ArticleApisAsync();
-                await _taskService.DatabaseValidation(articleRootData);
+                await _articleDataService.DatabaseValidation(articleRootData);
 
-                var popularMedData = await _apiService.PopularApisAsync();
-                await _popularDataService.DatabaseValidation(popularMedData);
+                var popularRootData = await _apiService.PopularApisAsync();
+                await _popularDataService.DatabaseValidation(popularRootData);
                 _ = Task.Run(async () =>
                 {
                     try
