@@ -74,8 +74,8 @@ namespace RENVIREL.ViewModels
             _contentRepo.TruncateTableAsync<TempSortFilterItems>();
             try
             {
-                var getArticleTypeNames = await _contentRepo.GetAllDataAsync<TempArticleTypename>();
-                var existingArticleTypeName = getArticleTypeNames?.FirstOrDefault();
+                var storedTypeNames = await _contentRepo.GetAllDataAsync<TempArticleTypename>();
+                var existingArticleTypeName = storedTypeNames?.FirstOrDefault();
 
                 // A TempArticleTypename row with a non-empty name means a content type was
                 // remembered from an earlier visit.
@@ -161,7 +161,7 @@ namespace RENVIREL.ViewModels
                 // This must finish before navigating. If it ran later, the landing page could load
                 // the previous selections.
                 await StoreSelectedItemsAsync();
-                var navigationParameters = await _contentRepo.GetAllDataAsync<SortFilterItem>();
+                await _contentRepo.GetAllDataAsync<SortFilterItem>();
                 var parameters = new Dictionary<string, object>
                 {
                     { "articleTypeName", ArticleTypeName }
@@ -181,9 +181,6 @@ namespace RENVIREL.ViewModels
                     else
                     {
                         Visiblebackbtn = "Search";
-                        var queryParams = new Dictionary<string, object>();
-                        queryParams.Add("articleTypeName", ArticleTypeName);
-                        queryParams.Add("visibleBackBtn", Visiblebackbtn);
                         // The last matching page on the stack, the one the popup was opened on, is
                         // refreshed. If none is present, nothing happens.
                         var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.ArticlesLandingPage>().LastOrDefault();
@@ -229,9 +226,6 @@ namespace RENVIREL.ViewModels
                     else
                     {
                         Visiblebackbtn = "Search";
-                        var queryParams = new Dictionary<string, object>();
-                        queryParams.Add("articleTypeName", ArticleTypeName);
-                        queryParams.Add("visibleBackBtn", Visiblebackbtn);
                         var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.TopicsArticlesLandingPage>().LastOrDefault();
                         pages?.RefreshCollection(ArticleTypeName, Visiblebackbtn);
                     }
