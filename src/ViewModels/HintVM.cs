@@ -24,7 +24,7 @@ namespace RENVIREL.ViewModels
         /// so behaviour is the same for each read.
         /// </summary>
         public ICommand TopicsItemSelectButton => new Command(Gotonextpage);
-        public ICommand ResourceGetStartedeButton => new Command(Gotonextresourcepage);
+        public ICommand ResourceGetStartedButton => new Command(Gotonextresourcepage);
         private readonly ICommonRepo? _contentRepo;
         private readonly ILogService _errorLog;
         /// <summary>

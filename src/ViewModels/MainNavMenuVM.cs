@@ -35,7 +35,7 @@ namespace RENVIREL.ViewModels
 
         [ObservableProperty] private ObservableCollection<ResourceItems> resourceMenuItemList = new();
         [ObservableProperty] private ObservableCollection<Topics> topicsItemList = new();
-        [ObservableProperty] private ObservableCollection<MenuItems> memebrshipMenuItemList = new();
+        [ObservableProperty] private ObservableCollection<MenuItems> membershipMenuItemList = new();
         [ObservableProperty] private ObservableCollection<MenuItems> helpsupportMenuItemList = new();
 
         [ObservableProperty] private double chevronRotation;
@@ -79,7 +79,7 @@ namespace RENVIREL.ViewModels
                             .Select(m => new DataModels.Resources { ResourcesTitle = m.Value }))
                     }
                 };
-                MemebrshipMenuItemList = new ObservableCollection<MenuItems>(menuItems.Where(m => m.MenuSectionKey == "membership"));
+                MembershipMenuItemList = new ObservableCollection<MenuItems>(menuItems.Where(m => m.MenuSectionKey == "membership"));
                 HelpsupportMenuItemList = new ObservableCollection<MenuItems>(menuItems.Where(m => m.MenuSectionKey == "helpsupport"));
 
                 TopicsItemList = new ObservableCollection<Topics>(await _contentRepo.GetAllDataAsync<Topics>());

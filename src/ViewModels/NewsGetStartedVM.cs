@@ -28,7 +28,7 @@ namespace RENVIREL.ViewModels
 
 
         public bool VisibleNews = false;
-        public System.Windows.Input.ICommand NewsGetStartedeButton
+        public System.Windows.Input.ICommand NewsGetStartedButton
         {
             // Each read builds a new Command around the same method.
             get { return new Microsoft.Maui.Controls.Command(Gotonextpage); }
