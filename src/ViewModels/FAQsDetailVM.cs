@@ -98,8 +98,8 @@ public partial class FAQsDetailVM : ObservableObject
 
             // The button shows the action still available: the remove text when a stored row is
             // marked favourite, otherwise the add text, including when there is no row.
-            var isArticleFavorite = await _commonRepo.GetListOfData<FavArticles>(d => d.Id == Id);
-            if ((isArticleFavorite.Count != 0) && (isArticleFavorite[0].IsFavArt == true))
+            var storedFavourites = await _commonRepo.GetListOfData<FavArticles>(d => d.Id == Id);
+            if ((storedFavourites.Count != 0) && (storedFavourites[0].IsFavArt == true))
             {
                 SelectionFavourites = RemoveFavourites;
             }
@@ -167,10 +167,10 @@ public partial class FAQsDetailVM : ObservableObject
                 Body = Article.Body;
                 MetaKeyWords = Article.MetaKeyWords;
                 ArticleImage = Article.Image;
-                var metaData = await _commonRepo.GetAllDataAsync<AuthorArticleRelations>();
+                var authorRelations = await _commonRepo.GetAllDataAsync<AuthorArticleRelations>();
                 // Only the first relation row for the article is used, so the page shows one
                 // author.
-                string objectId = metaData.FirstOrDefault(x => x.ArticleId == Article.Id)?.ObjectId;
+                string objectId = authorRelations.FirstOrDefault(x => x.ArticleId == Article.Id)?.ObjectId;
                 if (objectId != null)
                 {
                     var authorDetails = await _commonRepo.GetSingleDataAsync<Authors>(objectId);
@@ -221,12 +221,12 @@ public partial class FAQsDetailVM : ObservableObject
             _isClicked = false;
         }
         SelectionFavourites = _isClicked ? RemoveFavourites : AddFavourites;
-        var isArticleFavorite = await _commonRepo.GetListOfData<FavArticles>(d => d.Id == Id);
+        var storedFavourites = await _commonRepo.GetListOfData<FavArticles>(d => d.Id == Id);
         // An existing row gets the opposite of its stored flag. With no row, a new one is inserted
         // as a favourite.
-        if ((isArticleFavorite.Count != 0))
+        if ((storedFavourites.Count != 0))
         {
-            if (isArticleFavorite[0].IsFavArt == true)
+            if (storedFavourites[0].IsFavArt == true)
             {
                 FavArticles favArticle = new FavArticles
                 {

@@ -39,14 +39,14 @@ namespace RENVIREL.ViewModels
             {
                 DisplayContentPage = true;
                 List<DataModels.ProductList> products = await _commonRepo.GetAllDataAsync<DataModels.ProductList>();
-                var work = await _commonRepo.GetAllDataAsync<DataModels.WorkCircumstance>();
+                var circumstances = await _commonRepo.GetAllDataAsync<DataModels.WorkCircumstance>();
 
                 // Inner join on display reference, so products with no matching work circumstance
                 // are dropped. A reference with several circumstances yields several rows until
                 // the grouping below.
                 var productResponses = products.
                         Join(
-                        work,
+                        circumstances,
                         product => product.displayReference,
                         workCircumstance => workCircumstance.DisplayReference,
                         (product, workCircumstance) => new

@@ -82,12 +82,12 @@ namespace RENVIREL.ViewModels
                 // Keys outside desiredOrder would get IndexOf -1 and sort first; only the three
                 // queried keys can come back, so all land in the fixed order. OrderBy is stable,
                 // so duplicate keys keep their stored order.
-                var x = await _commonRepo.GetListOfData<RENVIREL.DataModels.Dictionaries>(d => d.Key == "supportbuttonmanageyourmembership" || d.Key == "supportbuttonmembershipfaqs" || d.Key == "supportbuttonmembershipguide");
+                var buttons = await _commonRepo.GetListOfData<RENVIREL.DataModels.Dictionaries>(d => d.Key == "supportbuttonmanageyourmembership" || d.Key == "supportbuttonmembershipfaqs" || d.Key == "supportbuttonmembershipguide");
                 // Create an explicit order
                 List<string> desiredOrder = new() { "supportbuttonmanageyourmembership", "supportbuttonmembershipguide", "supportbuttonmembershipfaqs" };
 
                 // Order the list based on the order of keys
-                DataList = x.OrderBy(item => desiredOrder.IndexOf(item.Key)).ToList();
+                DataList = buttons.OrderBy(item => desiredOrder.IndexOf(item.Key)).ToList();
                 // Map the database objects to model objects
                 SupportOption = new ObservableCollection<Dictionary>(DataList.Select(item => new Dictionary { Id = item.Id, Value = item.Value, Key = item.Key, Updated = item.Updated }));
                 var contentDetails = await _commonRepo.GetAllDataAsync<RENVIREL.DataModels.Dictionaries>();
