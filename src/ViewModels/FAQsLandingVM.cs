@@ -38,15 +38,14 @@ namespace RENVIREL.ViewModels
                 var allData = (await _commonRepo.GetAllDataAsync<Articles>()).Where(x => x.ArticleTypeName == "FAQ").OrderByDescending(x => x.Date).ToList();
                 // Each body is wrapped in a full HTML document carrying this stylesheet, so every
                 // entry renders on its own with the same styling.
-                var bodyStart = "<style>body{font-size:14px;font-family:'Arial',sans-serif;}" +
+                var style = "<style>body{font-size:14px;font-family:'Arial',sans-serif;}" +
                 "a{color:#17365d;}p,h2,h3{margin:0;padding-left:20px;text-indent:0;}" +
                 "ol{margin:0;padding-left:25px;text-indent:0;}p{margin-bottom:15px;}ul li a{color:black;text-decoration:none;}" +
                 "h2{color:#17365D;font-size:28px;margin-bottom:19px;}h3{color:#17365d;font-weight:700;font-size:24px;margin-bottom:19px;}" +
                 "h4{color:#17365d;margin-bottom:19px;font-size:22px;}ol{list-style-type:decimal;}ol li::marker{color:#e1161f;}" +
                 "li{font-family:'Arial',sans-serif;color:initial;margin-bottom:12px;}ul{list-style-type:disc;margin:10px;padding-left:10px;text-indent:0;}ul li::marker{color:#e1161f;}" +
                 "strong{font-size:12px;font-weight:bold;}p strong a{color:black;font-weight:bold;text-decoration:none;}</style>";
-                string htmlStart = string.Empty;
-                htmlStart = @"<html><head>" + bodyStart + @"</head><body>";
+                string htmlStart = @"<html><head>" + style + @"</head><body>";
                 string htmlEnd = @"</body></html>";
 
                 string imageDirectory = Path.Combine(FileSystem.AppDataDirectory, "MediaFiles");

@@ -59,8 +59,7 @@ namespace RENVIREL.ViewModels
                   // InterestMenuItemList and FilterInterest stay unset.
                   if (ArticleTypeName == "Case Study")
                   {
-                        var InterestText = await _contentRepo.GetSingleDataAsync<DataModels.Dictionaries>("filterinterestsheadertext");
-                        FilterInterest = InterestText.Value;
+                        FilterInterest = (await _contentRepo.GetSingleDataAsync<DataModels.Dictionaries>("filterinterestsheadertext")).Value;
 
                         var interestMenuItems = await _contentRepo.GetAllDataAsync<DataModels.Interests>();
 

@@ -199,8 +199,7 @@ namespace RENVIREL.ViewModels
             if (!Preferences.Get("IsPopupShown", false))
             {
                 Page currentPage = Microsoft.Maui.Controls.Application.Current.MainPage;
-                var GetStartedPopup = new GetStartedPopup();
-                currentPage.ShowPopup(GetStartedPopup);
+                currentPage.ShowPopup(new GetStartedPopup());
 
                 Preferences.Set("IsPopupShown", true);
             }

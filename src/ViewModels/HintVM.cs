@@ -156,9 +156,9 @@ namespace RENVIREL.ViewModels
                 // stops the whole block at that line, so only the properties assigned before it
                 // get values. A null or empty Value is stored as "". For example, a null Value
                 // becomes "" instead of null.
-                HintsWelcomeTitle = String.IsNullOrEmpty(Convert.ToString(dictionaries.Where(x => x.Key == "hintswelcometitle").First().Value)) ? "" : dictionaries.Where(x => x.Key == "hintswelcometitle").First().Value;
-                HintsWelcomeDescription = String.IsNullOrEmpty(Convert.ToString(dictionaries.Where(x => x.Key == "hintswelcomedescription").First().Value)) ? "" : dictionaries.Where(x => x.Key == "hintswelcomedescription").First().Value;
-                HintsWelcomeOkText = String.IsNullOrEmpty(Convert.ToString(dictionaries.Where(x => x.Key == "hintswelcomeoktext").First().Value)) ? "" : dictionaries.Where(x => x.Key == "hintswelcomeoktext").First().Value;
+                HintsWelcomeTitle = String.IsNullOrEmpty(dictionaries.Where(x => x.Key == "hintswelcometitle").First().Value) ? "" : dictionaries.Where(x => x.Key == "hintswelcometitle").First().Value;
+                HintsWelcomeDescription = String.IsNullOrEmpty(dictionaries.Where(x => x.Key == "hintswelcomedescription").First().Value) ? "" : dictionaries.Where(x => x.Key == "hintswelcomedescription").First().Value;
+                HintsWelcomeOkText = String.IsNullOrEmpty(dictionaries.Where(x => x.Key == "hintswelcomeoktext").First().Value) ? "" : dictionaries.Where(x => x.Key == "hintswelcomeoktext").First().Value;
 
                 // Hint rows are matched on both Key and HintSectionKey, because the same Key (for
                 // example "menuhint") is used once per section.

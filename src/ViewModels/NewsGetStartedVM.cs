@@ -71,7 +71,6 @@ namespace RENVIREL.ViewModels
         [RelayCommand]
         private void Gotonextpage()
         {
-            bool checkBool = Preferences.Get("IsNewsgetstartedShown", false);
 
 
             VisibleNews = true;

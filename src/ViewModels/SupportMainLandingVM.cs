@@ -221,7 +221,7 @@ namespace RENVIREL.ViewModels
             // Body length is split into 50-character lines, rounded up, then scaled by 16 px per
             // line; a 120-character body gives 3 lines, 48 px, then 78 px with padding. An empty
             // body gives 0 lines and 30 px, and a null body throws.
-            double totalHeight = (int)Math.Ceiling(bodyContent.Length / (double)charactersPerLine) * lineHeightPx;
+            double totalHeight = Math.Ceiling(bodyContent.Length / (double)charactersPerLine) * lineHeightPx;
 
             // Add padding for safety
             double basePadding = 30;
