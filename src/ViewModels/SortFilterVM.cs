@@ -183,8 +183,8 @@ namespace RENVIREL.ViewModels
                         Visiblebackbtn = "Search";
                         // The last matching page on the stack, the one the popup was opened on, is
                         // refreshed. If none is present, nothing happens.
-                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.ArticlesLandingPage>().LastOrDefault();
-                        pages?.RefreshCollection(ArticleTypeName, Visiblebackbtn);
+                        var listing = Shell.Current.Navigation.NavigationStack.OfType<Views.ArticlesLandingPage>().LastOrDefault();
+                        listing?.RefreshCollection(ArticleTypeName, Visiblebackbtn);
                     }
                 }
                 else if (ArticleTypeName == "Journals")
@@ -196,8 +196,8 @@ namespace RENVIREL.ViewModels
                     else
                     {
                         Visiblebackbtn = "Search";
-                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.JournalMainLandingPage>().LastOrDefault();
-                        pages?.RefreshCollection(Visiblebackbtn);
+                        var listing = Shell.Current.Navigation.NavigationStack.OfType<Views.JournalMainLandingPage>().LastOrDefault();
+                        listing?.RefreshCollection(Visiblebackbtn);
                     }
                 }
                 else if (ArticleTypeName == "Favourites")
@@ -208,13 +208,13 @@ namespace RENVIREL.ViewModels
                 else if (ArticleTypeName == "Membership guides")
                 {
                     // Membership listings are only ever refreshed in place, never navigated to.
-                    var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipGuideLandingPage>().LastOrDefault();
-                    pages?.RefreshCollection(ArticleTypeName);
+                    var listing = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipGuideLandingPage>().LastOrDefault();
+                    listing?.RefreshCollection(ArticleTypeName);
                 }
                 else if (ArticleTypeName == "Membership FAQs")
                 {
-                    var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipFaqLandingPage>().LastOrDefault();
-                    pages?.RefreshCollection(ArticleTypeName);
+                    var listing = Shell.Current.Navigation.NavigationStack.OfType<Views.MembershipFaqLandingPage>().LastOrDefault();
+                    listing?.RefreshCollection(ArticleTypeName);
                 }
 
                 else
@@ -226,8 +226,8 @@ namespace RENVIREL.ViewModels
                     else
                     {
                         Visiblebackbtn = "Search";
-                        var pages = Shell.Current.Navigation.NavigationStack.OfType<Views.TopicsArticlesLandingPage>().LastOrDefault();
-                        pages?.RefreshCollection(ArticleTypeName, Visiblebackbtn);
+                        var listing = Shell.Current.Navigation.NavigationStack.OfType<Views.TopicsArticlesLandingPage>().LastOrDefault();
+                        listing?.RefreshCollection(ArticleTypeName, Visiblebackbtn);
                     }
                 }
             }
