@@ -9,8 +9,7 @@ public partial class GetStartedPopup : Popup
     {
         InitializeComponent();
 
-        var services = MauiProgram.CreateMauiApp().Services;
-        BindingContext = services.GetService<HintVM>();
+        BindingContext = MauiProgram.CreateMauiApp().Services.GetService<HintVM>();
     }
 
     async void GetStartedHintClick(object sender, EventArgs e)
@@ -20,13 +19,9 @@ public partial class GetStartedPopup : Popup
 
         // The resource hint opens only while this flag is unset; the flag is set right after, so
         // later presses skip the hint.
-        var showHint = Preferences.Get("IsResourceHintShown", false);
-
-
-        if (!showHint)
+        if (!Preferences.Get("IsResourceHintShown", false))
         {
-            var popup = new ResourceHint();
-            Application.Current.MainPage.ShowPopup(popup);
+            Application.Current.MainPage.ShowPopup(new ResourceHint());
             Preferences.Set("IsResourceHintShown", true);
         }
     }

@@ -20,8 +20,7 @@ public partial class ResourceHint : Popup
         // of it; the flag makes that hint appear at most once.
         if (!Preferences.Get("IsHelpandSupportHintShown", false))
         {
-            var popup = new HelpandSupportHint();
-            Microsoft.Maui.Controls.Application.Current.MainPage.ShowPopup(popup);
+            Microsoft.Maui.Controls.Application.Current.MainPage.ShowPopup(new HelpandSupportHint());
             Preferences.Set("IsHelpandSupportHintShown", true);
         }
     }

@@ -8,8 +8,7 @@ public partial class SettingsPage : ContentPage
     {
 		InitializeComponent();
 
-		var services = MauiProgram.CreateMauiApp().Services;
-		BindingContext = services.GetService<SettingsVM>();
+		BindingContext = MauiProgram.CreateMauiApp().Services.GetService<SettingsVM>();
 	}
 
 	private void OnFrameTapped(object sender, EventArgs e)
