@@ -46,8 +46,8 @@ public partial class ArticleDetailPage : ContentPage
                         var selectedIndex = correctArticleAuthor.IntrestedArticle.IndexOf(selectedItem);
                         // A copy of the related list is loaded, so the parent's collection is not
                         // handed on directly.
-                        ObservableCollection<IntrestedArticle> latestlist = new ObservableCollection<IntrestedArticle>(correctArticleAuthor.IntrestedArticle);
-                        await viewModel.LoadRelatedArticleData(latestlist);
+                        ObservableCollection<IntrestedArticle> relatedArticles = new ObservableCollection<IntrestedArticle>(correctArticleAuthor.IntrestedArticle);
+                        await viewModel.LoadRelatedArticleData(relatedArticles);
                        
                         var items = viewModel.InterestedArticleAuthorListData;
 
@@ -148,7 +148,7 @@ public partial class ArticleDetailPage : ContentPage
                 e.Cancel = true;
                 var viewModel = new LinkArticlesVM(MauiProgram.CreateMauiApp().Services.GetService<ICommonRepo>(), _errorLog, ArticleTypeName);
                 int selectedIndex = 0;
-                matchingArticleAuthor = viewModel.ArticleAuthorListData?.FirstOrDefault(a => a.Url == url.ToString());
+                matchingArticleAuthor = viewModel.ArticleAuthorListData?.FirstOrDefault(a => a.Url == url);
                 if (matchingArticleAuthor != null)
                 {
                     var entries = new ObservableCollection<ArticleAuthor> {matchingArticleAuthor};
@@ -166,7 +166,7 @@ public partial class ArticleDetailPage : ContentPage
                         {
                             if (!viewModel.Isloading)
                             {
-                                matchingArticleAuthor = viewModel.ArticleAuthorListData?.FirstOrDefault(a => a.Url == url.ToString());
+                                matchingArticleAuthor = viewModel.ArticleAuthorListData?.FirstOrDefault(a => a.Url == url);
                                 if (matchingArticleAuthor == null)
                                 {
                                     Launcher.Default.OpenAsync(url);

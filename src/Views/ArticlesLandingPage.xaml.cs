@@ -62,12 +62,12 @@ public partial class ArticlesLandingPage : ContentPage
                 if (selectedItem != null)
                 {
                     ((CollectionView)sender).SelectedItem = null;
-                    var ViewModel = this.BindingContext as ArticlesLandingVM;
+                    var viewModel = this.BindingContext as ArticlesLandingVM;
                     // The whole list and this index go to the detail view, which opens at the
                     // tapped article.
-                    var CurrnetIndex = ViewModel.ArticleAuthorListData.IndexOf(selectedItem);
+                    var currentIndex = viewModel.ArticleAuthorListData.IndexOf(selectedItem);
 
-                    await Navigation.PushAsync(new ArticleDetailPage(ViewModel.ArticleAuthorListData, CurrnetIndex)).ConfigureAwait(false);
+                    await Navigation.PushAsync(new ArticleDetailPage(viewModel.ArticleAuthorListData, currentIndex)).ConfigureAwait(false);
 
                 }
             }

@@ -47,15 +47,15 @@ public partial class EditFavouritesDetailPage : ContentPage
                 {
                     // The related item is found by reference in each article's list; the first
                     // article that holds it supplies the list used for navigation.
-                    var parentArticleIndex = viewModel.Items.FirstOrDefault(a => a.IntrestedArticle.Contains(selectedItem));
-                    if (parentArticleIndex is not null)
+                    var parentArticle = viewModel.Items.FirstOrDefault(a => a.IntrestedArticle.Contains(selectedItem));
+                    if (parentArticle is not null)
                     {
                         // The index is taken from the original list, and the copy keeps the same
                         // order, so it points to the same item in the detail page.
-                        int selectedIndex = parentArticleIndex.IntrestedArticle.IndexOf(selectedItem);
-                        var article = new ObservableCollection<IntrestedArticle>(parentArticleIndex.IntrestedArticle);
+                        int selectedIndex = parentArticle.IntrestedArticle.IndexOf(selectedItem);
+                        var relatedArticles = new ObservableCollection<IntrestedArticle>(parentArticle.IntrestedArticle);
 
-                        await viewModel.LoadRelatedArticleData(article);
+                        await viewModel.LoadRelatedArticleData(relatedArticles);
                         var newData = viewModel.InterestedArticleAuthorListData;
                         await Navigation.PushAsync(new InterestDetailPage(newData, selectedIndex));
                     }

@@ -73,12 +73,12 @@ public partial class InterestDetailPage : ContentPage
     private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
     {
         var HeaderHeight = 200;
-        var c1 = carouselView.CurrentItem as ArticleAuthor;
-        if (c1 == null)
+        var currentArticle = carouselView.CurrentItem as ArticleAuthor;
+        if (currentArticle == null)
             return;
         // Switching articles hides the title for one scroll event, even if the new article is
         // already scrolled past the header.
-        if (_previousArticle != null && _previousArticle.Id != c1.Id)
+        if (_previousArticle != null && _previousArticle.Id != currentArticle.Id)
         {
             StickyTitleLabel.IsVisible = false;
         }
@@ -91,7 +91,7 @@ public partial class InterestDetailPage : ContentPage
         {
             StickyTitleLabel.IsVisible = false;
         }
-        _previousArticle = c1;
+        _previousArticle = currentArticle;
 
     }
 

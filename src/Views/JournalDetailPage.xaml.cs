@@ -131,8 +131,8 @@ public partial class JournalDetailPage : ContentPage
                             // list is reloaded, so InterestDetailPage opens at the tapped item.
                             int selectedIndex = authorArticle.IntrestedArticle.IndexOf(selectedItem);
 
-                            var filteredData = new ObservableCollection<IntrestedArticle>(authorArticle.IntrestedArticle);
-                            await viewModel.LoadRelatedArticleData(filteredData);
+                            var relatedArticles = new ObservableCollection<IntrestedArticle>(authorArticle.IntrestedArticle);
+                            await viewModel.LoadRelatedArticleData(relatedArticles);
                             var itemList = viewModel.InterestedArticleAuthorListData;
                             await Navigation.PushAsync(new InterestDetailPage(itemList, selectedIndex));
                         }

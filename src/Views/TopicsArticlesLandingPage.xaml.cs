@@ -69,8 +69,8 @@ public partial class TopicsArticlesLandingPage : ContentPage
                 
                 // The detail page gets the whole list plus this position, so it opens on the
                 // tapped article.
-                int selectedarticle = vm.ArticleAuthorListData.IndexOf(article);
-                await Navigation.PushAsync(new ArticleDetailPage(vm.ArticleAuthorListData,selectedarticle));
+                int selectedIndex = vm.ArticleAuthorListData.IndexOf(article);
+                await Navigation.PushAsync(new ArticleDetailPage(vm.ArticleAuthorListData,selectedIndex));
 
             }
         }
