@@ -22,9 +22,9 @@ public partial class SearchPage : ContentPage
 {
     private Entry SearchEntry;
 
-    private Label HASLabel;
+    private Label HelpAndSupportLabel;
 
-    private Button RENVIRELSupportLabel;
+    private Button RENVIRELSupportButton;
 
     /// <summary>
     /// Builds the page in code around the results list that SearchPage.xaml loads; the nested Grid, StackLayout and CollectionView picks name
@@ -33,7 +33,7 @@ public partial class SearchPage : ContentPage
     /// </summary>
     private void BuildPage()
     {
-        var results = (View)Content;
+        var results = Content;
         Content = null;
         var appResources = Application.Current.Resources;
 
@@ -168,10 +168,10 @@ public partial class SearchPage : ContentPage
         topicsCollection.SetBinding(VisualElement.IsVisibleProperty, "IsSearchNotPerformed");
 
         // Search results: the list from SearchPage.xaml
-        CollectionTitle.SetBinding(VisualElement.IsVisibleProperty, "IsSearchPerformed");
+        SearchResultsList.SetBinding(VisualElement.IsVisibleProperty, "IsSearchPerformed");
 
         // Help and support link
-        HASLabel = new Label
+        HelpAndSupportLabel = new Label
         {
             Margin = new Thickness(15, 10, 0, 0),
             Padding = new Thickness(10),
@@ -180,10 +180,10 @@ public partial class SearchPage : ContentPage
             FontSize = 13,
             TextColor = Colors.Gray
         };
-        Grid.SetRow(HASLabel, 0);
-        HASLabel.SetBinding(Label.TextProperty, "Searchsupporttitle");
+        Grid.SetRow(HelpAndSupportLabel, 0);
+        HelpAndSupportLabel.SetBinding(Label.TextProperty, "Searchsupporttitle");
 
-        RENVIRELSupportLabel = new Button
+        RENVIRELSupportButton = new Button
         {
             Margin = new Thickness(15, 0, 0, 10),
             Padding = new Thickness(10),
@@ -194,9 +194,9 @@ public partial class SearchPage : ContentPage
             HorizontalOptions = LayoutOptions.Start,
             TextColor = (Color)appResources["RENVIRELBlue"]
         };
-        Grid.SetRow(RENVIRELSupportLabel, 1);
-        RENVIRELSupportLabel.Clicked += GotoGetHelpandSupport;
-        RENVIRELSupportLabel.SetBinding(Button.TextProperty, "Searchsupporttext");
+        Grid.SetRow(RENVIRELSupportButton, 1);
+        RENVIRELSupportButton.Clicked += GotoGetHelpandSupport;
+        RENVIRELSupportButton.SetBinding(Button.TextProperty, "Searchsupporttext");
 
         var supportGrid = new Grid
         {
@@ -205,7 +205,7 @@ public partial class SearchPage : ContentPage
                 new RowDefinition(GridLength.Auto),
                 new RowDefinition(GridLength.Auto)
             },
-            Children = { HASLabel, RENVIRELSupportLabel }
+            Children = { HelpAndSupportLabel, RENVIRELSupportButton }
         };
         supportGrid.SetBinding(VisualElement.IsVisibleProperty, "IsSearchPerformed");
 

@@ -45,7 +45,7 @@ public partial class SearchPage : ContentPage
             // own navigation.
             foreach (var data in VM.TopicsDetails)
             {
-                if (clickButton.Text == data.Title.ToString())
+                if (clickButton.Text == data.Title)
                 {
                     topics = data.Title;
                     Visiblebackbtn = "Search";
