@@ -8,7 +8,6 @@ using Microsoft.Maui.Graphics;
 using System.Runtime.CompilerServices;
 using static Microsoft.Maui.ApplicationModel.Permissions;
 using Microsoft.Maui.Controls.Shapes;
-using static Microsoft.Maui.ApplicationModel.Permissions;
 using Microsoft.Maui.Platform;
 
 namespace RENVIREL.Views;

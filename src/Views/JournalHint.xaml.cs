@@ -10,9 +10,7 @@ public partial class JournalHint : Popup
 	{
 		InitializeComponent();
 
-		MauiApp app = MauiProgram.CreateMauiApp();
-
-		BindingContext = app.Services.GetService<HintVM>();
+		BindingContext = MauiProgram.CreateMauiApp().Services.GetService<HintVM>();
 	}
 
     private async void JournalHintClick(object sender, EventArgs e)

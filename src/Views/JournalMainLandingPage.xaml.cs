@@ -51,10 +51,10 @@ public partial class JournalMainLandingPage : ContentPage
             // the type check makes that second call do nothing.
             if (e.CurrentSelection.FirstOrDefault() is ArticleAuthor item)
             {
-                // ✅ Clear selection
+                // Clear selection
                 ((CollectionView)sender).SelectedItem = null;
 
-                // ✅ Get ViewModel
+                // Get ViewModel
                 var vm = BindingContext as JournalMainLandingVM;
 
                 // Items with an author name open the detail view; items without one open their
