@@ -42,7 +42,7 @@ public partial class InterestDetailPage : ContentPage
             Margin = new Thickness(20, 15, 20, 15),
             Padding = new Thickness(10),
             BackgroundColor = Colors.Transparent,
-            BorderColor = new Color(0.09019608f, 0.21176471f, 0.3647059f, 1f),
+            BorderColor = GetResource("RENVIRELBlue") as Color,
             CornerRadius = 0,
             VerticalOptions = LayoutOptions.Start
         };

@@ -224,7 +224,7 @@ public partial class JournalDetailPage : ContentPage
             Margin = new Thickness(20, 15, 20, 15),
             Padding = new Thickness(10),
             BackgroundColor = Colors.Transparent,
-            BorderColor = Color.FromRgb(23, 54, 93),
+            BorderColor = FindColorResource("RENVIRELBlue"),
             CornerRadius = 0,
             VerticalOptions = LayoutOptions.Start
         };
