@@ -117,11 +117,11 @@ public partial class ArticleDetailPage : ContentPage
         {
             var url = e.Url;
 
-            var urlArry = url.Split('/');
+            var urlParts = url.Split('/');
 
-            if ((urlArry.Length > 4 && (urlArry[4].Contains("guides") || urlArry[4].Contains("case-studies") || urlArry[4].Contains("podcasts-and-videos"))) || url.Contains("library.publisher.example"))
+            if ((urlParts.Length > 4 && (urlParts[4].Contains("guides") || urlParts[4].Contains("case-studies") || urlParts[4].Contains("podcasts-and-videos"))) || url.Contains("library.publisher.example"))
             {
-                switch (url.Contains("library.publisher.example") ? "library.publisher.example" : urlArry[4])
+                switch (url.Contains("library.publisher.example") ? "library.publisher.example" : urlParts[4])
                 {
                     case "guides":
                         ArticleTypeName = "Guide";

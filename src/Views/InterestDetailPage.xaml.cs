@@ -109,15 +109,15 @@ public partial class InterestDetailPage : ContentPage
         {
             string url = e.Url;
 
-            var vurl = url.Split('/');
+            var urlParts = url.Split('/');
             // Only the fifth path segment (index 4) of a slash-split URL is checked; a journal link
             // is matched by its host instead.
-            if ((vurl.Length > 4 && (vurl[4].Contains("guides") || vurl[4].Contains("case-studies") || vurl[4].Contains("podcasts-and-videos"))) || url.Contains("periodical.example"))
+            if ((urlParts.Length > 4 && (urlParts[4].Contains("guides") || urlParts[4].Contains("case-studies") || urlParts[4].Contains("podcasts-and-videos"))) || url.Contains("periodical.example"))
             {
                 // The switch needs exact segment text, but the test above uses Contains. A segment
                 // that only contains a keyword leaves ArticleTypeName at its previous value, or
                 // null on first use.
-                switch (url.Contains("periodical.example") ? "periodical.example" : vurl[4])
+                switch (url.Contains("periodical.example") ? "periodical.example" : urlParts[4])
                 {
                     case "guides":
                         ArticleTypeName = "Guide";

@@ -38,18 +38,18 @@ public partial class JournalDetailPage : ContentPage
         {
             var url = e.Url;
 
-            string[] subUrl = url.Split('/');
+            string[] urlParts = url.Split('/');
 
             // Internal links are recognised by the fifth slash-separated segment, index 4, which
             // is the first path segment of an absolute URL. A URL with fewer than five segments
             // goes to the launcher branch instead, unless it names the knowledge hub.
-            if ((subUrl.Length > 4 && (subUrl[4].Contains("guides") || subUrl[4].Contains("case-studies") || subUrl[4].Contains("podcasts-and-videos"))) || url.Contains("knowledge-hub.example"))
+            if ((urlParts.Length > 4 && (urlParts[4].Contains("guides") || urlParts[4].Contains("case-studies") || urlParts[4].Contains("podcasts-and-videos"))) || url.Contains("knowledge-hub.example"))
             {
 
                 // The knowledge-hub host takes precedence over the path segment, so any hub URL
                 // maps to "Journals". A segment that only contains one of the keywords matches no
                 // case, and the previous ArticleTypeName is reused.
-                switch (url.Contains("knowledge-hub.example") ? "knowledge-hub.example" : subUrl[4])
+                switch (url.Contains("knowledge-hub.example") ? "knowledge-hub.example" : urlParts[4])
                 {
                     case "guides":
                         ArticleTypeName = "Guide";
