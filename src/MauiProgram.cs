@@ -19,9 +19,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using SkiaSharp.Views.Maui.Controls.Hosting;
 using System.Reflection;
-using RENVIREL.ViewModels.Settings;
-using RENVIREL.Interfaces;
-using RENVIREL.Services;
 
 namespace RENVIREL
 {

@@ -20,7 +20,7 @@ namespace RENVIREL.Database
 		/// Builds the database file path inside the app data directory from the configured file
 		/// name.
 		/// </summary>
-		public string GetConnection()
+		public string GetDatabasePath()
 		{
 			// The configured name must be present; Path.Combine throws on a null argument.
 			var dbName = _configuration["DatabaseSettings:DatabaseFilename"];

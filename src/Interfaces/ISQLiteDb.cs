@@ -3,8 +3,8 @@ namespace RENVIREL.Interfaces
     public interface ISQLiteDb
     {
         /// <summary>
-        /// Returns a connection string rather than an open connection.
+        /// Returns the database file path rather than an open connection.
         /// </summary>
-        string GetConnection();
+        string GetDatabasePath();
     }
 }

@@ -10,7 +10,7 @@ namespace RENVIREL.Repositories
 
         public CommonRepo(ISQLiteDb sqliteDb)
         {
-            var dbPath = sqliteDb.GetConnection();
+            var dbPath = sqliteDb.GetDatabasePath();
             // The true flag stores DateTime values as ticks, so every reader of this database must
             // use the same setting.
             _database = new SQLiteAsyncConnection(dbPath, true);

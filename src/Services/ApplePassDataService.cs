@@ -44,7 +44,7 @@ namespace RENVIREL.Services
         {
             try
             {
-                string dbPath = _sqliteDb.GetConnection();
+                string dbPath = _sqliteDb.GetDatabasePath();
                 using (var conn = new SQLiteConnection(dbPath, true))
                 {
                     // No pass data at all is a fetch that brought nothing, as an empty pass is, so

@@ -34,7 +34,7 @@ namespace RENVIREL.Services
         {
             try
             {
-                string dbPath = _sqliteDb.GetConnection();
+                string dbPath = _sqliteDb.GetDatabasePath();
                 // A new synchronous connection is opened per call and disposed at the end of the
                 // using block, so every helper that receives it must finish before this method
                 // returns.

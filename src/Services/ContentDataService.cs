@@ -25,7 +25,7 @@ namespace RENVIREL.Services
         {
             try
             {
-                string dbPath = _sqliteDb.GetConnection();
+                string dbPath = _sqliteDb.GetDatabasePath();
                 using (var conn = new SQLiteConnection(dbPath))
                 {
                     // On a first run the file may be missing, because opening the connection

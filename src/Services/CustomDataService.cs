@@ -24,7 +24,7 @@ namespace RENVIREL.Services
             {
                 // CreateTable leaves an existing table in place, so calling this on every start is
                 // harmless to stored rows.
-                using (var conn = new SQLiteConnection(_sqliteDb.GetConnection()))
+                using (var conn = new SQLiteConnection(_sqliteDb.GetDatabasePath()))
                 {
                     conn.CreateTable<FavArticles>();
                     conn.CreateTable<ManageSettingsItems>();

@@ -31,7 +31,7 @@ public class GooglePassDataService : IGooglePassDataService
     {
         try
         {
-            var dbPath = _sqliteDb.GetConnection();
+            var dbPath = _sqliteDb.GetDatabasePath();
 
             using (var conn = new SQLiteConnection(dbPath, true))
             {

@@ -35,7 +35,7 @@ public class MembershipDataService : IMembershipDataService
     {
         try
         {
-            var dbPath = _sqliteDb.GetConnection();
+            var dbPath = _sqliteDb.GetDatabasePath();
 
             using (var conn = new SQLiteConnection(dbPath, true))
             {

@@ -35,7 +35,7 @@ public class PopularDataService : IPopularDataService
     {
         try
         {
-            var dbPath = _sqliteDb.GetConnection();
+            var dbPath = _sqliteDb.GetDatabasePath();
 
             using (var conn = new SQLiteConnection(dbPath, true))
             {

@@ -26,7 +26,7 @@ namespace RENVIREL.Services
         {
             try
             {
-                var dbPath = _sqliteDb.GetConnection();
+                var dbPath = _sqliteDb.GetDatabasePath();
                 // A new synchronous connection is opened on each call and disposed when this block
                 // ends, so every helper must finish with it before returning.
                 using (var conn = new SQLiteConnection(dbPath))

@@ -64,7 +64,7 @@ public class DataLayerTests : IAsyncLifetime
     {
         var content = await Api.ContentApisAsync();
         await Get<IContentDataService>().DatabaseValidation(content);
-        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetConnection()))
+        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetDatabasePath()))
             db.Execute("DROP TABLE Topics");                                  // as an older version left it
 
         Assert.True(await Get<IContentDataService>().DatabaseValidation(content));
@@ -223,7 +223,7 @@ public class DataLayerTests : IAsyncLifetime
         await service.DatabaseValidation(new ProductRoot(), new List<DocumentRoot>()); // offline
         Assert.True(await service.DatabaseValidation(null, new List<DocumentRoot>()));
         // A store that fails (a trigger stands in for a full disk) is reported and keeps the stored rows.
-        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetConnection()))
+        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetDatabasePath()))
             db.Execute("CREATE TRIGGER RefuseDocuments BEFORE UPDATE ON Documents BEGIN SELECT RAISE(ABORT, 'disk full'); END");
         Assert.False(await service.DatabaseValidation(await Api.ProductApisAsync(), documents));
 
@@ -250,7 +250,7 @@ public class DataLayerTests : IAsyncLifetime
         foreach (var pass in new[] { apple, apple, new ApplePassRoot(), null }) Assert.True(await Get<IApplePassDataService>().DatabaseValidation(pass));
 
         // A store that fails (a trigger stands in for a full disk) is reported and keeps the stored rows.
-        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetConnection()))
+        using (var db = new SQLiteConnection(Get<ISQLiteDb>().GetDatabasePath()))
             foreach (var table in new[] { "MembershipCardInfo", "GooglePassRoot", "ApplePassRoot" })
                 db.Execute($"CREATE TRIGGER Refuse{table} BEFORE INSERT ON {table} BEGIN SELECT RAISE(ABORT, 'disk full'); END");
         Assert.False(await membership.DatabaseValidation(await Api.MembershipApiAsync()));
