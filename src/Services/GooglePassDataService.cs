@@ -22,10 +22,10 @@ public class GooglePassDataService : IGooglePassDataService
     }
 
     /// <summary>
-    /// Tüm veritabanı doğrulama logiğini çalıştırır.
+    /// Runs all of the database validation logic.
     /// </summary>
-    /// <returns>Tüm doğrulama 
-    /// başarılı ise true:
+    /// <returns>true if all of the validation
+    /// succeeded.
     /// </returns>
     public async Task<bool> DatabaseValidation(GooglePassRoot googlePassRootData)
     {
@@ -53,7 +53,7 @@ public class GooglePassDataService : IGooglePassDataService
                 var apiRecordCounts = GetApiRecordCounts(googlePassRootData);
                 var mismatchedTables = GetMismatchedTables(dbRecordCounts, apiRecordCounts);
 
-                // Doğrulamayı geçemeyen tablolar veya tablo tablo yaz
+                // Write the tables that failed validation, table by table
                 if (mismatchedTables.Count > 0)
                 {
                     // A false result here means the local copy differed and a rewrite was

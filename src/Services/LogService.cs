@@ -44,7 +44,7 @@ public class LogService : ILogService
             // including names that are not dates at all.
             string logFileDate = logFileName.Replace("Error_", "");
 
-            // Logları temizle
+            // Clean up the logs
             if (logFileDate != currentLogFileDate)
             {
                 File.Delete(logFile);

@@ -26,10 +26,10 @@ public class MembershipDataService : IMembershipDataService
     }
 
     /// <summary>
-    /// Tüm veritabanı doğrulama logiğini çalıştırır.
+    /// Runs all of the database validation logic.
     /// </summary>
-    /// <returns>Tüm doğrulama 
-    /// başarılı ise true:
+    /// <returns>true if all of the validation
+    /// succeeded.
     /// </returns>
     public async Task<bool> DatabaseValidation(MembershipRoot membershipRootData)
     {
@@ -56,7 +56,7 @@ public class MembershipDataService : IMembershipDataService
                 var apiRecordCounts = GetApiRecordCounts(membershipRootData);
                 var mismatchedTables = GetMismatchedTables(dbRecordCounts, apiRecordCounts);
 
-                // Doğrulamayı geçemeyen tablolar veya tablo tablo yaz
+                // Write the tables that failed validation, table by table
                 if (mismatchedTables.Count > 0)
                 {
                     await UpdateMismatchedTablesAsync(conn, membershipRootData, mismatchedTables);

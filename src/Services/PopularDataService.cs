@@ -26,10 +26,10 @@ public class PopularDataService : IPopularDataService
     }
 
     /// <summary>
-    /// Tüm veritabanı doğrulama logiğini çalıştırır.
+    /// Runs all of the database validation logic.
     /// </summary>
-    /// <returns>Tüm doğrulama 
-    /// başarılı ise true:
+    /// <returns>true if all of the validation
+    /// succeeded.
     /// </returns>
     public async Task<bool> DatabaseValidation(PopularRoot popularRootData)
     {
@@ -45,7 +45,7 @@ public class PopularDataService : IPopularDataService
                 var apiRecordCounts = GetApiRecordCounts(popularRootData);
                 var mismatchedTables = GetMismatchedTables(dbRecordCounts, apiRecordCounts);
 
-                // Doğrulamayı geçemeyen tablolar veya tablo tablo yaz
+                // Write the tables that failed validation, table by table
                 if (mismatchedTables.Count > 0)
                 {
                     // A false result means the counts differed and a rewrite was attempted.
@@ -179,7 +179,7 @@ public class PopularDataService : IPopularDataService
 
     private List<string> GetMismatchedTables(Dictionary<string, int> dbCounts, Dictionary<string, int> apiCounts)
     {
-        // Popular kayıtları sıfırsa onu kontrol etmeden dön
+        // Popular records whose count is zero are passed over without a check
         var filteredApiCounts = apiCounts.Where(pair => pair.Value > 0).ToDictionary(pair => pair.Key, pair => pair.Value);
 
         return dbCounts
