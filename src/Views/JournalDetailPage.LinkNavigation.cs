@@ -17,7 +17,7 @@ public partial class JournalDetailPage : ContentPage
 	{
 		if (args.PropertyName == nameof(viewModel.ArticleAuthorListData) && viewModel.ArticleAuthorListData != null)
 		{
-			// 查找匹配的文章数据
+			// Find the article data whose URL matches
 			var target = viewModel.ArticleAuthorListData.FirstOrDefault(author => author.Url == url);
 
 			// No URL match opens nothing.
