@@ -34,13 +34,13 @@ public partial class MemberCountryPage : ContentPage
             {
                 if (country.IsSelected)
                 {
-                    // 如果當前選中，則取消選中
+                    // A tap on the selected country deselects it
                     country.IsSelected = false;
                     MemberCountryButton.IsEnabled = false;
                 }
                 else
                 {
-                    // 否則選中
+                    // Otherwise it becomes the only selected country
                     foreach (var c in viewModel.Countries)
                     {
                         c.IsSelected = false;
