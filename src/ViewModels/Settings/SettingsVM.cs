@@ -15,8 +15,8 @@ namespace RENVIREL.ViewModels.Settings
         private readonly ILogService _errorLog;
 
         [ObservableProperty] private ObservableCollection<RENVIREL.Models.Settings> menuItemList = new();
-        [ObservableProperty] private ObservableCollection<RENVIREL.Models.Settings> menuItemList2 = new();
-        [ObservableProperty] private ObservableCollection<RENVIREL.Models.Settings> menuItemList3 = new();
+        [ObservableProperty] private ObservableCollection<RENVIREL.Models.Settings> signOutMenuItemList = new();
+        [ObservableProperty] private ObservableCollection<RENVIREL.Models.Settings> aboutMenuItemList = new();
         [ObservableProperty] private string back;
         [ObservableProperty] private string title;
 
@@ -43,8 +43,8 @@ namespace RENVIREL.ViewModels.Settings
                 {
                     Item("supportbuttonmanageyourmembership"), Item("settingsmanageinterests"), Item("settingsmanagetopics")
                 };
-                MenuItemList2 = new ObservableCollection<RENVIREL.Models.Settings> { Item("settingssignout") };
-                MenuItemList3 = new ObservableCollection<RENVIREL.Models.Settings> { Item("settingsabout"), Item("settingsgivefeedback") };
+                SignOutMenuItemList = new ObservableCollection<RENVIREL.Models.Settings> { Item("settingssignout") };
+                AboutMenuItemList = new ObservableCollection<RENVIREL.Models.Settings> { Item("settingsabout"), Item("settingsgivefeedback") };
             }
             catch (Exception ex)
             {
